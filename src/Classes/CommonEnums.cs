@@ -1,0 +1,57 @@
+/*
+ * Shared enumerations that stand for export formats, UI languages, discount kinds, licence states,
+ * network capture and OCR modes.
+ */
+namespace ObtaFen.Net.Classes
+{
+    public enum AccountingCsvFormat
+    {
+        Yayoi,
+        Freee,
+        MoneyForward
+    }
+
+    public enum AppLanguage
+    {
+        Ja,
+        ZhTw,
+        ZhCn,
+        En
+    }
+
+    public enum CampaignDiscountType
+    {
+        /// <summary>
+        /// NoticeOnly is the zero value, so an unassigned CampaignDiscountType field reads as
+        /// NoticeOnly.
+        /// </summary>
+        NoticeOnly,
+        FixedAmount,
+        PercentRate
+    }
+
+    public enum LicenseStatusKind
+    {
+        ValidPermanent,
+        ValidActive,
+        GracePeriod,
+        TrialActive,
+        TrialExpired,
+        Expired,
+        InvalidDevice,
+        ClockTampered
+    }
+
+    public enum NetworkCaptureMode
+    {
+        LocalWifiLan,
+        IphoneTethering,
+        Offline
+    }
+
+    public enum SmartOcrMode
+    {
+        CustomerCard,
+        ExpenseReceipt
+    }
+}
