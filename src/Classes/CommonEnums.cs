@@ -16,7 +16,8 @@ namespace ObtaFen.Net.Classes
         Ja,
         ZhTw,
         ZhCn,
-        En
+        En,
+        Japanese = Ja
     }
 
     public enum CampaignDiscountType
@@ -39,19 +40,23 @@ namespace ObtaFen.Net.Classes
         TrialExpired,
         Expired,
         InvalidDevice,
-        ClockTampered
+        ClockTampered,
+        Valid = ValidPermanent
     }
 
     public enum NetworkCaptureMode
     {
         LocalWifiLan,
         IphoneTethering,
-        Offline
+        Offline,
+        ShopWiFiLan = LocalWifiLan
     }
 
     public enum SmartOcrMode
     {
         CustomerCard,
-        ExpenseReceipt
+        ExpenseReceipt,
+        CustomerRegistration = CustomerCard,
+        Card = CustomerCard
     }
 }

@@ -590,7 +590,7 @@ namespace ObtaFen.Net.Classes
                     CommonProperties.CurrentDatabase,
                     CommonProperties.CurrentDate,
                     DateTime.Now,
-                    autoClosePreviousBlockBeforePrint: true);
+                    actuallyPrint: true);
             };
             _timeGuideTimer.Start();
         }
@@ -1277,7 +1277,7 @@ namespace ObtaFen.Net.Classes
         {
             // An empty shop ID from the registry means a first run, which is handled below by the
             // new-shop screen.
-            CommonProperties.ShopID = Functions.GetRegistry("SHOP_ID");
+            CommonProperties.ShopID = Functions.GetRegistry("SHOP_ID")?.ToString();
 
             CommonProperties.MasterDatabase = "ShopMaster.db";
 

@@ -461,8 +461,16 @@ namespace ObtaFen.Net.Classes
         /// to break long text within the content width instead of shrinking it.
         /// </summary>
         public void AddText(string text, float fontPt = 8.5f, bool bold = false, TextAlign align = TextAlign.Left,
-            float padTopMm = 0.5f, float padBottomMm = 0.5f, bool wrap = false, RuleStyle topRule = RuleStyle.None, RuleStyle bottomRule = RuleStyle.None)
+            float padTopMm = 0.5f, float padBottomMm = 0.5f, bool wrap = false, RuleStyle topRule = RuleStyle.None, RuleStyle bottomRule = RuleStyle.None,
+            float? fontSize = null, float? marginBefore = null, float? marginAfter = null, float? padBefore = null, float? padAfter = null,
+            RuleStyle? before = null, RuleStyle? after = null)
         {
+            // 印字側（Print）が使う別名の引数を本来の引数へ寄せる
+            fontPt = fontSize ?? fontPt;
+            padTopMm = marginBefore ?? padBefore ?? padTopMm;
+            padBottomMm = marginAfter ?? padAfter ?? padBottomMm;
+            topRule = before ?? topRule;
+            bottomRule = after ?? bottomRule;
             _elements.Add(new TextElement
             {
                 Text = text ?? string.Empty,
@@ -482,8 +490,18 @@ namespace ObtaFen.Net.Classes
         /// </summary>
         public void AddKeyValue(string leftText, string rightText,
             float leftPt = 9.0f, float rightPt = 9.0f, bool leftBold = false, bool rightBold = true,
-            float leftRatio = 0.45f, float padTopMm = 0.8f, float padBottomMm = 0.8f, RuleStyle topRule = RuleStyle.None, RuleStyle bottomRule = RuleStyle.None)
+            float leftRatio = 0.45f, float padTopMm = 0.8f, float padBottomMm = 0.8f, RuleStyle topRule = RuleStyle.None, RuleStyle bottomRule = RuleStyle.None,
+            bool? bold = null, float? keyWidthRatio = null, float? labelRatio = null, float? marginBefore = null, float? marginAfter = null,
+            float? padBefore = null, float? padAfter = null, RuleStyle? border = null, RuleStyle? afterBorder = null)
         {
+            // 印字側（Print）が使う別名の引数を本来の引数へ寄せる（bold は左右とも）
+            leftBold = bold ?? leftBold;
+            rightBold = bold ?? rightBold;
+            leftRatio = keyWidthRatio ?? labelRatio ?? leftRatio;
+            padTopMm = marginBefore ?? padBefore ?? padTopMm;
+            padBottomMm = marginAfter ?? padAfter ?? padBottomMm;
+            topRule = border ?? topRule;
+            bottomRule = afterBorder ?? bottomRule;
             _elements.Add(new KeyValueElement
             {
                 LeftText = leftText ?? string.Empty,
@@ -516,8 +534,10 @@ namespace ObtaFen.Net.Classes
             });
         }
 
-        public void AddRule(RuleStyle style, float padTopMm = 0.6f, float padBottomMm = 0.6f)
+        public void AddRule(RuleStyle style, float padTopMm = 0.6f, float padBottomMm = 0.6f, float? padBefore = null, float? padAfter = null)
         {
+            padTopMm = padBefore ?? padTopMm;
+            padBottomMm = padAfter ?? padBottomMm;
             _elements.Add(new RuleElement
             {
                 Style = style,

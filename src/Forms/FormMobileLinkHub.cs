@@ -129,7 +129,7 @@ namespace ObtaFen.Net.Forms
 
             // ===== ヘッダー =====
             Panel pnlHeader = new Panel { Location = new Point(2, 2), Size = new Size(1236, 72), BackColor = Color.FromArgb(22, 27, 32) };
-            pnlHeader.Controls.Add(new PictureBox { Location = new Point(20, 16), Size = new Size(40, 40), SizeMode = PictureBoxSizeMode.Zoom, Image = PosVectorIcons.Create(PosVectorIcons.IconKind.Smartphone, 40, onDarkHeader: true) });
+            pnlHeader.Controls.Add(new PictureBox { Location = new Point(20, 16), Size = new Size(40, 40), SizeMode = PictureBoxSizeMode.Zoom, Image = PosVectorIcons.Create(PosVectorIcons.IconKind.Smartphone, 40, darkSurface: true) });
             pnlHeader.Controls.Add(new Label { Location = new Point(72, 10), Size = new Size(640, 32), Font = new Font("Yu Gothic UI", 16.5F, FontStyle.Bold), ForeColor = Color.White, Text = "スマホ連動ハブ（ハンディ注文・QR打刻・LINE速報）" });
             pnlHeader.Controls.Add(new Label { Location = new Point(74, 43), Size = new Size(660, 22), Font = new Font("Yu Gothic UI", 9.5F), ForeColor = Color.FromArgb(148, 163, 184), Text = "店内Wi-FiでiPhone / AndroidからQR接続（アプリ不要・サーバー維持費¥0）" });
             _lblStatusBadge = new Label { Location = new Point(770, 18), Size = new Size(310, 36), Font = new Font("Yu Gothic UI", 10.5F, FontStyle.Bold), ForeColor = Color.White, BackColor = Color.FromArgb(5, 122, 85), TextAlign = ContentAlignment.MiddleCenter, Text = "● 稼働中" };
