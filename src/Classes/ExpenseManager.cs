@@ -16,7 +16,7 @@ using System.Text.RegularExpressions;
 using System.Windows.Forms;
 
 // System.Windows.Forms とのクラス名衝突回避（既存manager群と同じ方針）
-using CommonProperties = ObtaFen.Net.Classes.Properties;
+using CommonProperties = ObtaFen.Net.Classes.CommonProperties;
 
 namespace ObtaFen.Net.Classes
 {

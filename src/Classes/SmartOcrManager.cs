@@ -436,7 +436,7 @@ namespace ObtaFen.Net.Classes
 				{
 					case "N": v = string.Join(" ", v.Split(';').Take(2).Where(x => x.Length > 0)); break;
 					case "ORG": v = v.Replace(';', ' ').Trim(); break;
-					case "ADR": v = string.Join(" ", v.Split(';').Reverse().Where(x => x.Trim().Length > 0)); break;
+					case "ADR": v = string.Join(" ", Enumerable.Reverse(v.Split(';')).Where(x => x.Trim().Length > 0)); break;
 					case "X-PHONETIC-LAST-NAME": kanaLast = v; continue;
 					case "X-PHONETIC-FIRST-NAME": kanaFirst = v; continue;
 					case "NOTE": note = v; continue;
