@@ -32,21 +32,22 @@ namespace ObtaFen.Net.Classes
         // 店内共通給与設定キー（M_SHOP_SETTING.ID）
         public const int SettingIdRoundUnit = 97;                 // 給与丸め単位（分: 1/15/30）
         /// <summary>
-        /// The IDs 97 to 101 are the row keys read and written below. LoadAttendanceBonusSettings
-        /// also names 98 to 101 literally in its SQL, so these values and that query must change
-        /// together.
+        /// The IDs 97 and 103 to 106 are the row keys read and written below (98 to 101 belong to
+        /// the back mode, time guide, language and women exemption settings).
+        /// LoadAttendanceBonusSettings also names 103 to 106 literally in its SQL, so these values
+        /// and that query must change together.
         /// </summary>
-        public const int SettingIdPerfectBonusEnabled = 98;       // 皆勤手当自動付与（0/1）
-        public const int SettingIdPerfectBonusAmount = 99;        // 皆勤手当額（円）
-        public const int SettingIdPerfectBonusMinDays = 100;      // 皆勤手当適用最低出勤日数（社員のみ）
-        public const int SettingIdLateGraceMinutes = 101;         // 遅刻判定猶予（分）
+        public const int SettingIdPerfectBonusEnabled = 103;       // 皆勤手当自動付与（0/1）
+        public const int SettingIdPerfectBonusAmount = 104;       // 皆勤手当額（円）
+        public const int SettingIdPerfectBonusMinDays = 105;      // 皆勤手当適用最低出勤日数（社員のみ）
+        public const int SettingIdLateGraceMinutes = 106;         // 遅刻判定猶予（分）
 
         /// <summary>単体テスト用: 給与締めで参照する「今日」を上書き（未設定時は DateTime.Now）。</summary>
         public static DateTime? OverrideTodayForTest { get; set; }
 
         #region 勤怠・ボーナス自動付与設定
 
-        /// <summary>M_SHOP_SETTING(98〜101) が未投入でもデフォルト値で動作する。</summary>
+        /// <summary>M_SHOP_SETTING(103〜106) が未投入でもデフォルト値で動作する。</summary>
         public static AttendanceBonusSettings LoadAttendanceBonusSettings(string masterDb = "")
         {
             // Starts from the constructor's defaults, so any ID absent from the table simply keeps
@@ -58,7 +59,7 @@ namespace ObtaFen.Net.Classes
                 // Called before the select, as in every settings method here; an exception from it
                 // or from the query falls to the catch below instead of reaching the caller.
                 ItemMasterMigration.EnsurePayrollTables(masterDb);
-                DataTable dt = DataAccess.Select("SELECT ID, USE FROM M_SHOP_SETTING WHERE ID IN (98, 99, 100, 101);", null, masterDb);
+                DataTable dt = DataAccess.Select("SELECT ID, USE FROM M_SHOP_SETTING WHERE ID IN (103, 104, 105, 106);", null, masterDb);
                 foreach (DataRow dr in dt.Rows)
                 {
                     // USE holds every setting as an integer parsed from its text form, so a flag,
@@ -248,7 +249,7 @@ namespace ObtaFen.Net.Classes
                     break;
             }
 
-            // 皆勤手当（自動付与）と遅刻判定猶予の設定を読み込み（M_SHOP_SETTING ID 98〜101）
+            // 皆勤手当（自動付与）と遅刻判定猶予の設定を読み込み（M_SHOP_SETTING ID 103〜106）
             AttendanceBonusSettings bonusSettings = LoadAttendanceBonusSettings(masterDb);
 
             // 2. 従業員マスターを取得
