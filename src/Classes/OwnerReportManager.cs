@@ -67,6 +67,14 @@ namespace ObtaFen.Net.Classes
         /// <summary>テスト用: LINE API のベースURL（空=既定）</summary>
         public static string LineApiBaseUrlForTest { get; set; } = string.Empty;
 
+        /// <summary>LINE API のベースURL：テスト用 → レジストリ LINE_API_BASE_URL → 既定 https://api.line.me（末尾の / は除く）</summary>
+        public static string LineApiBaseUrl()
+        {
+            string u = LineApiBaseUrlForTest;
+            if (string.IsNullOrWhiteSpace(u)) u = Functions.GetRegistry("LINE_API_BASE_URL")?.ToString();
+            return (string.IsNullOrWhiteSpace(u) ? "https://api.line.me" : u.Trim()).TrimEnd('/');
+        }
+
         /// <summary>
         /// Opened read-only by LoadSettings and created if missing by SaveSettings, under
         /// HKEY_CURRENT_USER, so each Windows user has separate settings.
@@ -353,6 +361,7 @@ namespace ObtaFen.Net.Classes
                 ? bDate.Substring(0, 6)
                 : Path.GetFileName(txDbName);
             if (!ym.EndsWith(".db", StringComparison.OrdinalIgnoreCase)) ym += ".db";
+            string bDateSlash = bDate.Substring(0, 4) + "/" + bDate.Substring(4, 2) + "/" + bDate.Substring(6, 2);
 
             // The header fields are set before any query runs. The report still carries the shop
             // and date when the monthly file is missing or every query fails.
@@ -453,15 +462,15 @@ namespace ObtaFen.Net.Classes
 
                 try
                 {
-                    // Expenses match the date column exactly against yyyyMMdd. A null payment
-                    // method is counted as cash, so CASH_TOT includes rows with no method
+                    // 経費はマスタDBの T_EXPENSE（日付 yyyy/MM/dd、ExpenseManager と同じ）。A null
+                    // payment method is counted as cash, so CASH_TOT includes rows with no method
                     // recorded.
                     DataTable ex = DataAccess.Select(
                         @"SELECT IFNULL(SUM(AMOUNT), 0) AS TOT,
 						         IFNULL(SUM(CASE WHEN IFNULL(PAYMENT_METHOD, '現金') = '現金' THEN AMOUNT ELSE 0 END), 0) AS CASH_TOT
 						  FROM T_EXPENSE WHERE DELETE_FLG = 0 AND EXPENSE_DATE = @BDAY",
-                        new List<SQLite.SQLiteParameter> { DataAccess.CreateParameter("@BDAY", bDate) },
-                        ym);
+                        new List<SQLite.SQLiteParameter> { DataAccess.CreateParameter("@BDAY", bDateSlash) },
+                        master);
                     if (ex.Rows.Count > 0)
                     {
                         r.ExpenseTotalToday = Convert.ToInt64(ex.Rows[0]["TOT"]);
@@ -474,10 +483,11 @@ namespace ObtaFen.Net.Classes
                 {
                     // SelectOne returns text. If it does not parse as a whole number,
                     // PurchaseTotalToday stays 0.
+                    // 仕入はマスタDBの T_PURCHASE_LOG（InventoryManager.RecordPurchase が yyyy/MM/dd で記録）
                     string purTot = DataAccess.SelectOne(
-                        "SELECT IFNULL(SUM(TOTAL_COST), 0) FROM T_PURCHASE WHERE DELETE_FLG = 0 AND PURCHASE_DATE = @BDAY",
-                        new List<SQLite.SQLiteParameter> { DataAccess.CreateParameter("@BDAY", bDate) },
-                        ym);
+                        "SELECT IFNULL(SUM(TOTAL_COST), 0) FROM T_PURCHASE_LOG WHERE PURCHASE_DATE = @BDAY",
+                        new List<SQLite.SQLiteParameter> { DataAccess.CreateParameter("@BDAY", bDateSlash) },
+                        master);
                     // TryParse keeps a bad value from throwing, so this section cannot affect the
                     // others.
                     if (long.TryParse(purTot, out long pv)) r.PurchaseTotalToday = pv;
@@ -786,9 +796,7 @@ namespace ObtaFen.Net.Classes
             string msg = TrimForLine(text);
             // A test base URL replaces the public endpoint, and its trailing slashes are removed
             // so the path join never doubles them.
-            string baseUrl = string.IsNullOrWhiteSpace(LineApiBaseUrlForTest)
-                ? "https://api.line.me"
-                : LineApiBaseUrlForTest.TrimEnd('/');
+            string baseUrl = LineApiBaseUrl();
             string url = baseUrl + "/v2/bot/message/push";
             // JsonQuote escapes both the target ID and the text, so quotes or newlines in the
             // report cannot break the JSON body.
@@ -814,9 +822,7 @@ namespace ObtaFen.Net.Classes
             if (string.IsNullOrWhiteSpace(text)) { error = "配信メッセージが入力されていません。"; return false; }
 
             string msg = TrimForLine(text);
-            string baseUrl = string.IsNullOrWhiteSpace(LineApiBaseUrlForTest)
-                ? "https://api.line.me"
-                : LineApiBaseUrlForTest.TrimEnd('/');
+            string baseUrl = LineApiBaseUrl();
             // Only the endpoint path and the missing "to" field differ from SendLineOwnerPush.
             string url = baseUrl + "/v2/bot/message/broadcast";
             string payload = "{\"messages\":[{\"type\":\"text\",\"text\":" + JsonQuote(msg) + "}]}";

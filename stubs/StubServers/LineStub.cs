@@ -1,0 +1,92 @@
+/*
+ * LINE Messaging API のスタンドイン（127.0.0.1）。
+ * POST /v2/bot/message/push（"to" 必須）と /v2/bot/message/broadcast に 200 {} を返す。
+ * Authorization: Bearer <Token> が一致しなければ 401。受けた本文は Messages に残り、
+ * GET /stub/messages で JSON 配列として読める。
+ * 本体の向け先はレジストリ HKCU\Software\ObtaFen\data の LINE_API_BASE_URL（例 http://127.0.0.1:18601）。
+ */
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Net;
+using System.Text;
+using System.Threading;
+
+namespace StubServers
+{
+    public class LineStub
+    {
+        private readonly HttpListener _listener = new HttpListener();
+        public int Port { get; }
+        /// <summary>受け付けるチャネルアクセストークン</summary>
+        public string Token { get; set; } = "stub-line-token";
+        /// <summary>受信したメッセージ（"パス 本文"）</summary>
+        public List<string> Messages { get; } = new List<string>();
+        public string BaseUrl => "http://127.0.0.1:" + Port;
+
+        public LineStub(int port) { Port = port; _listener.Prefixes.Add(BaseUrl + "/"); }
+
+        public string Start()
+        {
+            _listener.Start();
+            new Thread(Loop) { IsBackground = true }.Start();
+            return BaseUrl;
+        }
+
+        public void Stop() { try { _listener.Stop(); _listener.Close(); } catch { } }
+
+        private void Loop()
+        {
+            while (_listener.IsListening)
+            {
+                HttpListenerContext ctx;
+                try { ctx = _listener.GetContext(); } catch { return; }
+                try { Handle(ctx); } catch { }
+                finally { ctx.Response.Close(); }
+            }
+        }
+
+        private void Handle(HttpListenerContext ctx)
+        {
+            string path = ctx.Request.Url.AbsolutePath;
+            if (ctx.Request.HttpMethod == "GET" && path == "/stub/messages")
+            {
+                lock (Messages) Reply(ctx, 200, "[" + string.Join(",", Messages.ConvertAll(Quote)) + "]");
+                return;
+            }
+            if (ctx.Request.HttpMethod != "POST" || (path != "/v2/bot/message/push" && path != "/v2/bot/message/broadcast"))
+            {
+                Reply(ctx, 404, "{\"message\":\"Not found\"}");
+                return;
+            }
+            if (ctx.Request.Headers["Authorization"] != "Bearer " + Token)
+            {
+                Reply(ctx, 401, "{\"message\":\"Authentication failed. Confirm that the access token in the authorization header is valid.\"}");
+                return;
+            }
+            string body = new StreamReader(ctx.Request.InputStream, Encoding.UTF8).ReadToEnd();
+            if (!body.Contains("\"messages\"") || (path.EndsWith("/push") && !body.Contains("\"to\"")))
+            {
+                Reply(ctx, 400, "{\"message\":\"The request body has 1 error(s)\"}");
+                return;
+            }
+            lock (Messages) Messages.Add(path + " " + body);
+            Console.WriteLine("LINE " + path + " " + body);
+            Reply(ctx, 200, "{}");
+        }
+
+        private static string Quote(string s)
+        {
+            return "\"" + s.Replace("\\", "\\\\").Replace("\"", "\\\"").Replace("\n", "\\n").Replace("\r", "\\r") + "\"";
+        }
+
+        private static void Reply(HttpListenerContext ctx, int status, string json)
+        {
+            byte[] b = Encoding.UTF8.GetBytes(json);
+            ctx.Response.StatusCode = status;
+            ctx.Response.ContentType = "application/json; charset=utf-8";
+            ctx.Response.ContentLength64 = b.Length;
+            ctx.Response.OutputStream.Write(b, 0, b.Length);
+        }
+    }
+}

@@ -1,0 +1,33 @@
+/*
+ * スタンドイン・サーバー群の起動プログラム（127.0.0.1 のみで待ち受け）。
+ * 使い方: mono StubServers.exe <サービス名>[=ポート] ...
+ *   line=18601       LINE Messaging API（push / broadcast）
+ *   slackhook=18602  Slack Incoming Webhook
+ *   smtp=18625       SMTP 受信
+ * Ctrl+C で終了。
+ */
+using System;
+using System.Threading;
+
+namespace StubServers
+{
+    public static class Program
+    {
+        public static void Main(string[] args)
+        {
+            foreach (string a in args)
+            {
+                string[] p = a.Split('=');
+                int port = p.Length > 1 ? int.Parse(p[1]) : 0;
+                switch (p[0].ToLowerInvariant())
+                {
+                    case "line": Console.WriteLine("LINE: " + new LineStub(port > 0 ? port : 18601).Start()); break;
+                    case "slackhook": Console.WriteLine("Slack webhook: " + new SlackWebhookStub(port > 0 ? port : 18602).Start()); break;
+                    case "smtp": Console.WriteLine("SMTP: " + new SmtpStub(port > 0 ? port : 18625).Start()); break;
+                    default: Console.Error.WriteLine("不明なサービス: " + p[0]); break;
+                }
+            }
+            Thread.Sleep(Timeout.Infinite);
+        }
+    }
+}
