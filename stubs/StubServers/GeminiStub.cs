@@ -19,7 +19,7 @@ using System.Web.Script.Serialization;
 
 namespace StubServers
 {
-    public sealed class GeminiStub : IDisposable
+    public sealed class GeminiStub
     {
         private readonly HttpListener _listener = new HttpListener();
         private readonly string _key;
@@ -33,8 +33,14 @@ namespace StubServers
         {
             Port = port; _key = apiKey ?? "";
             _listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
+        }
+
+        /// <summary>待受を始め、本体に設定するURLを返す</summary>
+        public string Start()
+        {
             _listener.Start();
             new Thread(Loop) { IsBackground = true }.Start();
+            return BaseUrl;
         }
 
         private void Loop()
@@ -110,7 +116,7 @@ namespace StubServers
             ctx.Response.Close();
         }
 
-        public void Dispose()
+        public void Stop()
         {
             try { _listener.Stop(); _listener.Close(); } catch { }
         }

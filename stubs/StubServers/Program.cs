@@ -1,56 +1,37 @@
 /*
- * Stand-in servers for the outside services the program talks to, each listening on 127.0.0.1
- * only. Usage: StubServers <service>[:port] ...  (e.g. "StubServers slack gemini:18612").
- * Each service lives in its own file as an IDisposable class that tests can also start in-process.
- * Data folders live under STUB_DATA_DIR (default ./stubdata), one per service.
+ * スタンドイン・サーバー群の起動プログラム（127.0.0.1 のみで待ち受け）。
+ * 使い方: mono StubServers.exe <サービス名>[=ポート] ...
+ *   line=18601       LINE Messaging API（push / broadcast）
+ *   slackhook=18602  Slack Incoming Webhook
+ *   smtp=18625       SMTP 受信
+ *   slackapi=18603   Slack Web API（写真取込。./slack/<チャンネルID>/ の画像、トークンは環境変数 SLACK_BOT_TOKEN）
+ *   gemini=18604     Gemini generateContent（画像を tesseract で読んで返す）
+ * Ctrl+C で終了。
  */
 using System;
-using System.Collections.Generic;
-using System.IO;
 using System.Threading;
 
 namespace StubServers
 {
     public static class Program
     {
-        // サービス名 → 既定ポートと起動処理
-        private static readonly Dictionary<string, Tuple<int, Func<int, IDisposable>>> Services =
-            new Dictionary<string, Tuple<int, Func<int, IDisposable>>>(StringComparer.OrdinalIgnoreCase)
-            {
-                ["slack"] = Tuple.Create(18611, (Func<int, IDisposable>)(p => new SlackApiStub(p, DataDir("slack"), Env("SLACK_BOT_TOKEN", SlackApiStub.DefaultToken)))),
-                ["gemini"] = Tuple.Create(18612, (Func<int, IDisposable>)(p => new GeminiStub(p, Env("GEMINI_API_KEY", "")))),
-            };
-
-        private static string Env(string name, string def) => Environment.GetEnvironmentVariable(name) ?? def;
-
-        private static string DataDir(string service)
+        public static void Main(string[] args)
         {
-            string dir = Path.Combine(Env("STUB_DATA_DIR", "stubdata"), service);
-            Directory.CreateDirectory(dir);
-            return Path.GetFullPath(dir);
-        }
-
-        public static int Main(string[] args)
-        {
-            if (args.Length == 0)
-            {
-                Console.Error.WriteLine("usage: StubServers <service>[:port] ...  services: " + string.Join(", ", Services.Keys));
-                return 2;
-            }
-            var running = new List<IDisposable>();
             foreach (string a in args)
             {
-                string[] kv = a.Split(':');
-                if (!Services.TryGetValue(kv[0], out var svc)) { Console.Error.WriteLine("unknown service: " + kv[0]); return 2; }
-                int port = kv.Length > 1 ? int.Parse(kv[1]) : svc.Item1;
-                running.Add(svc.Item2(port));
-                Console.WriteLine(kv[0] + ": http://127.0.0.1:" + port + "/");
+                string[] p = a.Split('=');
+                int port = p.Length > 1 ? int.Parse(p[1]) : 0;
+                switch (p[0].ToLowerInvariant())
+                {
+                    case "line": Console.WriteLine("LINE: " + new LineStub(port > 0 ? port : 18601).Start()); break;
+                    case "slackhook": Console.WriteLine("Slack webhook: " + new SlackWebhookStub(port > 0 ? port : 18602).Start()); break;
+                    case "smtp": Console.WriteLine("SMTP: " + new SmtpStub(port > 0 ? port : 18625).Start()); break;
+                    case "slackapi": Console.WriteLine("Slack API: " + new SlackApiStub(port > 0 ? port : 18603, System.IO.Path.GetFullPath("slack"), Environment.GetEnvironmentVariable("SLACK_BOT_TOKEN") ?? SlackApiStub.DefaultToken).Start()); break;
+                    case "gemini": Console.WriteLine("Gemini: " + new GeminiStub(port > 0 ? port : 18604).Start()); break;
+                    default: Console.Error.WriteLine("不明なサービス: " + p[0]); break;
+                }
             }
-            var stop = new ManualResetEvent(false);
-            Console.CancelKeyPress += (s, e) => { e.Cancel = true; stop.Set(); };
-            stop.WaitOne();
-            running.ForEach(x => x.Dispose());
-            return 0;
+            Thread.Sleep(Timeout.Infinite);
         }
     }
 }

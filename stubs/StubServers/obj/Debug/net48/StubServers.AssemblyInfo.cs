@@ -13,7 +13,7 @@ using System.Reflection;
 [assembly: System.Reflection.AssemblyCompanyAttribute("StubServers")]
 [assembly: System.Reflection.AssemblyConfigurationAttribute("Debug")]
 [assembly: System.Reflection.AssemblyFileVersionAttribute("1.0.0.0")]
-[assembly: System.Reflection.AssemblyInformationalVersionAttribute("1.0.0+e4a928b659997d3e6854d676824c683fda4b8c47")]
+[assembly: System.Reflection.AssemblyInformationalVersionAttribute("1.0.0+041736e3f2fe429aa6cbb01a1a08ba0e2d0fe62e")]
 [assembly: System.Reflection.AssemblyProductAttribute("StubServers")]
 [assembly: System.Reflection.AssemblyTitleAttribute("StubServers")]
 [assembly: System.Reflection.AssemblyVersionAttribute("1.0.0.0")]
