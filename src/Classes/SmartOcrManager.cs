@@ -286,7 +286,8 @@ namespace ObtaFen.Net.Classes
 		{
 			var r = new ReceiptExpenseOcrResult { RawText = raw ?? string.Empty };
 			if (string.IsNullOrWhiteSpace(raw)) return r;
-			string text = ToHalfWidth(raw);
+			// OCRが桁区切りの後に入れる空白（「2, 200」）を詰める
+			string text = Regex.Replace(ToHalfWidth(raw), @"(?<=\d,)\s+(?=\d{3}(?!\d))", "");
 
 			if (text.TrimStart().StartsWith("MPNEXP|", StringComparison.OrdinalIgnoreCase))
 			{
