@@ -4,7 +4,6 @@
  */
 using System;
 using System.Collections.Generic;
-using System.Net;
 using System.Text;
 
 namespace ObtaFen.Net.Classes
@@ -123,7 +122,8 @@ namespace ObtaFen.Net.Classes
         /// <summary>.html 保存用（UTF-8・単体で開けるHTML。入力文字列はエスケープ）</summary>
         public string FormatReportHtml()
         {
-            Func<string, string> h = WebUtility.HtmlEncode;
+            // &, <, >, " のみ実体参照にする（日本語はそのまま UTF-8）
+            Func<string, string> h = t => (t ?? string.Empty).Replace("&", "&amp;").Replace("<", "&lt;").Replace(">", "&gt;").Replace("\"", "&quot;");
             var sb = new StringBuilder();
             sb.AppendLine("<!DOCTYPE html><html lang=\"ja\"><head><meta charset=\"utf-8\">");
             sb.AppendLine("<title>営業日報 " + h(ShopName) + " " + h(DateLabel) + "</title>");
