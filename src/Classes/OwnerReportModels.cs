@@ -14,7 +14,7 @@ namespace ObtaFen.Net.Classes
         /// <summary>締め（CLOSE）時に日報を自動保存・送信する</summary>
         public bool AutoSendOnClose { get; set; }
         /// <summary>保存先フォルダ（AUTO_CLOUD＝クラウド同期フォルダ自動検出）</summary>
-        public string OwnerFolderDir { get; set; } = OwnerReportManager.AutoCloudToken;
+        public string OwnerFolderDir { get; set; } = "AUTO_CLOUD";
 
         public bool LineOwnerNotifyEnabled { get; set; }
         public bool LineBroadcastEnabled { get; set; }
