@@ -22,6 +22,8 @@ namespace StubServers
         public string Token { get; set; } = "stub-line-token";
         /// <summary>受信したメッセージ（"パス 本文"）</summary>
         public List<string> Messages { get; } = new List<string>();
+        /// <summary>受信の記録先（Program はコンソール）</summary>
+        public Action<string> Log { get; set; }
         public string BaseUrl => "http://127.0.0.1:" + Port;
 
         public LineStub(int port) { Port = port; _listener.Prefixes.Add(BaseUrl + "/"); }
@@ -71,7 +73,7 @@ namespace StubServers
                 return;
             }
             lock (Messages) Messages.Add(path + " " + body);
-            Console.WriteLine("LINE " + path + " " + body);
+            Log?.Invoke("LINE " + path + " " + body);
             Reply(ctx, 200, "{}");
         }
 

@@ -21,9 +21,9 @@ namespace StubServers
                 int port = p.Length > 1 ? int.Parse(p[1]) : 0;
                 switch (p[0].ToLowerInvariant())
                 {
-                    case "line": Console.WriteLine("LINE: " + new LineStub(port > 0 ? port : 18601).Start()); break;
-                    case "slackhook": Console.WriteLine("Slack webhook: " + new SlackWebhookStub(port > 0 ? port : 18602).Start()); break;
-                    case "smtp": Console.WriteLine("SMTP: " + new SmtpStub(port > 0 ? port : 18625).Start()); break;
+                    case "line": Console.WriteLine("LINE: " + new LineStub(port > 0 ? port : 18601) { Log = Console.WriteLine }.Start()); break;
+                    case "slackhook": Console.WriteLine("Slack webhook: " + new SlackWebhookStub(port > 0 ? port : 18602) { Log = Console.WriteLine }.Start()); break;
+                    case "smtp": Console.WriteLine("SMTP: " + new SmtpStub(port > 0 ? port : 18625) { Log = Console.WriteLine }.Start()); break;
                     default: Console.Error.WriteLine("不明なサービス: " + p[0]); break;
                 }
             }

@@ -18,6 +18,8 @@ namespace StubServers
         private readonly HttpListener _listener = new HttpListener();
         public int Port { get; }
         public List<string> Messages { get; } = new List<string>();
+        /// <summary>受信の記録先（Program はコンソール）</summary>
+        public Action<string> Log { get; set; }
         public string BaseUrl => "http://127.0.0.1:" + Port;
         /// <summary>本体に設定する Webhook URL の例</summary>
         public string WebhookUrl => BaseUrl + "/services/T000/B000/stubwebhook";
@@ -57,7 +59,7 @@ namespace StubServers
                         else
                         {
                             lock (Messages) Messages.Add(body);
-                            Console.WriteLine("Slack " + body);
+                            Log?.Invoke("Slack " + body);
                             Reply(ctx, 200, "ok");
                         }
                     }

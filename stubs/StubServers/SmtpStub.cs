@@ -26,6 +26,8 @@ namespace StubServers
         private readonly TcpListener _listener;
         public int Port { get; }
         public List<Mail> Messages { get; } = new List<Mail>();
+        /// <summary>受信の記録先（Program はコンソール）</summary>
+        public Action<string> Log { get; set; }
 
         public SmtpStub(int port) { Port = port; _listener = new TcpListener(IPAddress.Loopback, port); }
 
@@ -82,7 +84,7 @@ namespace StubServers
                                 sb.Append(line.StartsWith("..") ? line.Substring(1) : line).Append("\r\n");
                             m.Data = sb.ToString();
                             lock (Messages) Messages.Add(m);
-                            Console.WriteLine("SMTP " + m.From + " -> " + string.Join(",", m.To) + " (" + m.Data.Length + " bytes)");
+                            Log?.Invoke("SMTP " + m.From + " -> " + string.Join(",", m.To) + "\r\n" + m.Data);
                             m = new Mail();
                             w.WriteLine("250 OK queued");
                             break;
