@@ -1896,13 +1896,17 @@ namespace ObtaFen.Net.Classes
             ExcelManager.SaveAsPDF(folderPath, folderPath + ".pdf");
 
             // With only FileName set, .NET Framework's default UseShellExecute of true opens the
-            // PDF in the program associated with PDF files.
-            Process p = new Process();
-            p.StartInfo.FileName = folderPath + ".pdf";
-            p.StartInfo.Arguments = "/x";
-            // The forced close comes after the launch; if conversion or launch throws, it is
-            // skipped and the exception propagates.
-            p.Start();
+            // PDF in the program associated with PDF files. Excel が無く PDF ができなかったときは
+            // 開かない（xlsx はデスクトップに残る。出勤簿の PDF と同じ扱い）。
+            if (File.Exists(folderPath + ".pdf"))
+            {
+                Process p = new Process();
+                p.StartInfo.FileName = folderPath + ".pdf";
+                p.StartInfo.Arguments = "/x";
+                // The forced close comes after the launch; if conversion or launch throws, it is
+                // skipped and the exception propagates.
+                p.Start();
+            }
 
             // エクセル終了
             ExcelManager.ExcelProcessForceClose();

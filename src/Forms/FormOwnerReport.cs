@@ -352,7 +352,7 @@ namespace ObtaFen.Net.Forms
             string ym = _cmbMonth.SelectedItem.ToString().Replace("/", "");
             Cursor = Cursors.WaitCursor;
             MonthlyOwnerPackResult pack;
-            try { pack = OwnerReportManager.ExportMonthlyOwnerPack(CommonProperties.MasterDatabase, ym); }
+            try { pack = OwnerReportManager.ExportMonthlyOwnerPack(CommonProperties.MasterDatabase, ym, OwnerReportManager.ResolveOwnerDirectory(BuildSettingsFromUi().OwnerFolderDir)); }
             finally { Cursor = Cursors.Default; }
 
             if (!pack.Success)
