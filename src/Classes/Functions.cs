@@ -81,13 +81,13 @@ namespace ObtaFen.Net.Classes
 
         public static string GetInvoiceNumber()
         {
-            // Reads today's counter; if no row is found, Convert.ToInt32 turns the null result
-            // into 0, so numbering starts at 1.
-            int i = Convert.ToInt32(DataAccess.SelectOne("SELECT SUB_ID FROM M_INVOICE WHERE INVOICE_ID = @INVOICE_ID",
+            // Reads today's counter; if no row is found, the empty result counts as 0, so
+            // numbering starts at 1.
+            int.TryParse(DataAccess.SelectOne("SELECT SUB_ID FROM M_INVOICE WHERE INVOICE_ID = @INVOICE_ID",
                         new List<SQLiteParameter>()
                         {
                         DataAccess.CreateParameter("@INVOICE_ID", CommonProperties.CurrentDate)
-                    }));
+                    }), out int i);
 
             i += 1;
 
