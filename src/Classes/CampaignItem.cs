@@ -8,7 +8,7 @@ using System;
 namespace ObtaFen.Net.Classes
 {
     /// <summary>キャンペーン・割引クーポン（M_CAMPAIGN 1行分）</summary>
-    public class CampaignItem
+    public partial class CampaignItem
     {
         public int CampaignId { get; set; }
         public string Title { get; set; } = string.Empty;
@@ -30,16 +30,13 @@ namespace ObtaFen.Net.Classes
         /// <summary>割引内容（日本語）。例：1,000円引き／10%引き</summary>
         public string GetDiscountLabelJa() => GetDiscountLabel(AppLanguage.Ja);
 
-        /// <summary>割引内容（現在の表示言語）</summary>
-        public string GetDiscountLabelLocalized() => GetDiscountLabel(AppLocalizer.CurrentLanguage);
-
-        /// <summary>状態（停止／終了／募集中／未開始）を現在の表示言語で返す。一覧の色分けと同じ順に判定する。</summary>
-        public string GetStatusLabelLocalized(DateTime today)
+        /// <summary>状態ラベル。一覧の色分け（FormCampaign）と同じ順に判定する。</summary>
+        internal string GetStatusLabel(AppLanguage lang, DateTime today)
         {
-            if (!Enabled) return L(AppLocalizer.CurrentLanguage, "停止", "停用", "停用", "Paused");
-            if (today.Date > EndDate.Date) return L(AppLocalizer.CurrentLanguage, "終了", "已結束", "已结束", "Ended");
-            if (IsActiveOn(today)) return L(AppLocalizer.CurrentLanguage, "募集中", "進行中", "进行中", "Active");
-            return L(AppLocalizer.CurrentLanguage, "未開始", "未開始", "未开始", "Upcoming");
+            if (!Enabled) return L(lang, "停止", "停用", "停用", "Paused");
+            if (today.Date > EndDate.Date) return L(lang, "終了", "已結束", "已结束", "Ended");
+            if (IsActiveOn(today)) return L(lang, "募集中", "進行中", "进行中", "Active");
+            return L(lang, "未開始", "未開始", "未开始", "Upcoming");
         }
 
         private string GetDiscountLabel(AppLanguage lang)
