@@ -3,7 +3,9 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Windows.Forms;
 using ObtaFen.Net.Classes;
+using ObtaFen.Net.Forms;
 using StubServers;
 using Xunit;
 
@@ -126,6 +128,25 @@ namespace ObtaFen.Net.Tests
                 Assert.Equal(3, Directory.GetFiles(Path.Combine(pack.PackFolder, "05_会計仕訳CSV"), "*.csv").Length);
                 Assert.Equal(Path.Combine(wd.Root, "pack"), Path.GetDirectoryName(pack.ZipPath));
                 Assert.True(new FileInfo(pack.ZipPath).Length > 1000);
+            }
+        }
+
+        [Fact]
+        public void FormOwnerReport_PreviewsTheDailyReportOfTheChosenDay()
+        {
+            using (var wd = new TempWorkDir(copyTemplates: true))
+            {
+                SetUpMonth(wd.Root);
+                using (var f = new FormOwnerReport())
+                {
+                    f.Show();
+                    var all = DialogAnswerer<Form>.AllControls(f).ToList();
+                    all.OfType<TabControl>().Single().SelectedIndex = 1;
+                    all.OfType<DateTimePicker>().Single().Value = new DateTime(2026, 1, 15);
+                    all.OfType<Button>().Single(b => b.Text == "日報を作成（プレビュー）").PerformClick();
+                    var preview = all.OfType<TextBox>().Single(t => t.ReadOnly && t.Text.StartsWith("【営業日報】"));
+                    Assert.Contains("売上合計（税込）：¥19,800", preview.Text);
+                }
             }
         }
     }

@@ -1,7 +1,9 @@
 using System.IO;
 using System.Linq;
 using System.Text;
+using System.Windows.Forms;
 using ObtaFen.Net.Classes;
+using ObtaFen.Net.Forms;
 using Xunit;
 
 namespace ObtaFen.Net.Tests
@@ -56,6 +58,25 @@ namespace ObtaFen.Net.Tests
 
                 var empty = TaxReportExporter.LoadMonthlyData("ShopMaster.db", "202602");
                 Assert.Equal(0, TaxReportExporter.ExportJournalCsv(empty, AccountingCsvFormat.Yayoi, Path.Combine(wd.Root, "e.csv")));
+            }
+        }
+
+        [Fact]
+        public void FormTaxReport_ListsMonthsNewestFirstAndShowsTheMonth()
+        {
+            using (var wd = new TempWorkDir(copyTemplates: true))
+            {
+                OwnerReportTests.SetUpMonth(wd.Root);
+                using (var f = new FormTaxReport())
+                {
+                    f.Show();
+                    Application.DoEvents();
+                    var all = DialogAnswerer<Form>.AllControls(f).ToList();
+                    Assert.Equal(new[] { "2026/01", "2025/12" }, all.OfType<ComboBox>().Single().Items.Cast<string>());
+                    Assert.Contains(all.OfType<Label>(), l => l.Text.StartsWith("¥22,000"));
+                    // 2日分と月間合計
+                    Assert.Equal(3, all.OfType<DataGridView>().First().Rows.Count);
+                }
             }
         }
     }
