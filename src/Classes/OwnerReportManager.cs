@@ -462,9 +462,9 @@ namespace ObtaFen.Net.Classes
 
                 try
                 {
-                    // 経費はマスタDBの T_EXPENSE（日付 yyyy/MM/dd、ExpenseManager と同じ）。A null
-                    // payment method is counted as cash, so CASH_TOT includes rows with no method
-                    // recorded.
+                    // 経費はマスタDBの T_EXPENSE から当日分（日付 yyyy/MM/dd、ExpenseManager の形式）。
+                    // A null payment method is counted as cash, so CASH_TOT includes rows with no
+                    // method recorded.
                     DataTable ex = DataAccess.Select(
                         @"SELECT IFNULL(SUM(AMOUNT), 0) AS TOT,
 						         IFNULL(SUM(CASE WHEN IFNULL(PAYMENT_METHOD, '現金') = '現金' THEN AMOUNT ELSE 0 END), 0) AS CASH_TOT
@@ -794,8 +794,7 @@ namespace ObtaFen.Net.Classes
 
             // TrimForLine removes leading and trailing whitespace and caps the length.
             string msg = TrimForLine(text);
-            // A test base URL replaces the public endpoint, and its trailing slashes are removed
-            // so the path join never doubles them.
+            // LineApiBaseUrl（テスト用 → レジストリ → 既定）は末尾の / を除くので、パスの連結で重ならない。
             string baseUrl = LineApiBaseUrl();
             string url = baseUrl + "/v2/bot/message/push";
             // JsonQuote escapes both the target ID and the text, so quotes or newlines in the
