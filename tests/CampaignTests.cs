@@ -73,7 +73,27 @@ namespace ObtaFen.Net.Tests
             Assert.False(CampaignManager.LooksLikeCouponCode("4901234567894"));
             Assert.False(CampaignManager.LooksLikeCouponCode("*00000000001"));
             Assert.False(CampaignManager.LooksLikeCouponCode(""));
-            Assert.NotNull(CampaignManager.CreateCouponBarcodeBitmap("CP000012", 420, 110));
+            // The printed barcode scans back to the code.
+            Assert.Equal("CP000012", new ZXing.BarcodeReader().Decode(CampaignManager.CreateCouponBarcodeBitmap("CP000012", 420, 110)).Text);
+        }
+
+        [Fact]
+        public void SlipPreview_DrawsTextAtItsPlaceOnTheRoll()
+        {
+            // On Mono, text drawn in millimetre page units used to land in the top-left corner.
+            using (var p = new ReceiptDirectPrinter())
+            {
+                p.AddSpacer(20f);
+                p.AddText("★ 周年祭キャンペーン ★", 9.5f, true, ReceiptDirectPrinter.TextAlign.Center);
+                using (var bmp = p.RenderToBitmap())
+                {
+                    bool inkLowerRight = false;
+                    for (int x = bmp.Width / 2; x < bmp.Width && !inkLowerRight; x++)
+                        for (int y = bmp.Height / 2; y < bmp.Height && !inkLowerRight; y++)
+                            inkLowerRight = bmp.GetPixel(x, y).R < 128;
+                    Assert.True(inkLowerRight);
+                }
+            }
         }
     }
 }

@@ -556,8 +556,11 @@ namespace ObtaFen.Net.Classes
         /// Dispose; pass false when the caller keeps using or disposing it. A null bitmap adds
         /// nothing, not even its padding.
         /// </summary>
-        public void AddCenteredImage(Bitmap bmp, float sizeMm = 26f, float padTopMm = 1.5f, float padBottomMm = 1f, bool takeOwnership = true)
+        public void AddCenteredImage(Bitmap bmp, float sizeMm = 26f, float padTopMm = 1.5f, float padBottomMm = 1f, bool takeOwnership = true,
+            float? marginBefore = null, float? marginAfter = null)
         {
+            padTopMm = marginBefore ?? padTopMm;
+            padBottomMm = marginAfter ?? padBottomMm;
             if (bmp == null) return;
             if (takeOwnership) _ownedBitmaps.Add(bmp);
             _elements.Add(new ImageElement
@@ -1124,12 +1127,12 @@ namespace ObtaFen.Net.Classes
                 if (!wrap)
                 {
                     sf.FormatFlags |= StringFormatFlags.NoWrap;
-                    var sz = g.MeasureString(t, font, 1000, sf);
+                    var sz = MeasureStringMm(g, t, font, new SizeF(1000f, 1000f), sf);
                     return sz.Height + 0.3f;
                 }
                 else
                 {
-                    var sz = g.MeasureString(t, font, new SizeF(widthMm, 1000f), sf);
+                    var sz = MeasureStringMm(g, t, font, new SizeF(widthMm, 1000f), sf);
                     return sz.Height + 0.3f;
                 }
             }
@@ -1166,7 +1169,7 @@ namespace ObtaFen.Net.Classes
                     {
                         using (var f = new Font(DefaultFontName, curFont, fs, GraphicsUnit.Point))
                         {
-                            var sz = g.MeasureString(text, f, 1000, sf);
+                            var sz = MeasureStringMm(g, text, f, new SizeF(1000f, 1000f), sf);
                             if (sz.Width <= rectMm.Width) break;
                         }
                         curFont -= 0.4f;
@@ -1176,8 +1179,45 @@ namespace ObtaFen.Net.Classes
                 {
                     // Shrunk text is still drawn in the rectangle sized for the original font and
                     // centred in it, so rows keep their measured height.
-                    g.DrawString(text, font, Brushes.Black, rectMm, sf);
+                    DrawStringMm(g, text, font, rectMm, sf);
                 }
+            }
+        }
+
+        // libgdiplus（Mono）は PageUnit=Millimeter の文字の計測・描画を px として扱うため、
+        // 文字だけは px 単位へ換算して計測・描画する（Windows の GDI+ でも結果は同じ）。
+        private static SizeF MeasureStringMm(Graphics g, string text, Font font, SizeF layoutMm, StringFormat sf)
+        {
+            return InPixels(g, (k, f) =>
+            {
+                SizeF px = g.MeasureString(text, f, new SizeF(layoutMm.Width * k, layoutMm.Height * k), sf);
+                return new SizeF(px.Width / k, px.Height / k);
+            }, font);
+        }
+
+        private static void DrawStringMm(Graphics g, string text, Font font, RectangleF rectMm, StringFormat sf)
+        {
+            InPixels(g, (k, f) =>
+            {
+                g.DrawString(text, f, Brushes.Black, new RectangleF(rectMm.X * k, rectMm.Y * k, rectMm.Width * k, rectMm.Height * k), sf);
+                return true;
+            }, font);
+        }
+
+        private static T InPixels<T>(Graphics g, Func<float, Font, T> work, Font font)
+        {
+            GraphicsUnit unit = g.PageUnit;
+            g.PageUnit = GraphicsUnit.Pixel;
+            try
+            {
+                using (var f = new Font(font.FontFamily, font.SizeInPoints * g.DpiY / 72f, font.Style, GraphicsUnit.Pixel))
+                {
+                    return work(g.DpiY / 25.4f, f);
+                }
+            }
+            finally
+            {
+                g.PageUnit = unit;
             }
         }
 
