@@ -52,7 +52,6 @@ namespace ObtaFen.Net.Forms
             {
                 LoadSettingsToUi();
                 LoadMonths();
-                AppLocalizer.Apply(this);
             };
         }
 
