@@ -11,7 +11,7 @@ using System.Data.SQLite;
 using System.Windows.Forms;
 
 // System.Windows.Forms.Keys と StoreInfo曖昧参照を避ける
-using CommonProperties = ObtaFen.Net.Classes.Properties;
+using CommonProperties = ObtaFen.Net.Classes.CommonProperties;
 
 namespace ObtaFen.Net.Classes
 {
