@@ -4,6 +4,8 @@
  *   line=18601       LINE Messaging API（push / broadcast）
  *   slackhook=18602  Slack Incoming Webhook
  *   smtp=18625       SMTP 受信
+ *   slackapi=18603   Slack Web API（写真取込。./slack/<チャンネルID>/ の画像、トークンは環境変数 SLACK_BOT_TOKEN）
+ *   gemini=18604     Gemini generateContent（画像を tesseract で読んで返す）
  * Ctrl+C で終了。
  */
 using System;
@@ -24,6 +26,8 @@ namespace StubServers
                     case "line": Console.WriteLine("LINE: " + new LineStub(port > 0 ? port : 18601) { Log = Console.WriteLine }.Start()); break;
                     case "slackhook": Console.WriteLine("Slack webhook: " + new SlackWebhookStub(port > 0 ? port : 18602) { Log = Console.WriteLine }.Start()); break;
                     case "smtp": Console.WriteLine("SMTP: " + new SmtpStub(port > 0 ? port : 18625) { Log = Console.WriteLine }.Start()); break;
+                    case "slackapi": Console.WriteLine("Slack API: " + new SlackApiStub(port > 0 ? port : 18603, System.IO.Path.GetFullPath("slack"), Environment.GetEnvironmentVariable("SLACK_BOT_TOKEN") ?? SlackApiStub.DefaultToken).Start()); break;
+                    case "gemini": Console.WriteLine("Gemini: " + new GeminiStub(port > 0 ? port : 18604).Start()); break;
                     default: Console.Error.WriteLine("不明なサービス: " + p[0]); break;
                 }
             }
