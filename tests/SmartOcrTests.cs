@@ -1,17 +1,13 @@
-// Expenses and smart OCR import (issue 11): receipt/card parsing, the expense screen, image
-// analysis (QR, Gemini stand-in, tesseract) and the Slack photo import against its stand-in.
+// Smart OCR import (issue 11): receipt/card parsing, photo analysis (QR, Gemini stand-in,
+// tesseract) and the Slack photo import against its stand-in.
 using System;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
-using System.Reflection;
-using System.Threading;
 using System.Threading.Tasks;
-using System.Windows.Forms;
 using Microsoft.Win32;
 using ObtaFen.Net.Classes;
-using ObtaFen.Net.Forms;
 using StubServers;
 using Xunit;
 
@@ -19,36 +15,6 @@ namespace ObtaFen.Net.Tests
 {
     public class SmartOcrTests
     {
-        private static T Field<T>(object o, string name) =>
-            (T)o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
-
-        /// <summary>Runs an async UI method to its end, its continuations on this thread.</summary>
-        private static void Pump(Func<Task> start)
-        {
-            var previous = SynchronizationContext.Current;
-            var ctx = new QueueContext();
-            SynchronizationContext.SetSynchronizationContext(ctx);
-            try
-            {
-                Task t = start();
-                while (!t.IsCompleted || ctx.Queue.Count > 0)
-                {
-                    while (ctx.Queue.TryDequeue(out var w)) w.Item1(w.Item2);
-                    Application.DoEvents();
-                    Thread.Sleep(10);
-                }
-                t.GetAwaiter().GetResult();
-            }
-            finally { SynchronizationContext.SetSynchronizationContext(previous); }
-        }
-
-        private sealed class QueueContext : SynchronizationContext
-        {
-            public readonly System.Collections.Concurrent.ConcurrentQueue<Tuple<SendOrPostCallback, object>> Queue =
-                new System.Collections.Concurrent.ConcurrentQueue<Tuple<SendOrPostCallback, object>>();
-            public override void Post(SendOrPostCallback d, object state) => Queue.Enqueue(Tuple.Create(d, state));
-        }
-
         /// <summary>Sets registry values under HKCU\Software\ObtaFen\data and removes them afterwards.</summary>
         private sealed class RegValues : IDisposable
         {
@@ -61,12 +27,12 @@ namespace ObtaFen.Net.Tests
             public void Dispose()
             {
                 using (var rk = Registry.CurrentUser.OpenSubKey(@"Software\ObtaFen\data", true))
-                    foreach (string n in _names.Concat(new[] { "OCR_GEMINI_KEY_ENC", "OCR_SLACK_TOKEN_ENC", "OCR_SLACK_CARD_CHANNEL", "OCR_SLACK_RECEIPT_CHANNEL" }))
+                    foreach (string n in _names.Concat(new[] { "OCR_GEMINI_KEY_ENC", "OCR_SLACK_TOKEN_ENC", "OCR_SLACK_CARD_CHANNEL", "OCR_SLACK_RECEIPT_CHANNEL", "JAN_YAHOO_CLIENT_ID_ENC", "JAN_LOOKUP_APP_ID_ENC" }))
                         rk?.DeleteValue(n, false);
             }
         }
 
-        private static string DrawImage(string[] lines, string qrText = null)
+        internal static string DrawImage(string[] lines, string qrText = null)
         {
             string path = Path.Combine(Path.GetTempPath(), "ocr-test-" + Guid.NewGuid().ToString("N") + ".jpg");
             using (var bmp = new Bitmap(900, 120 + lines.Length * 70 + (qrText != null ? 320 : 0)))
@@ -107,59 +73,17 @@ namespace ObtaFen.Net.Tests
         }
 
         [Fact]
-        public void FormExpense_SavesAnEntryAndListsTheMonthTotal()
-        {
-            using (new TempWorkDir())
-            using (var form = new FormExpense("202601"))
-            using (DialogAnswerer<FormMessageBox>.Click("OK"))
-            {
-                form.Show();
-                Application.DoEvents();
-                Field<DateTimePicker>(form, "_dtDate").Value = new DateTime(2026, 1, 20);
-                Field<TextBox>(form, "_txtVendor").Text = "テスト商店";
-                Field<NumericUpDown>(form, "_numAmount").Value = 1100;
-                Field<TextBox>(form, "_txtInvoiceNo").Text = "１２３４５６７８９０１２３";
-                Field<Button>(form, "_btnSave").PerformClick();
-
-                var row = Field<DataGridView>(form, "_dgv").Rows.Cast<DataGridViewRow>().Single();
-                Assert.Equal(new object[] { "2026/01/20", "消耗品費", "テスト商店", "¥1,100", "10%", "T1234567890123" },
-                    row.Cells.Cast<DataGridViewCell>().Select(x => x.Value).ToArray());
-                Assert.Contains("月間経費合計：¥1,100　（1件 ／ インボイス登録済 1件）", Field<Label>(form, "_lblSummary").Text);
-                Assert.Single(ExpenseManager.GetExpensesByMonth("202601"));
-                Assert.Empty(ExpenseManager.GetExpensesByMonth("202602"));
-            }
-        }
-
-        [Fact]
-        public void FormSmartOcrImport_FillsExpenseFieldsFromAReceiptPhotoWithAQr()
-        {
-            string img = DrawImage(new[] { "領収書" }, "MPNEXP|v1|2026/01/15|テスト商店|1100|8|会議費|振込|T1234567890123|打合せ");
-            try
-            {
-                using (var form = new FormSmartOcrImport(SmartOcrMode.ExpenseReceipt))
-                {
-                    form.Show();
-                    var process = typeof(FormSmartOcrImport).GetMethod("ProcessImageBytesAsync", BindingFlags.NonPublic | BindingFlags.Instance);
-                    Pump(() => (Task)process.Invoke(form, new object[] { File.ReadAllBytes(img) }));
-                    Assert.Equal("テスト商店", Field<TextBox>(form, "_txtExpVendor").Text);
-                    Field<Button>(form, "_btnApply").PerformClick();
-
-                    var r = form.ExpenseResult;
-                    Assert.Equal(("2026/01/15", "テスト商店", 1100, 8, "会議費", "振込", "T1234567890123", "打合せ"),
-                        (r.ExpenseDate, r.VendorName, r.Amount, r.TaxRate, r.AccountCategory, r.PaymentMethod, r.InvoiceRegNo, r.Memo));
-                    Assert.NotEmpty(form.CapturedImageBytes);
-                }
-            }
-            finally { File.Delete(img); }
-        }
-
-        [Fact]
-        public async Task AnalyzeReceiptImage_ReadsTextThroughGeminiOrTheLocalOcr()
+        public async Task AnalyzeReceiptImage_ReadsAQrOrTheTextThroughGeminiOrTheLocalOcr()
         {
             string img = DrawImage(new[] { "ローソン渋谷店", "2026年3月4日", "合計 ¥2,200", "現金" });
+            string qrImg = DrawImage(new[] { "領収書" }, "MPNEXP|v1|2026/01/15|テスト商店|1100|8|会議費|振込|T1234567890123|打合せ");
             var gemini = new GeminiStub(18694, "test-key");
             try
             {
+                var q = await SmartOcrManager.AnalyzeReceiptImageAsync(qrImg);
+                Assert.Equal(("2026/01/15", "テスト商店", 1100, 8, "会議費", "振込", "T1234567890123", "打合せ"),
+                    (q.ExpenseDate, q.VendorName, q.Amount, q.TaxRate, q.AccountCategory, q.PaymentMethod, q.InvoiceRegNo, q.Memo));
+
                 var local = await SmartOcrManager.AnalyzeReceiptImageAsync(img);
                 Assert.Equal(("ローカルOCR（tesseract）", "2026/03/04", 2200), (local.EngineUsed, local.ExpenseDate, local.Amount));
 
@@ -170,7 +94,7 @@ namespace ObtaFen.Net.Tests
                     Assert.Equal(("Gemini AI OCR", "ローソン渋谷店", 2200), (ai.EngineUsed, ai.VendorName, ai.Amount));
                 }
             }
-            finally { gemini.Stop(); File.Delete(img); }
+            finally { gemini.Stop(); File.Delete(img); File.Delete(qrImg); }
         }
 
         [Fact]
