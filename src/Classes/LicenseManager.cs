@@ -494,8 +494,9 @@ namespace ObtaFen.Net.Classes
 
         /// <summary>
         /// Builds a CNG public-key blob from the fixed X and Y coordinates and checks the signature
-        /// against it. Any exception, including a malformed blob or key, counts as a failed
-        /// verification.
+        /// against it. Where CNG is not implemented (Mono), the same check runs through
+        /// BouncyCastle; any other exception, including a malformed blob or key, counts as a
+        /// failed verification.
         /// </summary>
         private static bool VerifyEcdsaP256(byte[] payloadBytes, byte[] sig64Bytes)
         {
@@ -538,6 +539,38 @@ namespace ObtaFen.Net.Classes
                     // in unhashed.
                     return ecdsa.VerifyData(payloadBytes, sig64Bytes, HashAlgorithmName.SHA256);
                 }
+            }
+            catch (NotImplementedException)
+            {
+                // Mono は ECDsaCng を実装していないため、同じ公開鍵・同じ署名を BouncyCastle で検証する
+                return VerifyEcdsaP256Portable(payloadBytes, sig64Bytes);
+            }
+            catch
+            {
+                return false;
+            }
+        }
+
+        /// <summary>
+        /// VerifyEcdsaP256 と同じ検証（P-256・SHA-256・r‖s 各32バイト・固定の X/Y 公開鍵）を
+        /// BouncyCastle で行う。例外はすべて検証失敗として扱う。
+        /// </summary>
+        private static bool VerifyEcdsaP256Portable(byte[] payloadBytes, byte[] sig64Bytes)
+        {
+            try
+            {
+                var curve = Org.BouncyCastle.Asn1.Nist.NistNamedCurves.GetByName("P-256");
+                var domain = new Org.BouncyCastle.Crypto.Parameters.ECDomainParameters(curve.Curve, curve.G, curve.N, curve.H);
+                var q = curve.Curve.ValidatePoint(
+                    new Org.BouncyCastle.Math.BigInteger(1, HexToBytes(PublicKeyXHex)),
+                    new Org.BouncyCastle.Math.BigInteger(1, HexToBytes(PublicKeyYHex)));
+                var signer = new Org.BouncyCastle.Crypto.Signers.ECDsaSigner();
+                signer.Init(false, new Org.BouncyCastle.Crypto.Parameters.ECPublicKeyParameters(q, domain));
+                byte[] hash;
+                using (SHA256 sha = SHA256.Create()) { hash = sha.ComputeHash(payloadBytes); }
+                return signer.VerifySignature(hash,
+                    new Org.BouncyCastle.Math.BigInteger(1, sig64Bytes, 0, 32),
+                    new Org.BouncyCastle.Math.BigInteger(1, sig64Bytes, 32, 32));
             }
             catch
             {
