@@ -1,38 +1,37 @@
-// スタンドイン・サーバー群の起動プログラム。
-// 使い方：mono StubServers.exe 名前[:ポート[:フォルダ]] ...（例：update:18901 cloud:18902）
-// 名前は StubServer を継承したクラスの ServiceName。Enter または Ctrl+C で終了する。
+/*
+ * スタンドイン・サーバー群の起動プログラム（127.0.0.1 のみで待ち受け）。
+ * 使い方: mono StubServers.exe <サービス名>[=ポート] ...
+ *   line=18601       LINE Messaging API（push / broadcast）
+ *   slackhook=18602  Slack Incoming Webhook
+ *   smtp=18625       SMTP 受信
+ *   update=18701     アップデート配信（latest.json とインストーラー、./updates フォルダ）
+ *   cloud=18702      暗号化クラウドバックアップ（/api/v1/backups）
+ * Ctrl+C で終了。
+ */
 using System;
-using System.Linq;
 using System.Threading;
 
 namespace StubServers
 {
     public static class Program
     {
-        public static int Main(string[] args)
+        public static void Main(string[] args)
         {
-            Type[] kinds = typeof(Program).Assembly.GetTypes()
-                .Where(t => t.IsSubclassOf(typeof(StubServer)) && !t.IsAbstract).ToArray();
-            if (args.Length == 0)
+            foreach (string a in args)
             {
-                Console.WriteLine("usage: StubServers.exe name[:port[:dir]] ...");
-                foreach (Type t in kinds) Console.WriteLine("  " + ((StubServer)Activator.CreateInstance(t, new object[] { null })).ServiceName);
-                return 1;
+                string[] p = a.Split('=');
+                int port = p.Length > 1 ? int.Parse(p[1]) : 0;
+                switch (p[0].ToLowerInvariant())
+                {
+                    case "line": Console.WriteLine("LINE: " + new LineStub(port > 0 ? port : 18601).Start()); break;
+                    case "slackhook": Console.WriteLine("Slack webhook: " + new SlackWebhookStub(port > 0 ? port : 18602).Start()); break;
+                    case "smtp": Console.WriteLine("SMTP: " + new SmtpStub(port > 0 ? port : 18625).Start()); break;
+                    case "update": Console.WriteLine("Update: " + ((UpdateStub)new UpdateStub(null).Start(port > 0 ? port : 18701)).ManifestUrl); break;
+                    case "cloud": Console.WriteLine("Cloud backup: " + new CloudBackupStub(null).Start(port > 0 ? port : 18702).BaseUrl); break;
+                    default: Console.Error.WriteLine("不明なサービス: " + p[0]); break;
+                }
             }
-            foreach (string arg in args)
-            {
-                string[] p = arg.Split(new[] { ':' }, 3);
-                StubServer server = kinds
-                    .Select(t => (StubServer)Activator.CreateInstance(t, new object[] { p.Length > 2 ? p[2] : null }))
-                    .FirstOrDefault(s => s.ServiceName == p[0]);
-                if (server == null) { Console.Error.WriteLine("unknown service: " + p[0]); return 1; }
-                server.Start(p.Length > 1 ? int.Parse(p[1]) : 0);
-                Console.WriteLine(server.ServiceName + " " + server.BaseUrl);
-            }
-            Console.Out.Flush();
-            if (Console.IsInputRedirected) Thread.Sleep(Timeout.Infinite);
-            Console.ReadLine();
-            return 0;
+            Thread.Sleep(Timeout.Infinite);
         }
     }
 }

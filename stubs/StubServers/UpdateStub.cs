@@ -22,8 +22,6 @@ namespace StubServers
             _dir = Path.GetFullPath(dir ?? "updates");
         }
 
-        public override string ServiceName => "update";
-
         public string ManifestUrl => BaseUrl + "updates/latest.json";
 
         protected override void Handle(HttpListenerContext ctx)
