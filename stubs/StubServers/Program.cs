@@ -4,6 +4,8 @@
  *   line=18601       LINE Messaging API（push / broadcast）
  *   slackhook=18602  Slack Incoming Webhook
  *   smtp=18625       SMTP 受信
+ *   slackapi=18603   Slack Web API（写真取込。./slack/<チャンネルID>/ の画像、トークンは環境変数 SLACK_BOT_TOKEN）
+ *   gemini=18604     Gemini generateContent（画像を tesseract で読んで返す）
  *   update=18701     アップデート配信（latest.json とインストーラー、./updates フォルダ）
  *   cloud=18702      暗号化クラウドバックアップ（/api/v1/backups）
  * Ctrl+C で終了。
@@ -26,6 +28,8 @@ namespace StubServers
                     case "line": Console.WriteLine("LINE: " + new LineStub(port > 0 ? port : 18601) { Log = Console.WriteLine }.Start()); break;
                     case "slackhook": Console.WriteLine("Slack webhook: " + new SlackWebhookStub(port > 0 ? port : 18602) { Log = Console.WriteLine }.Start()); break;
                     case "smtp": Console.WriteLine("SMTP: " + new SmtpStub(port > 0 ? port : 18625) { Log = Console.WriteLine }.Start()); break;
+                    case "slackapi": Console.WriteLine("Slack API: " + new SlackApiStub(port > 0 ? port : 18603, System.IO.Path.GetFullPath("slack"), Environment.GetEnvironmentVariable("SLACK_BOT_TOKEN") ?? SlackApiStub.DefaultToken).Start()); break;
+                    case "gemini": Console.WriteLine("Gemini: " + new GeminiStub(port > 0 ? port : 18604).Start()); break;
                     case "update": Console.WriteLine("Update: " + ((UpdateStub)new UpdateStub(null).Start(port > 0 ? port : 18701)).ManifestUrl); break;
                     case "cloud": Console.WriteLine("Cloud backup: " + new CloudBackupStub(null).Start(port > 0 ? port : 18702).BaseUrl); break;
                     default: Console.Error.WriteLine("不明なサービス: " + p[0]); break;
