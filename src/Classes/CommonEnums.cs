@@ -49,6 +49,16 @@ namespace ObtaFen.Net.Classes
         Offline
     }
 
+    /// <summary>
+    /// M_RESERVATION.STATUS: 0 未到着, 1 来店済, 2 キャンセル
+    /// </summary>
+    public enum ReservationStatus
+    {
+        Reserved = 0,
+        Arrived = 1,
+        Canceled = 2
+    }
+
     public enum SmartOcrMode
     {
         CustomerCard,

@@ -465,12 +465,21 @@ WHERE 1 = 1");
 		/// </summary>
 		private static readonly HttpClient _apiHttp = new HttpClient { Timeout = TimeSpan.FromMilliseconds(3500) };
 
+		/// <summary>
+		/// API接続先(レジストリ HKCU\Software\ObtaFen\data の値、未設定なら公式URL)
+		/// </summary>
+		private static string GetApiBaseUrl(string registryKey, string defaultUrl)
+		{
+			string url = Convert.ToString(Functions.GetRegistry(registryKey));
+			return string.IsNullOrWhiteSpace(url) ? defaultUrl : url.Trim();
+		}
+
 		private static JanCatalogEntry QueryYahooShoppingApi(string janCode, string clientId)
 		{
 			try
 			{
 				// Up to 3 results are requested, but only the first hit is parsed.
-				string url = "https://shopping.yahooapis.jp/ShoppingWebService/V3/itemSearch?appid=" + Uri.EscapeDataString(clientId) + "&jan_code=" + Uri.EscapeDataString(janCode) + "&results=3";
+				string url = GetApiBaseUrl("JAN_YAHOO_API_URL", "https://shopping.yahooapis.jp/ShoppingWebService/V3/itemSearch") + "?appid=" + Uri.EscapeDataString(clientId) + "&jan_code=" + Uri.EscapeDataString(janCode) + "&results=3";
 				// The call blocks on GetResult; a non-success status or any exception, including a
 				// timeout, gives null so the caller can move to the next service.
 				using (HttpResponseMessage resp = _apiHttp.GetAsync(url).GetAwaiter().GetResult())
@@ -488,7 +497,7 @@ WHERE 1 = 1");
 			try
 			{
 				// Asks for a single hit, matched by code.
-				string url = "https://api.jancodelookup.com/?appId=" + Uri.EscapeDataString(appId) + "&query=" + Uri.EscapeDataString(janCode) + "&hits=1&type=code";
+				string url = GetApiBaseUrl("JAN_LOOKUP_API_URL", "https://api.jancodelookup.com/") + "?appId=" + Uri.EscapeDataString(appId) + "&query=" + Uri.EscapeDataString(janCode) + "&hits=1&type=code";
 				using (HttpResponseMessage resp = _apiHttp.GetAsync(url).GetAwaiter().GetResult())
 				{
 					if (!resp.IsSuccessStatusCode) return null;
