@@ -1710,11 +1710,11 @@ namespace ObtaFen.Net.Forms
                 itemId: _editingItemId,
                 janCode: _txtEditJan.Text,
                 costPrice: (int)_numEditCost.Value,
-                stockManageFlg: _chkEditManage.Checked,
+                stockManage: _chkEditManage.Checked,
                 minStockQty: (int)_numEditMin.Value,
                 targetStockQty: (int)_numEditTarget.Value,
                 supplierName: _txtEditSupplier.Text,
-                newStockQty: (int)_numEditStock.Value
+                overrideStockQty: (int)_numEditStock.Value
             );
 
             if (ok)
