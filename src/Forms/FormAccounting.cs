@@ -311,8 +311,8 @@ namespace ObtaFen.Net.Forms
             // card fee is then applied to the new amount.
             ReCalcTotal();
 
-            // カード決済の計算
-            if (ComboBoxPaymentType.Text.Equals("クレジットカード"))
+            // カード決済の計算（手数料を除外する場合は加算しない）
+            if (ComboBoxPaymentType.Text.Equals("クレジットカード") && !CheckBoxExExclusion.Checked)
             {
                 CalcCardFee();
             }
@@ -548,8 +548,9 @@ namespace ObtaFen.Net.Forms
         // 概算金額
         private void ReCalcTotal()
         {
-            // 概算金額の再計算
+            // 概算金額の再計算（カード決済手数料は含まない状態に戻す）
             total -= servicePrice;
+            cardPaymentFee = 0;
 
             // サービス
             servicePrice = 0;
