@@ -5,6 +5,7 @@
  * table below; an unknown code gives an empty result, a missing key 401. Point the program at it
  * with the registry values JAN_YAHOO_API_URL = http://127.0.0.1:PORT/ShoppingWebService/V3/itemSearch
  * and JAN_LOOKUP_API_URL = http://127.0.0.1:PORT/ (HKCU\Software\ObtaFen\data).
+ * Run: mono StubServers.exe jan:PORT
  */
 using System;
 using System.Collections.Specialized;
@@ -13,7 +14,7 @@ using System.Net;
 
 namespace StubServers
 {
-	public class JanLookupStub : StubServer
+	public sealed class JanLookupStub : StubServer
 	{
 		/// <summary>
 		/// Products known to the stand-in: JAN, name, maker, liquor type, volume, alcohol.
@@ -26,7 +27,10 @@ namespace StubServers
 			new[] { "4900000001044", "サンプル スパークリングワイン 750ml", "サンプルワイナリー", "ワイン", "750ml", "12" },
 		};
 
-		public JanLookupStub(int port) : base(port) { }
+		/// <summary>dir is not used (Program passes the optional folder argument to every service).</summary>
+		public JanLookupStub(string dir) { }
+
+		public override string ServiceName => "jan";
 
 		protected override void Handle(HttpListenerContext ctx)
 		{
