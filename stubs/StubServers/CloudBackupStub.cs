@@ -24,6 +24,8 @@ namespace StubServers
             _root = Path.GetFullPath(dir ?? Path.Combine(Path.GetTempPath(), "ObtaFenCloudStub"));
         }
 
+        public override string ServiceName => "cloud";
+
         protected override void Handle(HttpListenerContext ctx)
         {
             string token = ctx.Request.Headers["X-MPN-License-Token"];
