@@ -16,24 +16,9 @@ namespace ObtaFen.Net.Tests
 {
     public class SettingsUpdateBackupTests
     {
-        /// <summary>Runs src/DB/&lt;sql&gt; into DB/&lt;db&gt; of the current folder.</summary>
-        private static void CreateDb(string sql, string db)
-        {
-            string dir = AppDomain.CurrentDomain.BaseDirectory;
-            while (!File.Exists(Path.Combine(dir, "src", "DB", sql))) dir = Path.GetDirectoryName(dir);
-            using (var c = new SQLiteConnection("Data Source=" + Path.Combine("DB", db)))
-            using (var cmd = c.CreateCommand())
-            {
-                c.Open();
-                cmd.CommandText = File.ReadAllText(Path.Combine(dir, "src", "DB", sql));
-                cmd.ExecuteNonQuery();
-            }
-        }
-
         /// <summary>A migrated master DB with its seeds, as the program has after the first start.</summary>
         private static void MasterDb()
         {
-            CreateDb("ShopMaster.sql", "ShopMaster.db");
             CommonProperties.MasterDatabase = "ShopMaster.db";
             Assert.True(ItemMasterMigration.EnsureMigrated("ShopMaster.db"));
         }
@@ -44,7 +29,7 @@ namespace ObtaFen.Net.Tests
         [Fact]
         public void FormSetting_OkSavesServiceFeeBlockAndPercent()
         {
-            using (new TempWorkDir())
+            using (new TempWorkDir(copyTemplates: true))
             {
                 MasterDb();
                 using (var f = new FormSetting())
@@ -62,7 +47,7 @@ namespace ObtaFen.Net.Tests
         [Fact]
         public void LocalBackup_ZipRestoresIntoAnotherDbFolder()
         {
-            using (var w = new TempWorkDir())
+            using (var w = new TempWorkDir(copyTemplates: true))
             {
                 MasterDb();
                 DataAccess.Execute("UPDATE M_SHOP_SETTING SET MEMO = 'backup-me' WHERE ID = 91");
@@ -98,7 +83,7 @@ namespace ObtaFen.Net.Tests
         [Fact]
         public async Task CloudBackup_UploadListRestore_WrongPassphraseRefused()
         {
-            using (var w = new TempWorkDir())
+            using (var w = new TempWorkDir(copyTemplates: true))
             using (var stub = new CloudBackupStub(Path.Combine(w.Root, "cloud")))
             {
                 MasterDb();
@@ -147,7 +132,7 @@ namespace ObtaFen.Net.Tests
         [Fact]
         public async Task Update_CheckFindsNewerVersion_DownloadVerifiedAndTamperRefused()
         {
-            using (var w = new TempWorkDir())
+            using (var w = new TempWorkDir(copyTemplates: true))
             using (var stub = new UpdateStub(Path.Combine(w.Root, "updates")))
             {
                 Directory.CreateDirectory(Path.Combine(w.Root, "updates"));
@@ -196,10 +181,10 @@ namespace ObtaFen.Net.Tests
         [Fact]
         public void PhoneLink_ServesStateAndTakesOrderIntoDetail()
         {
-            using (new TempWorkDir())
+            using (new TempWorkDir(copyTemplates: true))
             {
                 MasterDb();
-                CreateDb("data.sql", "202601.db");
+                File.Copy(Path.Combine("DB", "data.db"), Path.Combine("DB", "202601.db"));
                 ItemMasterMigration.EnsureTransactionDbMigrated("202601.db");
                 DataAccess.Execute("INSERT INTO T_INVOICE (INVOICE_ID, CUSTOMER_NAME, SEAT_TEXT, SEAT_SHORT_TEXT, ACCOUNTED, DELETE_FLG, UNCOLLECTED, TOTAL_AMOUNT) VALUES ('2026011501', '山田', 'テーブル1', 'T1', 0, 0, 0, 0)", "202601.db");
                 var item = DataAccess.Select("SELECT CATEGORY_ID, SUB_ID, ITEM_ID, PRICE FROM V_ITEM_LIST WHERE CATEGORY_ID > 0 LIMIT 1", "ShopMaster.db").Rows[0];
