@@ -131,6 +131,7 @@ namespace ObtaFen.Net.Classes.Controls
             Controls.Add(_lblInvoice);
 
             AddCaption("■ 席", 86);
+            _cbSeat.Name = "ComboBoxSeat";
             _cbSeat.Location = new Point(x + 150, 82);
             _cbSeat.Size = new Size(500, 40);
             _cbSeat.DropDownStyle = ComboBoxStyle.DropDownList;
@@ -140,6 +141,7 @@ namespace ObtaFen.Net.Classes.Controls
 
             AddCaption("■ 人数", 146);
             SetupNumber(_numPeople, new Point(x + 150, 142), 1);
+            _numPeople.Name = "NumericPeople";
             AddCaption("女性", 146, x + 350);
             SetupNumber(_numFemale, new Point(x + 450, 142), 0);
 
@@ -153,24 +155,20 @@ namespace ObtaFen.Net.Classes.Controls
             _lblCustomer.Size = new Size(330, 40);
             _lblCustomer.AutoEllipsis = true;
             Controls.Add(_lblCustomer);
-            _btnCustomer = AddButton("お客様選択", new Rectangle(x + 490, 258, 160, 52), Color.FromArgb(92, 154, 161), (s, e) => SelectCustomer());
+            _btnCustomer = AddButton("ButtonCustomer", "お客様選択", new Rectangle(x + 490, 258, 160, 52), Color.FromArgb(92, 154, 161), (s, e) => SelectCustomer());
 
             AddCaption("■ 指名", 326);
             _lblNomination.Location = new Point(x + 150, 326);
             _lblNomination.Size = new Size(330, 40);
             Controls.Add(_lblNomination);
-            _btnNomination = AddButton("指名選択", new Rectangle(x + 490, 318, 160, 52), Color.FromArgb(92, 154, 161), (s, e) => SelectNomination());
+            _btnNomination = AddButton("ButtonNomination", "指名選択", new Rectangle(x + 490, 318, 160, 52), Color.FromArgb(92, 154, 161), (s, e) => SelectNomination());
 
             // 操作ボタン
-            _btnStamp = AddButton("打 刻", new Rectangle(x, 420, 650, 90), Color.FromArgb(46, 117, 182), (s, e) => Stamp());
-            _btnOrder = AddButton("注 文", new Rectangle(x, 530, 650, 90), Color.FromArgb(46, 117, 182), (s, e) => Order());
-            _btnEstimate = AddButton("見 積", new Rectangle(x, 640, 315, 80), Color.FromArgb(110, 110, 110), (s, e) => Print.CreateEstimate(InvoiceNumber));
-            _btnDispose = AddButton("破 棄", new Rectangle(x + 335, 640, 315, 80), Color.FromArgb(192, 64, 64), (s, e) => DisposeSlip());
-            _btnAccounting = AddButton("会 計", new Rectangle(x, 740, 650, 120), Color.FromArgb(214, 120, 30), (s, e) => Accounting());
-            _btnAccounting.Image = global::ObtaFen.Net.Properties.Resources.決定32;
-            _btnAccounting.ImageAlign = ContentAlignment.MiddleLeft;
-            _btnDispose.Image = global::ObtaFen.Net.Properties.Resources.削除32;
-            _btnDispose.ImageAlign = ContentAlignment.MiddleLeft;
+            _btnStamp = AddButton("ButtonStamp", "打 刻", new Rectangle(x, 420, 650, 90), Color.FromArgb(46, 117, 182), (s, e) => Stamp());
+            _btnOrder = AddButton("ButtonOrder", "注 文", new Rectangle(x, 530, 650, 90), Color.FromArgb(46, 117, 182), (s, e) => Order());
+            _btnEstimate = AddButton("ButtonEstimate", "見 積", new Rectangle(x, 640, 315, 80), Color.FromArgb(110, 110, 110), (s, e) => Print.CreateEstimate(InvoiceNumber));
+            _btnDispose = AddButton("ButtonDispose", "破 棄", new Rectangle(x + 335, 640, 315, 80), Color.FromArgb(192, 64, 64), (s, e) => DisposeSlip());
+            _btnAccounting = AddButton("ButtonAccounting", "会 計", new Rectangle(x, 740, 650, 120), Color.FromArgb(214, 120, 30), (s, e) => Accounting());
 
             Name = "InsideDetail";
             Size = new Size(1920, 948);
@@ -207,15 +205,18 @@ namespace ObtaFen.Net.Classes.Controls
             Controls.Add(num);
         }
 
-        private ButtonEx AddButton(string text, Rectangle bounds, Color color, EventHandler click)
+        private ButtonEx AddButton(string name, string text, Rectangle bounds, Color color, EventHandler click)
         {
             var btn = new ButtonEx
             {
+                Name = name,
                 Text = text,
                 Bounds = bounds,
                 BackColor = color,
                 ForeColor = Color.White,
                 Font = new Font("メイリオ", 18F, FontStyle.Bold),
+                // 角丸を大きくして自前描画（使用不可時はグレー）
+                CornerRadius = 16,
             };
             btn.Click += click;
             Controls.Add(btn);
