@@ -419,6 +419,7 @@ namespace ObtaFen.Net.Classes.Controls
             string inv = Functions.GetInvoiceNumber();
             if (string.IsNullOrEmpty(inv)) return;
 
+            int customerId = Math.Max(1, (CustomerID ?? "1").ToInt32());
             string visitTime = DateTime.Now.ToString("yyyy/MM/dd(ddd) HH:mm", JaJp);
             DateTime now = DateTime.Now;
             bool ok = DataAccess.ExecuteTransaction((conn, tx) =>
@@ -430,7 +431,7 @@ namespace ObtaFen.Net.Classes.Controls
                     new List<SQLiteParameter>
                     {
                         DataAccess.CreateParameter("@INVOICE_ID", inv),
-                        DataAccess.CreateParameter("@CID", CustomerID.ToInt32() == 0 ? 1 : CustomerID.ToInt32()),
+                        DataAccess.CreateParameter("@CID", customerId),
                         DataAccess.CreateParameter("@NAME", _customerName),
                         DataAccess.CreateParameter("@COMPANY", _customerCompany),
                         DataAccess.CreateParameter("@TEL", _customerTel),
@@ -452,10 +453,10 @@ namespace ObtaFen.Net.Classes.Controls
             if (!ok) return;
 
             SetSeatStatus(SeatName, true);
-            if (CustomerID.ToInt32() > 1)
+            if (customerId > 1)
             {
                 DataAccess.Execute("UPDATE M_CUSTOMER SET LAST_VISIT_DATE = @DATE WHERE ID = @ID",
-                    new List<SQLiteParameter> { DataAccess.CreateParameter("@DATE", CommonProperties.CurrentDate.ToDateTime().ToString("yyyy/MM/dd", CultureInfo.InvariantCulture)), DataAccess.CreateParameter("@ID", CustomerID.ToInt32()) });
+                    new List<SQLiteParameter> { DataAccess.CreateParameter("@DATE", CommonProperties.CurrentDate.ToDateTime().ToString("yyyy/MM/dd", CultureInfo.InvariantCulture)), DataAccess.CreateParameter("@ID", customerId) });
             }
             Read(inv);
             Stamp_Click?.Invoke(this, EventArgs.Empty);
