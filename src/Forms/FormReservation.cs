@@ -256,7 +256,7 @@ WHERE RESERVATION_ID = @RESERVATION_ID";
             AddRow("開始時刻", ref y, ComboBoxStart, null);
             AddRow("終了時刻", ref y, ComboBoxEnd, null);
 
-            NumericHeadCount = new NumericUpDown { Font = font, Minimum = 1, Maximum = 99, Value = 1, TextAlign = HorizontalAlignment.Right };
+            NumericHeadCount = new NumericUpDown { Font = font, Minimum = 1, Maximum = 99, Value = 1 };
             CheckBoxPrivate = new CheckBox { Font = font, Text = "貸切", AutoSize = true };
             AddRow("人数", ref y, NumericHeadCount, CheckBoxPrivate);
 
