@@ -1,9 +1,7 @@
 // Items, JAN catalog, inventory, reservations and holidays (issue 12).
 using System;
 using System.Collections.Generic;
-using System.Data.SQLite;
 using System.Drawing;
-using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
@@ -16,28 +14,11 @@ namespace ObtaFen.Net.Tests
 {
     public class ItemsReservationsTests
     {
-        /// <summary>Creates DB/&lt;file&gt; from the shipped template src/DB/&lt;sql&gt;.</summary>
-        private static void CreateDb(string file, string sql)
-        {
-            var dir = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
-            while (!File.Exists(Path.Combine(dir.FullName, "src", "DB", sql))) dir = dir.Parent;
-            using (var c = new SQLiteConnection("Data Source=" + Path.Combine("DB", file)))
-            {
-                c.Open();
-                using (var cmd = c.CreateCommand())
-                {
-                    cmd.CommandText = File.ReadAllText(Path.Combine(dir.FullName, "src", "DB", sql));
-                    cmd.ExecuteNonQuery();
-                }
-            }
-        }
-
         private static T F<T>(object o, string field) =>
             (T)o.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
 
         private static void NewMaster()
         {
-            CreateDb("ShopMaster.db", "ShopMaster.sql");
             CommonProperties.MasterDatabase = "ShopMaster.db";
             Assert.True(ItemMasterMigration.EnsureMigrated(""));
         }
@@ -47,12 +28,11 @@ namespace ObtaFen.Net.Tests
         {
             const string data = @"HKEY_CURRENT_USER\Software\ObtaFen\data";
             var saved = SmartOcrManager.LoadSettings();
-            using (new TempWorkDir())
+            using (new TempWorkDir(copyTemplates: true))
             using (var stub = new StubServers.JanLookupStub(null).Start())
             {
                 try
                 {
-                    CreateDb("jan_catalog.db", "jan_catalog.sql");
                     DataAccess.Execute("INSERT INTO M_JAN_CATALOG (JAN_CODE, GENRE, ITEM_NAME, MAKER_NAME, VOLUME) VALUES ('4901111111110', '焼酎', 'ローカル焼酎', '見本', '720ml')", "jan_catalog.db");
                     JanCatalogManager.ForceOfflineForTest = false;
                     Registry.SetValue(data, "JAN_YAHOO_API_URL", stub.BaseUrl + "ShoppingWebService/V3/itemSearch");
@@ -95,7 +75,7 @@ namespace ObtaFen.Net.Tests
         [Fact]
         public void Reservation_SavedThroughDayList_ShowsInListAndCalendar_WithHolidays()
         {
-            using (new TempWorkDir())
+            using (new TempWorkDir(copyTemplates: true))
             {
                 NewMaster();
                 CommonProperties.CurrentDate = "20300910";
@@ -153,7 +133,7 @@ namespace ObtaFen.Net.Tests
         [Fact]
         public void Inventory_PurchaseAndStocktake_ChangeStockAndHistory()
         {
-            using (new TempWorkDir())
+            using (new TempWorkDir(copyTemplates: true))
             {
                 NewMaster();
                 var item = InventoryManager.GetAllItems().First();
