@@ -883,6 +883,8 @@ namespace ObtaFen.Net.Classes
                             Dispose();
                             return;
                         }
+                        // 未収金にした伝票のボタンを外し、開いている伝票だけを並べ直す
+                        Inside1.Initialize();
                         // 終了しない場合は閉店状態にする
                         Inside1.IsOpen = false;
                     }

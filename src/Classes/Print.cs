@@ -106,13 +106,15 @@ namespace ObtaFen.Net.Classes
         /// お買上票の直接印刷ドキュメントを組み立てます
         /// </summary>
         /// <param name="invoiceno"></param>
-        public static ReceiptDirectPrinter BuildPurchaseSlip(string invoiceno)
+        public static ReceiptDirectPrinter BuildPurchaseSlip(string invoiceno, string txDbName = "")
         {
             // Blocks print in the order they are added: title, customer, timestamp, item lines,
             // service lines, fee lines, total, payment and staff, thanks, shop footer, campaigns,
             // cut feed. The running sums are built while the item lines are added, so the fee
             // section has to come after both item loops.
             var printer = new ReceiptDirectPrinter();
+            // txDbName が空の場合は現在の取引データベースを使う（履歴からの再発行は該当月のファイル）
+            var dbName = string.IsNullOrEmpty(txDbName) ? CommonProperties.CurrentDatabase : txDbName;
 
             // タイトル
             printer.AddTitle("お 買 上 票", 12.5f);
@@ -122,10 +124,10 @@ namespace ObtaFen.Net.Classes
             // Every later use of the header checks Rows.Count, so a missing invoice still yields a
             // slip with defaults: one person, no customer line, empty payment type and staff, and
             // the running sum as the total.
-            DataTable dtORDER = DataAccess.Select("SELECT * FROM T_INVOICE WHERE INVOICE_ID = @INVOICE_ID", param_order, CommonProperties.CurrentDatabase);
+            DataTable dtORDER = DataAccess.Select("SELECT * FROM T_INVOICE WHERE INVOICE_ID = @INVOICE_ID", param_order, dbName);
             // Category 94 rows stay in this query and are priced inside the loop below; 93 and 95
             // rows are left out here and printed by the fee section instead.
-            var dtDETAIL = DataAccess.Select("SELECT * FROM T_DETAIL WHERE INVOICE_ID = @INVOICE_ID AND CATEGORY_ID NOT IN (-1, 93, 95) AND DELETE_FLG = 0 ORDER BY DETAIL_NO", new List<SQLiteParameter>{DataAccess.CreateParameter("@INVOICE_ID", invoiceno)}, CommonProperties.CurrentDatabase);
+            var dtDETAIL = DataAccess.Select("SELECT * FROM T_DETAIL WHERE INVOICE_ID = @INVOICE_ID AND CATEGORY_ID NOT IN (-1, 93, 95) AND DELETE_FLG = 0 ORDER BY DETAIL_NO", new List<SQLiteParameter>{DataAccess.CreateParameter("@INVOICE_ID", invoiceno)}, dbName);
 
             // 顧客名
             if (dtORDER.Rows.Count > 0)
@@ -197,7 +199,7 @@ namespace ObtaFen.Net.Classes
             }
 
             // 料金等(サービス)
-            var dtORDER_DETAIL_SERVICE = DataAccess.Select("SELECT * FROM T_DETAIL WHERE INVOICE_ID = @INVOICE_ID AND CATEGORY_ID <> -1 AND DELETE_FLG = 0 AND SERVICE_FLG = 1 ORDER BY DETAIL_NO", new List<SQLiteParameter>{DataAccess.CreateParameter("@INVOICE_ID", invoiceno)}, CommonProperties.CurrentDatabase);
+            var dtORDER_DETAIL_SERVICE = DataAccess.Select("SELECT * FROM T_DETAIL WHERE INVOICE_ID = @INVOICE_ID AND CATEGORY_ID <> -1 AND DELETE_FLG = 0 AND SERVICE_FLG = 1 ORDER BY DETAIL_NO", new List<SQLiteParameter>{DataAccess.CreateParameter("@INVOICE_ID", invoiceno)}, dbName);
             // Each SERVICE_FLG = 1 row prints as a deduction: quantity and total are multiplied by
             // -1 and that negated total is added to the running sum, so a stored total of ¥3,000
             // lowers it by ¥3,000.
@@ -232,7 +234,7 @@ namespace ObtaFen.Net.Classes
             }
 
             // サービス料
-            var dtORDER_DETAIL_FEE = DataAccess.Select("SELECT * FROM T_DETAIL WHERE INVOICE_ID = @INVOICE_ID AND CATEGORY_ID IN (93, 95) AND DELETE_FLG = 0 ORDER BY DETAIL_NO", new List<SQLiteParameter>{DataAccess.CreateParameter("@INVOICE_ID", invoiceno)}, CommonProperties.CurrentDatabase);
+            var dtORDER_DETAIL_FEE = DataAccess.Select("SELECT * FROM T_DETAIL WHERE INVOICE_ID = @INVOICE_ID AND CATEGORY_ID IN (93, 95) AND DELETE_FLG = 0 ORDER BY DETAIL_NO", new List<SQLiteParameter>{DataAccess.CreateParameter("@INVOICE_ID", invoiceno)}, dbName);
 
             // コース料金に含む場合のフラグを先に求めておく
             bool IsUseThisHourSetting;
@@ -262,7 +264,7 @@ namespace ObtaFen.Net.Classes
                 if (id == 95)
                 {
                     // サービス料の場合
-                    int _work = DataAccess.SelectOne("SELECT COALESCE(SUM(TOTAL_AMOUNT),0) FROM T_DETAIL WHERE INVOICE_ID = @INVOICE_ID AND DELETE_FLG = 0 AND CATEGORY_ID = 93", new List<SQLiteParameter>{DataAccess.CreateParameter("@INVOICE_ID", invoiceno)}, CommonProperties.CurrentDatabase).ToString().ToInt32();
+                    int _work = DataAccess.SelectOne("SELECT COALESCE(SUM(TOTAL_AMOUNT),0) FROM T_DETAIL WHERE INVOICE_ID = @INVOICE_ID AND DELETE_FLG = 0 AND CATEGORY_ID = 93", new List<SQLiteParameter>{DataAccess.CreateParameter("@INVOICE_ID", invoiceno)}, dbName).ToString().ToInt32();
 
                     string strFeeName;
                     if (dtORDER.Rows.Count > 0)
@@ -419,14 +421,14 @@ namespace ObtaFen.Net.Classes
         /// ReceiptDirectPrinter 直接印刷方式（プレビュー後に通常印刷ダイアログで印刷）
         /// </summary>
         /// <param name="invoiceno"></param>
-        public static void CreatePurchaseSlip(string invoiceno)
+        public static void CreatePurchaseSlip(string invoiceno, string txDbName = "")
         {
             // The using block disposes the printer whether PrintOrPreview returns or throws; any
             // exception from building or printing is logged and also shown in a message box with
             // its text.
             try
             {
-                using (var printer = BuildPurchaseSlip(invoiceno))
+                using (var printer = BuildPurchaseSlip(invoiceno, txDbName))
                 {
                     // The PNG path sits in a desktop subfolder per document type and carries the
                     // invoice number, so reprinting one invoice targets the same file name.
@@ -897,7 +899,7 @@ namespace ObtaFen.Net.Classes
         /// <param name="invoiceno"></param>
         /// <param name="Address"></param>
         /// <param name="IsAmountNone"></param>
-        public static ReceiptDirectPrinter BuildReceipt(string invoiceno, FormAccounting.mode Address, bool IsAmountNone = false)
+        public static ReceiptDirectPrinter BuildReceipt(string invoiceno, FormAccounting.mode Address, bool IsAmountNone = false, string txDbName = "")
         {
             // Builds a receipt from the invoice header and the tax rate in force today: Address
             // chooses which stored name heads it, and IsAmountNone leaves the amount area blank.
@@ -906,7 +908,7 @@ namespace ObtaFen.Net.Classes
             printer.AddTitle("領 収 書", 13.5f);
 
             var param_order = new List<SQLiteParameter>{DataAccess.CreateParameter("@INVOICE_ID", invoiceno)};
-            DataTable dtORDER = DataAccess.Select("SELECT * FROM T_INVOICE WHERE INVOICE_ID = @INVOICE_ID", param_order, CommonProperties.CurrentDatabase);
+            DataTable dtORDER = DataAccess.Select("SELECT * FROM T_INVOICE WHERE INVOICE_ID = @INVOICE_ID", param_order, string.IsNullOrEmpty(txDbName) ? CommonProperties.CurrentDatabase : txDbName);
             // The rate lookup compares dates as yyyy-MM-dd strings; a null END_DATE is replaced by
             // a far-future date, so a rate row with no end date stays open-ended.
             var param_tax = new List<SQLiteParameter>{DataAccess.CreateParameter("@TODAY", DateTime.Today.ToString("yyyy-MM-dd"))};
@@ -991,11 +993,11 @@ namespace ObtaFen.Net.Classes
         /// <param name="invoiceno"></param>
         /// <param name="Address"></param>
         /// <param name="IsAmountNone"></param>
-        public static void CreateReceipt(string invoiceno, FormAccounting.mode Address, bool IsAmountNone = false)
+        public static void CreateReceipt(string invoiceno, FormAccounting.mode Address, bool IsAmountNone = false, string txDbName = "")
         {
             try
             {
-                using (var printer = BuildReceipt(invoiceno, Address, IsAmountNone))
+                using (var printer = BuildReceipt(invoiceno, Address, IsAmountNone, txDbName))
                 {
                     var exportPath = Path.Combine(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.DesktopDirectory), "領収書"), "領収書_" + invoiceno + ".png");
                     printer.PrintOrPreview("領収書_" + invoiceno, exportPath);

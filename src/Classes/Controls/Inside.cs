@@ -102,6 +102,8 @@ namespace ObtaFen.Net.Classes.Controls
 
         public void Initialize()
         {
+            // 締め後など、開いていない伝票のボタンが残らないように並べ直す
+            RadioButtonList1.Reset();
             InsideDetail1.Initialize();
         }
 

@@ -200,6 +200,20 @@ namespace ObtaFen.Net.Classes.Controls
             }
         }
 
+        /// <summary>
+        /// 全ての伝票ボタンを外す（開いている伝票だけを並べ直す前に呼ぶ）
+        /// </summary>
+        public void Reset()
+        {
+            foreach (Control ctl in PanelEx1.Controls)
+            {
+                if (ctl is RadioButtonSeat rbs && rbs.Index > 0 && rbs.Enabled)
+                {
+                    Delete(rbs.InvoiceNumber);
+                }
+            }
+        }
+
         // 追加ボタンが押されたときに、RadioButtonSeat1を選択させる
         public void SelectNewSeat()
         {
