@@ -127,6 +127,8 @@ namespace ObtaFen.Net.Controls
             path.AddArc(this.Width - 10, 0, 10, 10, 270, 90);
             path.AddArc(this.Width - 10, this.Height - 10, 10, 10, 0, 90);
             path.AddArc(0, this.Height - 10, 10, 10, 90, 90);
+            // 図形を閉じる（Mono の libgdiplus は閉じていないパスから空の Region を作り、ボタンが消える）
+            path.CloseFigure();
             // For non-Normal appearance the region is rebuilt from the current size, with each arc
             // in a 10-pixel box (radius 5), before base painting.
             this.Region = new System.Drawing.Region(path);
