@@ -736,9 +736,11 @@ namespace ObtaFen.Net.Classes
                             Text = noticeText,
                         };
 
+                        // 右寄せボタンの位置がダイアログ幅で決まるよう、先に幅を合わせておく
                         var bottomBar = new Panel
                         {
                             Dock = DockStyle.Bottom,
+                            Width = clientW,
                             Height = 64,
                             BackColor = Color.FromArgb(30, 34, 42),
                             Padding = new Padding(10),
