@@ -223,7 +223,8 @@ namespace ObtaFen.Net.Controls
         /// </summary>
         private TextFormatFlags GetTextFormatFlags()
         {
-            TextFormatFlags result = TextFormatFlags.Default;
+            // 折り返さない（Mono は WordBreak なしでも幅の端数で折り返し、「なし」が「な」だけになる）
+            TextFormatFlags result = TextFormatFlags.SingleLine;
             if (_autosize)
             {
                 switch (TextAlign)
