@@ -65,6 +65,12 @@ namespace ObtaFen.Net.Forms
             RadioTabCategory.ForeColor = isCat ? Color.WhiteSmoke : Color.Black;
             RadioTabHourly.ForeColor = isHourly ? Color.WhiteSmoke : Color.Black;
             if (RadioTabCastFee != null) RadioTabCastFee.ForeColor = isCastFee ? Color.WhiteSmoke : Color.Black;
+
+            // 背景色も切り替える（Mono は FlatAppearance.CheckedBackColor を描かず、選択タブの白文字が見えない）
+            RadioTabItem.BackColor = isItem ? Color.FromArgb(75, 75, 75) : Color.Gainsboro;
+            RadioTabCategory.BackColor = isCat ? Color.FromArgb(75, 75, 75) : Color.Gainsboro;
+            RadioTabHourly.BackColor = isHourly ? Color.FromArgb(75, 75, 75) : Color.Gainsboro;
+            if (RadioTabCastFee != null) RadioTabCastFee.BackColor = isCastFee ? Color.FromArgb(75, 75, 75) : Color.Gainsboro;
         }
 
         private void LoadCategoryCombos()
