@@ -2,7 +2,7 @@
  * Receivables. Lists the open uncollected slips (UNCOLLECTED = 1, ACCOUNTED = 0, DELETE_FLG = 0)
  * of every monthly transaction file. 入金消込 records the payment on the chosen slip: ACCOUNTED = 1
  * with the payment type and time, while UNCOLLECTED stays 1 so that the day it was left open still
- * reports it as uncollected. A receipt can be printed from the slip's own month file.
+ * reports it as uncollected. The collected slip stays in the history, where its receipt is issued.
  */
 using System;
 using System.Collections.Generic;
@@ -55,15 +55,15 @@ namespace ObtaFen.Net.Forms
             StartPosition = FormStartPosition.CenterParent;
             Font = new Font("メイリオ", 12F);
 
-            Controls.Add(FormHistory.CreateTitle("  未収金（掛売・未精算伝票の入金消込）"));
+            Controls.Add(CreateTitle("  未収金（掛売・未精算伝票の入金消込）"));
             _labelSummary = new Label { Location = new Point(24, 66), Size = new Size(1350, 40), TextAlign = ContentAlignment.MiddleLeft, Font = new Font("メイリオ", 13F, FontStyle.Bold) };
-            _gridInvoice = FormHistory.CreateGrid(new Point(24, 112), new Size(1352, 660));
+            _gridInvoice = CreateGrid(new Point(24, 112), new Size(1352, 660));
             Controls.Add(new Label { Location = new Point(24, 802), Size = new Size(130, 40), Text = "支払方法：", TextAlign = ContentAlignment.MiddleLeft });
             _comboBoxPayment = new ComboBox { Location = new Point(154, 800), Size = new Size(260, 40), DropDownStyle = ComboBoxStyle.DropDownList, Font = new Font("メイリオ", 14F) };
 
-            var buttonCollect = FormHistory.CreateButton("入金消込", new Point(440, 792), Color.FromArgb(46, 117, 182));
+            var buttonCollect = CreateButton("入金消込", new Point(440, 792), Color.FromArgb(46, 117, 182));
             buttonCollect.Click += ButtonCollect_Click;
-            var buttonClose = FormHistory.CreateButton("閉じる", new Point(1116, 792), Color.DimGray);
+            var buttonClose = CreateButton("閉じる", new Point(1116, 792), Color.DimGray);
             buttonClose.Click += (s, e) => Close();
             Controls.AddRange(new Control[] { _labelSummary, _gridInvoice, _comboBoxPayment, buttonCollect, buttonClose });
         }
@@ -87,10 +87,7 @@ namespace ObtaFen.Net.Forms
             if (FormMessageBox.Show("伝票No." + invoice + " を「" + paymentType + "」で入金済にします。\nよろしいですか？", MessageBoxIcon.Question) != DialogResult.Yes) return;
 
             if (Collect(db, invoice, _comboBoxPayment.SelectedValue?.ToString().ToInt32() ?? 1, paymentType))
-            {
-                if (FormMessageBox.Show("入金を登録しました。\n領収書を発行しますか？", MessageBoxIcon.Question) == DialogResult.Yes)
-                    Print.CreateReceipt(invoice, FormAccounting.mode.Private, false, db);
-            }
+                FormMessageBox.Show("入金を登録しました。\n領収書は会計履歴から発行できます。", MessageBoxIcon.Information);
             LoadInvoices();
         }
 
@@ -103,10 +100,12 @@ namespace ObtaFen.Net.Forms
             foreach (string db in Functions.GetDatabasesFileList().Select(Path.GetFileName).OrderBy(f => f))
             {
                 DataTable dt = DataAccess.Select(
-                    @"SELECT @DB AS DB, INVOICE_ID AS 伝票No, VISIT_TIME AS 来店, SEAT_TEXT AS 席, CUSTOMER_NAME AS お客様, CUSTOMER_TEL AS 電話, TOTAL_AMOUNT AS 金額
-                      FROM T_INVOICE WHERE UNCOLLECTED = 1 AND ACCOUNTED = 0 AND DELETE_FLG = 0 ORDER BY INVOICE_ID",
-                    new List<System.Data.SQLite.SQLiteParameter> { DataAccess.CreateParameter("@DB", db) }, db);
-                if (result == null || result.Columns.Count == 0) result = dt;
+                    @"SELECT INVOICE_ID AS 伝票No, VISIT_TIME AS 来店, SEAT_TEXT AS 席, CUSTOMER_NAME AS お客様, CUSTOMER_TEL AS 電話, TOTAL_AMOUNT AS 金額
+                      FROM T_INVOICE WHERE UNCOLLECTED = 1 AND ACCOUNTED = 0 AND DELETE_FLG = 0 ORDER BY INVOICE_ID", db);
+                if (dt.Columns.Count == 0) continue;
+                dt.Columns.Add("DB", typeof(string));
+                foreach (DataRow row in dt.Rows) row["DB"] = db;
+                if (result == null) result = dt;
                 else result.Merge(dt);
             }
             return result ?? new DataTable();
@@ -129,6 +128,53 @@ namespace ObtaFen.Net.Forms
                     DataAccess.CreateParameter("@UPDATE_TIME", DateTime.Now),
                     DataAccess.CreateParameter("@INVOICE_ID", invoiceId)
                 }, dbName);
+        }
+
+        internal static Label CreateTitle(string text) => new Label
+        {
+            Dock = DockStyle.Top,
+            Height = 52,
+            BackColor = Color.Black,
+            ForeColor = Color.WhiteSmoke,
+            Font = new Font("メイリオ", 16F, FontStyle.Bold),
+            Text = text,
+            TextAlign = ContentAlignment.MiddleLeft
+        };
+
+        internal static ButtonEx CreateButton(string text, Point location, Color backColor) => new ButtonEx
+        {
+            Text = text,
+            Location = location,
+            Size = new Size(260, 76),
+            BackColor = backColor,
+            ForeColor = Color.White,
+            Font = new Font("メイリオ", 14F, FontStyle.Bold)
+        };
+
+        /// <summary>読み取り専用・行選択の一覧</summary>
+        internal static DataGridViewEx CreateGrid(Point location, Size size)
+        {
+            var grid = new DataGridViewEx
+            {
+                Location = location,
+                Size = size,
+                AllowUserToAddRows = false,
+                AllowUserToDeleteRows = false,
+                AllowUserToResizeRows = false,
+                AutoSizeColumnsMode = DataGridViewAutoSizeColumnsMode.Fill,
+                BackgroundColor = Color.White,
+                MultiSelect = false,
+                ReadOnly = true,
+                RowHeadersVisible = false,
+                SelectionMode = DataGridViewSelectionMode.FullRowSelect
+            };
+            grid.DefaultCellStyle.Font = new Font("メイリオ", 13F);
+            grid.ColumnHeadersDefaultCellStyle.Font = new Font("メイリオ", 12F, FontStyle.Bold);
+            grid.RowTemplate.Height = 40;
+            grid.ColumnHeadersHeight = 40;
+            grid.ColumnHeadersDefaultCellStyle.BackColor = Color.FromArgb(92, 154, 161);
+            grid.ColumnHeadersDefaultCellStyle.ForeColor = Color.White;
+            return grid;
         }
     }
 }

@@ -55,21 +55,21 @@ namespace ObtaFen.Net.Forms
             StartPosition = FormStartPosition.CenterParent;
             Font = new Font("メイリオ", 12F);
 
-            Controls.Add(CreateTitle("  会計履歴（過去の伝票・領収書の確認と再発行）"));
+            Controls.Add(FormAccountsReceivable.CreateTitle("  会計履歴（過去の伝票・領収書の確認と再発行）"));
             Controls.Add(new Label { Location = new Point(24, 70), Size = new Size(110, 40), Text = "対象月：", TextAlign = ContentAlignment.MiddleLeft });
             _comboBoxMonth = new ComboBox { Location = new Point(134, 72), Size = new Size(220, 40), DropDownStyle = ComboBoxStyle.DropDownList, Font = new Font("メイリオ", 14F) };
             _comboBoxMonth.SelectedIndexChanged += (s, e) => LoadInvoices();
             _labelSummary = new Label { Location = new Point(380, 70), Size = new Size(1190, 40), TextAlign = ContentAlignment.MiddleLeft, Font = new Font("メイリオ", 13F, FontStyle.Bold) };
 
-            _gridInvoice = CreateGrid(new Point(24, 124), new Size(1000, 720));
+            _gridInvoice = FormAccountsReceivable.CreateGrid(new Point(24, 124), new Size(1000, 720));
             _gridInvoice.SelectionChanged += (s, e) => LoadDetails();
-            _gridDetail = CreateGrid(new Point(1040, 124), new Size(536, 720));
+            _gridDetail = FormAccountsReceivable.CreateGrid(new Point(1040, 124), new Size(536, 720));
 
-            var buttonSlip = CreateButton("お買上票再発行", new Point(24, 862), Color.FromArgb(46, 117, 182));
+            var buttonSlip = FormAccountsReceivable.CreateButton("お買上票再発行", new Point(24, 862), Color.FromArgb(46, 117, 182));
             buttonSlip.Click += (s, e) => { if (SelectedInvoice.Length > 0) Print.CreatePurchaseSlip(SelectedInvoice, MonthFile); };
-            var buttonReceipt = CreateButton("領収書再発行", new Point(304, 862), Color.FromArgb(46, 117, 182));
+            var buttonReceipt = FormAccountsReceivable.CreateButton("領収書再発行", new Point(304, 862), Color.FromArgb(46, 117, 182));
             buttonReceipt.Click += (s, e) => { if (SelectedInvoice.Length > 0) Print.CreateReceipt(SelectedInvoice, FormAccounting.mode.Private, false, MonthFile); };
-            var buttonClose = CreateButton("閉じる", new Point(1316, 862), Color.DimGray);
+            var buttonClose = FormAccountsReceivable.CreateButton("閉じる", new Point(1316, 862), Color.DimGray);
             buttonClose.Click += (s, e) => Close();
             Controls.AddRange(new Control[] { _comboBoxMonth, _labelSummary, _gridInvoice, _gridDetail, buttonSlip, buttonReceipt, buttonClose });
         }
@@ -99,51 +99,6 @@ namespace ObtaFen.Net.Forms
                 "SELECT ITEM_NAME AS 品名, NOW_AMOUNT AS 数量, TOTAL_AMOUNT AS 金額 FROM T_DETAIL WHERE INVOICE_ID = @INVOICE_ID AND CATEGORY_ID <> -1 AND DELETE_FLG = 0 ORDER BY DETAIL_NO",
                 new List<System.Data.SQLite.SQLiteParameter> { DataAccess.CreateParameter("@INVOICE_ID", SelectedInvoice) }, MonthFile);
             if (_gridDetail.Columns.Contains("金額")) _gridDetail.Columns["金額"].DefaultCellStyle.Format = "C0";
-        }
-
-        internal static Label CreateTitle(string text) => new Label
-        {
-            Dock = DockStyle.Top,
-            Height = 52,
-            BackColor = Color.Black,
-            ForeColor = Color.WhiteSmoke,
-            Font = new Font("メイリオ", 16F, FontStyle.Bold),
-            Text = text,
-            TextAlign = ContentAlignment.MiddleLeft
-        };
-
-        internal static ButtonEx CreateButton(string text, Point location, Color backColor) => new ButtonEx
-        {
-            Text = text,
-            Location = location,
-            Size = new Size(260, 76),
-            BackColor = backColor,
-            ForeColor = Color.White,
-            Font = new Font("メイリオ", 14F, FontStyle.Bold)
-        };
-
-        /// <summary>読み取り専用・行選択の一覧</summary>
-        internal static DataGridViewEx CreateGrid(Point location, Size size)
-        {
-            var grid = new DataGridViewEx
-            {
-                Location = location,
-                Size = size,
-                AllowUserToAddRows = false,
-                AllowUserToDeleteRows = false,
-                AllowUserToResizeRows = false,
-                AutoSizeColumnsMode = DataGridViewAutoSizeColumnsMode.AllCells,
-                BackgroundColor = Color.White,
-                MultiSelect = false,
-                ReadOnly = true,
-                RowHeadersVisible = false,
-                SelectionMode = DataGridViewSelectionMode.FullRowSelect
-            };
-            grid.RowTemplate.Height = 40;
-            grid.ColumnHeadersHeight = 40;
-            grid.ColumnHeadersDefaultCellStyle.BackColor = Color.FromArgb(92, 154, 161);
-            grid.ColumnHeadersDefaultCellStyle.ForeColor = Color.White;
-            return grid;
         }
     }
 }
