@@ -40,7 +40,7 @@ namespace ObtaFen.Net.Forms
         {
             AutoScaleMode = AutoScaleMode.None;
             BackColor = Color.FromArgb(181, 195, 187);
-            ClientSize = new Size(760, 720);
+            ClientSize = new Size(760, 650);
             FormBorderStyle = FormBorderStyle.None;
             ShowInTaskbar = false;
             StartPosition = FormStartPosition.CenterParent;
@@ -57,15 +57,15 @@ namespace ObtaFen.Net.Forms
                 TextAlign = ContentAlignment.MiddleLeft
             });
             _labelDate = new Label { Location = new Point(30, 66), Size = new Size(700, 44), Font = new Font("メイリオ", 16F, FontStyle.Bold) };
-            var labelCaptions = new Label { Location = new Point(30, 116), Size = new Size(300, 290), BackColor = Color.White, Font = new Font("メイリオ", 14F), Padding = new Padding(12), Text = "組数\n人数\n現金売上\nカード等売上\n未収金\n売上合計\n削除伝票" };
-            _labelFigures = new Label { Location = new Point(330, 116), Size = new Size(400, 290), BackColor = Color.White, Font = new Font("メイリオ", 14F, FontStyle.Bold), Padding = new Padding(12), TextAlign = ContentAlignment.TopRight };
-            var labelMemo = new Label { Location = new Point(30, 418), Size = new Size(700, 34), Text = "オーナーへのメモ（日報に記載されます）" };
-            _textBoxMemo = new TextBox { Location = new Point(30, 456), Size = new Size(700, 140), Multiline = true, ScrollBars = ScrollBars.Vertical, MaxLength = 500 };
+            var labelCaptions = new Label { Location = new Point(30, 116), Size = new Size(300, 220), BackColor = Color.White, Font = new Font("メイリオ", 14F), Padding = new Padding(12), Text = "組数\n人数\n現金売上\nカード等売上\n未収金\n売上合計\n削除伝票" };
+            _labelFigures = new Label { Location = new Point(330, 116), Size = new Size(400, 220), BackColor = Color.White, Font = new Font("メイリオ", 14F, FontStyle.Bold), Padding = new Padding(12), TextAlign = ContentAlignment.TopRight };
+            var labelMemo = new Label { Location = new Point(30, 348), Size = new Size(700, 34), Text = "オーナーへのメモ（日報に記載されます）" };
+            _textBoxMemo = new TextBox { Location = new Point(30, 386), Size = new Size(700, 140), Multiline = true, ScrollBars = ScrollBars.Vertical, MaxLength = 500 };
             _textBoxMemo.Enter += (s, e) => TouchKeyboard.Open(150);
             _textBoxMemo.Leave += (s, e) => TouchKeyboard.Close();
 
-            var buttonOk = new ButtonEx { Text = "締 め る", Location = new Point(300, 620), Size = new Size(240, 76), BackColor = Color.FromArgb(46, 117, 182), ForeColor = Color.White, Font = new Font("メイリオ", 16F, FontStyle.Bold), DialogResult = DialogResult.OK };
-            var buttonBack = new ButtonEx { Text = "戻 る", Location = new Point(560, 620), Size = new Size(170, 76), BackColor = Color.DimGray, ForeColor = Color.White, Font = new Font("メイリオ", 16F, FontStyle.Bold), DialogResult = DialogResult.Cancel };
+            var buttonOk = new ButtonEx { Text = "締 め る", Location = new Point(300, 550), Size = new Size(240, 76), BackColor = Color.FromArgb(46, 117, 182), ForeColor = Color.White, Font = new Font("メイリオ", 16F, FontStyle.Bold), DialogResult = DialogResult.OK };
+            var buttonBack = new ButtonEx { Text = "戻 る", Location = new Point(560, 550), Size = new Size(170, 76), BackColor = Color.DimGray, ForeColor = Color.White, Font = new Font("メイリオ", 16F, FontStyle.Bold), DialogResult = DialogResult.Cancel };
             CancelButton = buttonBack;
             Controls.AddRange(new Control[] { _labelDate, labelCaptions, _labelFigures, labelMemo, _textBoxMemo, buttonOk, buttonBack });
         }
