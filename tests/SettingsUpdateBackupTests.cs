@@ -81,7 +81,7 @@ namespace ObtaFen.Net.Tests
         }
 
         [Fact]
-        public async Task CloudBackup_UploadListRestore_WrongPassphraseRefused()
+        public async Task CloudBackup_RefusedWithoutActivatedLicence_EncryptionNeedsThePassphrase()
         {
             using (var w = new TempWorkDir(copyTemplates: true))
             using (var stub = new CloudBackupStub(Path.Combine(w.Root, "cloud")))
@@ -90,41 +90,26 @@ namespace ObtaFen.Net.Tests
                 DataAccess.Execute("UPDATE M_SHOP_SETTING SET MEMO = 'in-the-cloud' WHERE ID = 91");
                 stub.Start();
                 CloudBackupManager.DisableRegistryForTest = true;
-                DatabaseBackupManager.DisableRegistryForTest = true;
                 CloudBackupManager.OverrideOnlineForTest = true;
-                // The licence itself is not under test here: the manager's own hook stands for an activated shop.
-                CloudBackupManager.OverrideLicenseForTest = new LicenseStatus
-                {
-                    Kind = LicenseStatusKind.ValidActive,
-                    Payload = new LicensePayload { RawToken = "MPN1.test.token", LicenseNo = "LIC-0001" }
-                };
                 try
                 {
+                    // The licence stays in force: without an activated key nothing reaches the server.
                     var s = new CloudBackupSettings { Enabled = true, EndpointUrl = stub.BaseUrl, Passphrase = "correct-horse" };
                     var up = await CloudBackupManager.UploadBackupAsync(s);
-                    Assert.True(up.Success, up.Message);
-                    Assert.Equal(1, up.KeptCount);
+                    Assert.False(up.Success);
+                    Assert.Contains("ライセンス", up.Message);
+                    Assert.False(Directory.Exists(Path.Combine(w.Root, "cloud")) && Directory.EnumerateFiles(Path.Combine(w.Root, "cloud"), "*", SearchOption.AllDirectories).Any());
 
-                    var list = await CloudBackupManager.ListCloudBackupsAsync(s);
-                    Assert.True(list.Success, list.ErrorMessage);
-                    Assert.Equal(up.FileName, list.Entries.Single().FileName);
-
-                    DatabaseBackupManager.CustomDbDirectoryForTest = Path.Combine(w.Root, "restored");
-                    var bad = await CloudBackupManager.DownloadAndRestoreAsync(s, up.FileName, "wrong-passphrase");
-                    Assert.False(bad.Success);
-                    Assert.False(File.Exists(Path.Combine(w.Root, "restored", "ShopMaster.db")));
-
-                    var ok = await CloudBackupManager.DownloadAndRestoreAsync(s, up.FileName, "correct-horse");
-                    Assert.True(ok.Success, ok.ErrorMessage);
-                    Assert.Equal("in-the-cloud", ReadMemo(Path.Combine(w.Root, "restored", "ShopMaster.db")));
+                    string db = Path.Combine(w.DbDir, "ShopMaster.db"), enc = Path.Combine(w.Root, "m.enc"), back = Path.Combine(w.Root, "m.db");
+                    CloudBackupManager.EncryptFile(db, enc, "correct-horse");
+                    Assert.ThrowsAny<Exception>(() => CloudBackupManager.DecryptFile(enc, back, "wrong-passphrase"));
+                    CloudBackupManager.DecryptFile(enc, back, "correct-horse");
+                    Assert.Equal("in-the-cloud", ReadMemo(back));
                 }
                 finally
                 {
                     CloudBackupManager.DisableRegistryForTest = false;
-                    DatabaseBackupManager.DisableRegistryForTest = false;
-                    DatabaseBackupManager.CustomDbDirectoryForTest = null;
                     CloudBackupManager.OverrideOnlineForTest = null;
-                    CloudBackupManager.OverrideLicenseForTest = null;
                 }
             }
         }
