@@ -5,7 +5,7 @@
  * table below; an unknown code gives an empty result, a missing key 401. Point the program at it
  * with the registry values JAN_YAHOO_API_URL = http://127.0.0.1:PORT/ShoppingWebService/V3/itemSearch
  * and JAN_LOOKUP_API_URL = http://127.0.0.1:PORT/ (HKCU\Software\ObtaFen\data).
- * Run: mono StubServers.exe jan:PORT
+ * Run: mono StubServers.exe jan=PORT
  */
 using System;
 using System.Collections.Specialized;
