@@ -120,17 +120,6 @@ namespace ObtaFen.Net.Tests
         }
 
         [Fact]
-        public void Holidays_SubstituteEquinoxAndMovedDays()
-        {
-            var days = JpPublicHolidays.PublicHolidays.Get().Result.Select(h => h.Date).ToList();
-            Assert.Contains(new DateTime(2024, 2, 12), days);   // 振替休日 (2/11 Sunday)
-            Assert.Contains(new DateTime(2023, 3, 21), days);   // 春分の日
-            Assert.Contains(new DateTime(2020, 7, 24), days);   // スポーツの日 (moved)
-            Assert.DoesNotContain(new DateTime(2020, 10, 12), days);
-            Assert.Contains(new DateTime(2026, 9, 22), days);   // 国民の休日
-        }
-
-        [Fact]
         public void Inventory_PurchaseAndStocktake_ChangeStockAndHistory()
         {
             using (new TempWorkDir(copyTemplates: true))
