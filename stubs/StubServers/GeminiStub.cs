@@ -14,47 +14,38 @@ using System.Linq;
 using System.Net;
 using System.Text;
 using System.Text.RegularExpressions;
-using System.Threading;
 using System.Web.Script.Serialization;
 
 namespace StubServers
 {
-    public sealed class GeminiStub
+    public sealed class GeminiStub : StubServer
     {
-        private readonly HttpListener _listener = new HttpListener();
         private readonly string _key;
 
-        public int Port { get; }
-        /// <summary>GEMINI_API_BASE_URL に設定する値</summary>
-        public string BaseUrl => "http://127.0.0.1:" + Port;
+        /// <summary>GEMINI_API_BASE_URL に設定する値（末尾に / なし）</summary>
+        public new string BaseUrl => "http://127.0.0.1:" + Port;
 
         /// <param name="apiKey">空なら空でないキーをすべて受け付ける</param>
-        public GeminiStub(int port, string apiKey = "")
+        public GeminiStub(int port, string apiKey = "") : base(port)
         {
-            Port = port; _key = apiKey ?? "";
-            _listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
+            _key = apiKey ?? "";
         }
+
+        public override string ServiceName => "gemini";
 
         /// <summary>待受を始め、本体に設定するURLを返す</summary>
         public string Start()
         {
-            _listener.Start();
-            new Thread(Loop) { IsBackground = true }.Start();
+            base.Start();
             return BaseUrl;
         }
 
-        private void Loop()
+        protected override void ReplyError(HttpListenerContext ctx, Exception ex)
         {
-            while (_listener.IsListening)
-            {
-                HttpListenerContext ctx;
-                try { ctx = _listener.GetContext(); } catch { break; }
-                try { Handle(ctx); }
-                catch (Exception ex) { Reply(ctx, 500, Error(500, ex.Message, "INTERNAL")); }
-            }
+            Reply(ctx, 500, Error(500, ex.Message, "INTERNAL"));
         }
 
-        private void Handle(HttpListenerContext ctx)
+        protected override void Handle(HttpListenerContext ctx)
         {
             var js = new JavaScriptSerializer { MaxJsonLength = int.MaxValue };
             string key = ctx.Request.QueryString["key"] ?? ctx.Request.Headers["x-goog-api-key"] ?? "";
@@ -104,21 +95,6 @@ namespace StubServers
         private static string Error(int code, string message, string status)
         {
             return new JavaScriptSerializer().Serialize(new { error = new { code, message, status } });
-        }
-
-        private static void Reply(HttpListenerContext ctx, int status, string json)
-        {
-            byte[] b = Encoding.UTF8.GetBytes(json);
-            ctx.Response.StatusCode = status;
-            ctx.Response.ContentType = "application/json; charset=utf-8";
-            ctx.Response.ContentLength64 = b.Length;
-            ctx.Response.OutputStream.Write(b, 0, b.Length);
-            ctx.Response.Close();
-        }
-
-        public void Stop()
-        {
-            try { _listener.Stop(); _listener.Close(); } catch { }
         }
     }
 }

@@ -10,50 +10,36 @@ using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Text;
-using System.Threading;
 
 namespace StubServers
 {
-    public class LineStub
+    public class LineStub : StubServer
     {
-        private readonly HttpListener _listener = new HttpListener();
-        public int Port { get; }
         /// <summary>受け付けるチャネルアクセストークン</summary>
         public string Token { get; set; } = "stub-line-token";
         /// <summary>受信したメッセージ（"パス 本文"）</summary>
         public List<string> Messages { get; } = new List<string>();
         /// <summary>受信の記録先（Program はコンソール）</summary>
         public Action<string> Log { get; set; }
-        public string BaseUrl => "http://127.0.0.1:" + Port;
+        /// <summary>LINE_API_BASE_URL に設定する値（末尾に / なし）</summary>
+        public new string BaseUrl => "http://127.0.0.1:" + Port;
 
-        public LineStub(int port) { Port = port; _listener.Prefixes.Add(BaseUrl + "/"); }
+        public LineStub(int port) : base(port) { }
+
+        public override string ServiceName => "line";
 
         public string Start()
         {
-            _listener.Start();
-            new Thread(Loop) { IsBackground = true }.Start();
+            base.Start();
             return BaseUrl;
         }
 
-        public void Stop() { try { _listener.Stop(); _listener.Close(); } catch { } }
-
-        private void Loop()
-        {
-            while (_listener.IsListening)
-            {
-                HttpListenerContext ctx;
-                try { ctx = _listener.GetContext(); } catch { return; }
-                try { Handle(ctx); } catch { }
-                finally { ctx.Response.Close(); }
-            }
-        }
-
-        private void Handle(HttpListenerContext ctx)
+        protected override void Handle(HttpListenerContext ctx)
         {
             string path = ctx.Request.Url.AbsolutePath;
             if (ctx.Request.HttpMethod == "GET" && path == "/stub/messages")
             {
-                lock (Messages) Reply(ctx, 200, "[" + string.Join(",", Messages.ConvertAll(Quote)) + "]");
+                lock (Messages) Reply(ctx, 200, "[" + string.Join(",", Messages.ConvertAll(m => "\"" + JsonEscape(m) + "\"")) + "]");
                 return;
             }
             if (ctx.Request.HttpMethod != "POST" || (path != "/v2/bot/message/push" && path != "/v2/bot/message/broadcast"))
@@ -75,20 +61,6 @@ namespace StubServers
             lock (Messages) Messages.Add(path + " " + body);
             Log?.Invoke("LINE " + path + " " + body);
             Reply(ctx, 200, "{}");
-        }
-
-        private static string Quote(string s)
-        {
-            return "\"" + s.Replace("\\", "\\\\").Replace("\"", "\\\"").Replace("\n", "\\n").Replace("\r", "\\r") + "\"";
-        }
-
-        private static void Reply(HttpListenerContext ctx, int status, string json)
-        {
-            byte[] b = Encoding.UTF8.GetBytes(json);
-            ctx.Response.StatusCode = status;
-            ctx.Response.ContentType = "application/json; charset=utf-8";
-            ctx.Response.ContentLength64 = b.Length;
-            ctx.Response.OutputStream.Write(b, 0, b.Length);
         }
     }
 }
