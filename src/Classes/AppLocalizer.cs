@@ -2362,6 +2362,239 @@ _dict = new Dictionary<string, string[]>(StringComparer.Ordinal)
 
     {"DB自動バックアップ中", new[] { "資料庫自動備份中", "数据库自动备份中", "Backing up DB..." }},
 
+    // 伝票パネル・日次締め・会計履歴・未収金・予約・アップデート・オーナー連携画面
+    {"担当", new[] { "負責", "负责", "Staff" }},
+
+    {"金額", new[] { "金額", "金额", "Amount" }},
+
+    {"■ 席", new[] { "■ 座位", "■ 座位", "■ Seat" }},
+
+    {"■ 人数", new[] { "■ 人數", "■ 人数", "■ Guests" }},
+
+    {"女性", new[] { "女性", "女性", "Female" }},
+
+    {"■ 来店", new[] { "■ 到店", "■ 到店", "■ Arrival" }},
+
+    {"■ お客様", new[] { "■ 顧客", "■ 顾客", "■ Guest" }},
+
+    {"お客様選択", new[] { "選擇顧客", "选择顾客", "Select Guest" }},
+
+    {"■ 指名", new[] { "■ 指名", "■ 点名", "■ Cast" }},
+
+    {"指名選択", new[] { "選擇指名", "选择点名", "Select Cast" }},
+
+    {"打刻", new[] { "開單", "开单", "Check In" }},
+
+    {"注文", new[] { "點單", "点单", "Order" }},
+
+    {"見積", new[] { "估價", "估价", "Estimate" }},
+
+    {"会計", new[] { "結帳", "结账", "Checkout" }},
+
+    {"このクーポンは適用済みです。", new[] { "此優惠券已套用。", "此优惠券已使用。", "This coupon is already applied." }},
+
+    {"営業が開始されていません。", new[] { "尚未開始營業。", "尚未开始营业。", "Business has not been opened." }},
+
+    {"席を選択してください。", new[] { "請選擇座位。", "请选择座位。", "Please select a seat." }},
+
+    {"指名キャスト選択", new[] { "選擇指名公關", "选择点名公关", "Select Requested Cast" }},
+
+    {"締め処理の確認", new[] { "日結確認", "日结确认", "Confirm Day-End Close" }},
+
+    {"カード等売上", new[] { "刷卡等營業額", "刷卡等营业额", "Card etc. Sales" }},
+
+    {"売上合計", new[] { "營業額合計", "营业额合计", "Total Sales" }},
+
+    {"削除伝票", new[] { "已刪除帳單", "已删除账单", "Deleted Slips" }},
+
+    {"オーナーへのメモ（日報に記載されます）", new[] { "給老闆的備註（記載於日報）", "给老板的备注（记入日报）", "Memo to Owner (shown in daily report)" }},
+
+    {"締める", new[] { "日結", "日结", "Close Day" }},
+
+    {"伝票No", new[] { "帳單編號", "账单编号", "Slip No." }},
+
+    {"来店", new[] { "到店", "到店", "Arrival" }},
+
+    {"席", new[] { "座位", "座位", "Seat" }},
+
+    {"お客様", new[] { "顧客", "顾客", "Guest" }},
+
+    {"支払", new[] { "付款", "付款", "Payment" }},
+
+    {"電話", new[] { "電話", "电话", "Phone" }},
+
+    {"会計履歴（過去の伝票・領収書の確認と再発行）", new[] { "結帳紀錄（查看及補發過去的帳單・收據）", "结账记录（查看及补打过去的账单・收据）", "Checkout History (view and reprint past slips / receipts)" }},
+
+    {"お買上票再発行", new[] { "補發購買單", "补打购买单", "Reprint Slip" }},
+
+    {"領収書再発行", new[] { "補發收據", "补打收据", "Reprint Receipt" }},
+
+    {"未収金（掛売・未精算伝票の入金消込）", new[] { "應收帳（賒帳・未結帳單的收款沖銷）", "应收账（赊账・未结账单的收款核销）", "Unpaid (record payment of credit / unsettled slips)" }},
+
+    {"支払方法", new[] { "付款方式", "付款方式", "Payment Method" }},
+
+    {"入金消込", new[] { "收款沖銷", "收款核销", "Record Payment" }},
+
+    {"入金を登録しました。\n領収書は会計履歴から発行できます。", new[] { "已登記收款。\n收據可從結帳紀錄開立。", "已登记收款。\n收据可从结账记录开具。", "Payment recorded.\nReceipts can be issued from History." }},
+
+    {"決定", new[] { "確定", "确定", "OK" }},
+
+    {"担当キャストを選択してください。", new[] { "請選擇負責公關。", "请选择负责公关。", "Please select a cast member." }},
+
+    {"■ 商品名", new[] { "■ 商品名稱", "■ 商品名称", "■ Item Name" }},
+
+    {"■ 金額", new[] { "■ 金額", "■ 金额", "■ Amount" }},
+
+    {"予約変更", new[] { "變更預約", "变更预约", "Change Booking" }},
+
+    {"お客様名を入力してください。", new[] { "請輸入顧客姓名。", "请输入顾客姓名。", "Please enter the guest name." }},
+
+    {"開始時刻を「19:00」の形式で入力してください。", new[] { "請以「19:00」格式輸入開始時間。", "请以「19:00」格式输入开始时间。", "Enter the start time as \"19:00\"." }},
+
+    {"終了時刻を「21:00」の形式で入力してください。", new[] { "請以「21:00」格式輸入結束時間。", "请以「21:00」格式输入结束时间。", "Enter the end time as \"21:00\"." }},
+
+    {"終了時刻", new[] { "結束時間", "结束时间", "End Time" }},
+
+    {"貸切", new[] { "包場", "包场", "Private" }},
+
+    {"キャスト選択", new[] { "選擇公關", "选择公关", "Select Cast" }},
+
+    {"ObtaFen.Net アップデート", new[] { "ObtaFen.Net 更新", "ObtaFen.Net 更新", "ObtaFen.Net Update" }},
+
+    {"⬆ アプリのアップデート", new[] { "⬆ 應用程式更新", "⬆ 应用程序更新", "⬆ App Update" }},
+
+    {"更新は閉店（CLOSE）後に行ってください。インストール前にDBの安全バックアップを自動作成します。", new[] { "請於打烊（CLOSE）後更新。安裝前會自動建立資料庫安全備份。", "请在打烊（CLOSE）后更新。安装前会自动创建数据库安全备份。", "Update after closing (CLOSE). A safety DB backup is made before installing." }},
+
+    {"1. 現在のバージョン・配信設定", new[] { "1. 目前版本・發布設定", "1. 当前版本・发布设置", "1. Current Version / Update Source" }},
+
+    {"配信URL（latest.json）", new[] { "發布URL（latest.json）", "发布URL（latest.json）", "Update URL (latest.json)" }},
+
+    {"起動時に新しいバージョンを自動で確認する", new[] { "啟動時自動檢查新版本", "启动时自动检查新版本", "Check for new versions at startup" }},
+
+    {"配信設定を保存", new[] { "儲存發布設定", "保存发布设置", "Save Update Settings" }},
+
+    {"2. 更新の確認・インストール", new[] { "2. 檢查更新・安裝", "2. 检查更新・安装", "2. Check / Install Update" }},
+
+    {"更新を確認", new[] { "檢查更新", "检查更新", "Check for Update" }},
+
+    {"「更新を確認」を押すと配信サーバーへ最新バージョンを照会します。", new[] { "按下「檢查更新」即向發布伺服器查詢最新版本。", "点击「检查更新」即向发布服务器查询最新版本。", "Press \"Check for Update\" to ask the server for the latest version." }},
+
+    {"ダウンロードしてインストール", new[] { "下載並安裝", "下载并安装", "Download and Install" }},
+
+    {"USB等のインストーラーから手動更新", new[] { "從USB等安裝程式手動更新", "从USB等安装程序手动更新", "Update from Installer (USB etc.)" }},
+
+    {"アップデートの配信設定を保存しました。", new[] { "已儲存更新發布設定。", "已保存更新发布设置。", "Update settings saved." }},
+
+    {"配信サーバーへ照会しています...", new[] { "正在查詢發布伺服器...", "正在查询发布服务器...", "Contacting update server..." }},
+
+    {"インストーラーをダウンロードしています...", new[] { "正在下載安裝程式...", "正在下载安装程序...", "Downloading installer..." }},
+
+    {"ダウンロード失敗", new[] { "下載失敗", "下载失败", "Download failed" }},
+
+    {"インストーラーを選択", new[] { "選擇安裝程式", "选择安装程序", "Select Installer" }},
+
+    {"営業中（未精算の伝票があります）のため更新できません。\n閉店（CLOSE）処理の後に更新してください。", new[] { "營業中（尚有未結帳單），無法更新。\n請於打烊（CLOSE）後再更新。", "营业中（尚有未结账单），无法更新。\n请在打烊（CLOSE）后再更新。", "Cannot update while open (unsettled slips remain).\nUpdate after closing (CLOSE)." }},
+
+    {"更新前の安全バックアップを作成しています...", new[] { "正在建立更新前的安全備份...", "正在创建更新前的安全备份...", "Making safety backup..." }},
+
+    {"インストーラーを起動しました。アプリを終了します。\n更新完了後に自動で再起動します。", new[] { "已啟動安裝程式，應用程式即將關閉。\n更新完成後會自動重新啟動。", "已启动安装程序，应用程序即将关闭。\n更新完成后会自动重新启动。", "Installer started. The app will now exit.\nIt restarts after the update." }},
+
+    {"オーナー連携・LINE（日報・月次パック・公式LINE配信）", new[] { "老闆連動・LINE（日報・月報包・官方LINE推播）", "老板联动・LINE（日报・月报包・官方LINE推送）", "Owner Link / LINE (Daily Report, Monthly Pack, Official LINE)" }},
+
+    {"日報・月次PLサマリー／メール／公式LINE配信　保存先フォルダ・LINE・Slack・メールへ共有します", new[] { "日報・月度損益摘要／郵件／官方LINE推播　分享至儲存資料夾・LINE・Slack・郵件", "日报・月度损益摘要／邮件／官方LINE推送　分享到保存文件夹・LINE・Slack・邮件", "Daily report, monthly P&L / mail / official LINE - shared to folder, LINE, Slack, mail" }},
+
+    {"✕ 閉じる", new[] { "✕ 關閉", "✕ 关闭", "✕ Close" }},
+
+    {"連携設定", new[] { "連動設定", "联动设置", "Link Settings" }},
+
+    {"保存先フォルダ", new[] { "儲存資料夾", "保存文件夹", "Save Folder" }},
+
+    {"参照…", new[] { "瀏覽…", "浏览…", "Browse…" }},
+
+    {"自動（クラウド）", new[] { "自動（雲端）", "自动（云端）", "Auto (Cloud)" }},
+
+    {"締め（CLOSE）時に日報を自動で保存・送信する", new[] { "日結（CLOSE）時自動儲存・傳送日報", "日结（CLOSE）时自动保存・发送日报", "Save and send the daily report at CLOSE" }},
+
+    {"LINE（オーナー通知・公式LINE配信）", new[] { "LINE（老闆通知・官方LINE推播）", "LINE（老板通知・官方LINE推送）", "LINE (Owner Notice / Official LINE)" }},
+
+    {"日報をオーナーLINEへ送信する", new[] { "傳送日報至老闆LINE", "发送日报到老板LINE", "Send daily report to owner's LINE" }},
+
+    {"公式LINE テキスト一斉配信を許可する", new[] { "允許官方LINE文字群發", "允许官方LINE文字群发", "Allow official LINE broadcasts" }},
+
+    {"営業中速報", new[] { "營業中快報", "营业中快报", "Live Report" }},
+
+    {"OFF（手動送信のみ）", new[] { "OFF（僅手動傳送）", "OFF（仅手动发送）", "OFF (manual only)" }},
+
+    {"1時間ごとに自動送信", new[] { "每1小時自動傳送", "每1小时自动发送", "Send every hour" }},
+
+    {"2時間ごとに自動送信", new[] { "每2小時自動傳送", "每2小时自动发送", "Send every 2 hours" }},
+
+    {"アクセストークン", new[] { "存取權杖", "访问令牌", "Access Token" }},
+
+    {"送信先ID", new[] { "收件者ID", "接收方ID", "Recipient ID" }},
+
+    {"LINEテスト送信", new[] { "LINE測試傳送", "LINE测试发送", "LINE Test" }},
+
+    {"日報をSlackへ送信する", new[] { "傳送日報至Slack", "发送日报到Slack", "Send daily report to Slack" }},
+
+    {"Slackテスト送信", new[] { "Slack測試傳送", "Slack测试发送", "Slack Test" }},
+
+    {"メール（SMTP）", new[] { "郵件（SMTP）", "邮件（SMTP）", "Mail (SMTP)" }},
+
+    {"日報をメールで送信する", new[] { "以郵件傳送日報", "通过邮件发送日报", "Send daily report by mail" }},
+
+    {"SSL/TLS を使う", new[] { "使用 SSL/TLS", "使用 SSL/TLS", "Use SSL/TLS" }},
+
+    {"SMTPサーバー", new[] { "SMTP伺服器", "SMTP服务器", "SMTP Server" }},
+
+    {"ポート", new[] { "連接埠", "端口", "Port" }},
+
+    {"ユーザー", new[] { "使用者", "用户", "User" }},
+
+    {"パスワード", new[] { "密碼", "密码", "Password" }},
+
+    {"差出人", new[] { "寄件者", "发件人", "From" }},
+
+    {"宛先", new[] { "收件者", "收件人", "To" }},
+
+    {"メールテスト送信", new[] { "郵件測試傳送", "邮件测试发送", "Mail Test" }},
+
+    {"※ 宛先は「,」「;」区切りで複数指定できます。トークン・パスワードは暗号化して保存します。\n※ テスト送信は保存前の入力内容で行います。オフライン時は送信できません。", new[] { "※ 收件者可用「,」「;」分隔指定多位。權杖・密碼會加密儲存。\n※ 測試傳送使用儲存前的輸入內容。離線時無法傳送。", "※ 收件人可用「,」「;」分隔指定多个。令牌・密码会加密保存。\n※ 测试发送使用保存前的输入内容。离线时无法发送。", "※ Separate several recipients with \",\" or \";\". Tokens and passwords are stored encrypted.\n※ Tests use the unsaved input. Nothing is sent while offline." }},
+
+    {"設定を保存", new[] { "儲存設定", "保存设置", "Save Settings" }},
+
+    {"オーナー連携設定を保存しました。", new[] { "已儲存老闆連動設定。", "已保存老板联动设置。", "Owner link settings saved." }},
+
+    {"日報", new[] { "日報", "日报", "Daily Report" }},
+
+    {"店長メモ", new[] { "店長備註", "店长备注", "Manager Memo" }},
+
+    {"日報を作成（プレビュー）", new[] { "製作日報（預覽）", "生成日报（预览）", "Create Daily Report (Preview)" }},
+
+    {"保存・送信", new[] { "儲存・傳送", "保存・发送", "Save / Send" }},
+
+    {"月次パック", new[] { "月報包", "月报包", "Monthly Pack" }},
+
+    {"作成後にzipをメールで送信する", new[] { "製作後以郵件傳送zip", "生成后通过邮件发送zip", "Mail the zip after creating" }},
+
+    {"オーナー月次パックを作成", new[] { "製作老闆月報包", "生成老板月报包", "Create Owner Monthly Pack" }},
+
+    {"経営サマリー・税理士提出用7シート・系列店集計・出勤簿・会計仕訳CSV（弥生/freee/MF）を1フォルダにまとめ、zipを作成します。", new[] { "將經營摘要・稅務師用7張工作表・分店彙總・出勤簿・會計分錄CSV（弥生/freee/MF）整理至1個資料夾並製作zip。", "将经营摘要・税务师用7张工作表・分店汇总・出勤簿・会计分录CSV（弥生/freee/MF）整理到1个文件夹并生成zip。", "Puts the business summary, 7 tax sheets, group totals, attendance and journal CSV (Yayoi/freee/MF) in one folder and zips it." }},
+
+    {"公式LINE配信", new[] { "官方LINE推播", "官方LINE推送", "Official LINE" }},
+
+    {"公式LINEの友だち全員へテキストを一斉配信します（連携設定で一斉配信を許可してください）。", new[] { "向官方LINE所有好友群發文字（請在連動設定中允許群發）。", "向官方LINE所有好友群发文字（请在联动设置中允许群发）。", "Sends a text to all official LINE friends (allow broadcasts in Link Settings)." }},
+
+    {"下書きを作成（キャンペーン反映）", new[] { "製作草稿（套用活動）", "生成草稿（套用活动）", "Create Draft (with Campaigns)" }},
+
+    {"公式LINEで一斉配信", new[] { "以官方LINE群發", "通过官方LINE群发", "Broadcast on Official LINE" }},
+
+    {"対象月のデータがありません。", new[] { "該月份沒有資料。", "该月份没有数据。", "No data for this month." }},
+
+    {"公式LINEの友だち全員へ配信します。よろしいですか？", new[] { "確定要推播給官方LINE所有好友嗎？", "确定要推送给官方LINE所有好友吗？", "Send to all official LINE friends?" }},
+
+    {"公式LINEで一斉配信しました。", new[] { "已透過官方LINE群發。", "已通过官方LINE群发。", "Broadcast sent on official LINE." }},
+
 };
 
         #endregion
