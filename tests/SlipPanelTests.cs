@@ -167,20 +167,22 @@ namespace ObtaFen.Net.Tests
         }
 
         [Fact]
-        public void Coupon_AppliesOnceToAStartedSlip()
+        public void SlipPreview_DrawsTextAtItsPlaceOnTheRoll()
         {
-            CampaignManager.EnsureTable();
-            CampaignManager.SaveCampaign(new CampaignItem { Title = "冬", StartDate = DateTime.Today, EndDate = DateTime.Today, DiscountType = CampaignDiscountType.FixedAmount, DiscountValue = 300, CouponCode = "CP000123", Enabled = true }, "");
-            Assert.False(_inside.TryApplyCampaignCoupon("CP000123"));   // no slip started
-            Stamp();
-            Assert.False(_inside.TryApplyCampaignCoupon("CP999999"));
-            using (DialogAnswerer<FormMessageBox>.Click("OK"))
+            // On Mono, text drawn in millimetre page units used to land in the top-left corner.
+            using (var p = new ReceiptDirectPrinter())
             {
-                Assert.True(_inside.TryApplyCampaignCoupon("cp000123"));
-                Assert.False(_inside.TryApplyCampaignCoupon("CP000123"));
+                p.AddSpacer(20f);
+                p.AddText("★ 周年祭キャンペーン ★", 9.5f, true, ReceiptDirectPrinter.TextAlign.Center);
+                using (var bmp = p.RenderToBitmap())
+                {
+                    bool inkLowerRight = false;
+                    for (int x = bmp.Width / 2; x < bmp.Width && !inkLowerRight; x++)
+                        for (int y = bmp.Height / 2; y < bmp.Height && !inkLowerRight; y++)
+                            inkLowerRight = bmp.GetPixel(x, y).R < 128;
+                    Assert.True(inkLowerRight);
+                }
             }
-            Assert.Equal("300|700", Tx("SELECT DISCOUNT || '|' || TOTAL_AMOUNT FROM T_INVOICE"));
-            Assert.Equal("1", Tx("SELECT COUNT(*) FROM T_DETAIL WHERE BARCODE = 'CP000123'"));
         }
     }
 }

@@ -22,7 +22,7 @@ namespace ObtaFen.Net.Classes
     /// <summary>キャンペーン・割引クーポン（M_CAMPAIGN）の登録・取得・削除、クーポンコード採番とバーコード生成。</summary>
     public static class CampaignManager
     {
-        private const string CouponPrefix = "CP";
+        public const string CouponPrefix = "CP";
         private const string DateFormat = "yyyy-MM-dd";
 
         /// <summary>M_CAMPAIGN が無ければ作る（マスターDBファイルが無い場合は何もしない）</summary>

@@ -520,6 +520,9 @@ namespace ObtaFen.Net.Classes
             {
                 _couponScanBuf.Append(e.KeyChar);
             }
+            // Once the buffer holds the coupon prefix, the keys of the scan stay out of the focused
+            // control.
+            e.Handled = _couponScanBuf.ToString().StartsWith(CampaignManager.CouponPrefix, StringComparison.OrdinalIgnoreCase);
         }
 
         /// <summary>

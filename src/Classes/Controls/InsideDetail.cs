@@ -365,8 +365,8 @@ namespace ObtaFen.Net.Classes.Controls
         {
             if (!IsStarted || string.IsNullOrWhiteSpace(rawCode)) return false;
             string code = rawCode.Trim();
-            DateTime date = string.IsNullOrEmpty(CommonProperties.CurrentDate) ? DateTime.Today : CommonProperties.CurrentDate.ToDateTime();
-            CampaignItem campaign = CampaignManager.GetActiveCampaigns(date, "")
+            // お買上票と同じ日付（DateTime.Today）で有効なキャンペーンを探す
+            CampaignItem campaign = CampaignManager.GetActiveCampaigns(DateTime.Today, "")
                 .FirstOrDefault(c => c.IsCoupon && string.Equals((c.CouponCode ?? string.Empty).Trim(), code, StringComparison.OrdinalIgnoreCase));
             if (campaign == null) return false;
 
@@ -387,8 +387,6 @@ namespace ObtaFen.Net.Classes.Controls
             bool ok = DataAccess.ExecuteTransaction((conn, tx) =>
             {
                 InsertDetail(conn, tx, inv, CouponCategoryId, 1, 0, "クーポン割引（" + campaign.Title + "）", campaign.CouponCode, -amount, 1, -amount, 0, string.Empty);
-                DataAccess.ExecuteInTransaction(conn, tx, "UPDATE T_INVOICE SET DISCOUNT = DISCOUNT + @AMOUNT WHERE INVOICE_ID = @INVOICE_ID",
-                    new List<SQLiteParameter> { DataAccess.CreateParameter("@AMOUNT", amount), DataAccess.CreateParameter("@INVOICE_ID", inv) });
                 UpdateInvoiceTotal(conn, tx, inv);
             }, CommonProperties.CurrentDatabase);
             if (!ok) return false;
@@ -858,13 +856,14 @@ namespace ObtaFen.Net.Classes.Controls
         }
 
         /// <summary>
-        /// T_INVOICE.TOTAL_AMOUNT を明細から再計算（MobileLinkServer と同じ）
+        /// T_INVOICE.TOTAL_AMOUNT を明細から再計算（MobileLinkServer と同じ）し、
+        /// DISCOUNT を残っているクーポン割引行（削除・サービス以外）の合計にする
         /// </summary>
         private static void UpdateInvoiceTotal(SQLiteConnection conn, SQLiteTransaction tx, string inv)
         {
             long.TryParse(DataAccess.SelectOneInTransaction(conn, tx, "SELECT IFNULL(SUM(TOTAL_AMOUNT), 0) FROM T_DETAIL WHERE INVOICE_ID = @INV AND CATEGORY_ID <> -1 AND DELETE_FLG = 0 AND SERVICE_FLG = 0", new List<SQLiteParameter> { DataAccess.CreateParameter("@INV", inv) }), out long total);
-            DataAccess.ExecuteInTransaction(conn, tx, "UPDATE T_INVOICE SET TOTAL_AMOUNT = @TOT, UPDATE_TIME = @UPD WHERE INVOICE_ID = @INV",
-                new List<SQLiteParameter> { DataAccess.CreateParameter("@TOT", total), DataAccess.CreateParameter("@UPD", DateTime.Now), DataAccess.CreateParameter("@INV", inv) });
+            DataAccess.ExecuteInTransaction(conn, tx, "UPDATE T_INVOICE SET TOTAL_AMOUNT = @TOT, DISCOUNT = (SELECT -IFNULL(SUM(TOTAL_AMOUNT), 0) FROM T_DETAIL WHERE INVOICE_ID = @INV AND CATEGORY_ID = @COUPON AND DELETE_FLG = 0 AND SERVICE_FLG = 0), UPDATE_TIME = @UPD WHERE INVOICE_ID = @INV",
+                new List<SQLiteParameter> { DataAccess.CreateParameter("@TOT", total), DataAccess.CreateParameter("@COUPON", CouponCategoryId), DataAccess.CreateParameter("@UPD", DateTime.Now), DataAccess.CreateParameter("@INV", inv) });
         }
         #endregion
     }
