@@ -29,7 +29,7 @@ namespace ObtaFen.Net.Tests
             const string data = @"HKEY_CURRENT_USER\Software\ObtaFen\data";
             var saved = SmartOcrManager.LoadSettings();
             using (new TempWorkDir(copyTemplates: true))
-            using (var stub = new StubServers.JanLookupStub(null).Start())
+            using (var stub = new StubServers.JanLookupStub().Start())
             {
                 try
                 {

@@ -8,7 +8,7 @@ using System;
 namespace ObtaFen.Net.Classes
 {
     /// <summary>キャンペーン・割引クーポン（M_CAMPAIGN 1行分）</summary>
-    public partial class CampaignItem
+    public class CampaignItem
     {
         public int CampaignId { get; set; }
         public string Title { get; set; } = string.Empty;
@@ -29,6 +29,12 @@ namespace ObtaFen.Net.Classes
 
         /// <summary>割引内容（日本語）。例：1,000円引き／10%引き</summary>
         public string GetDiscountLabelJa() => GetDiscountLabel(AppLanguage.Ja);
+
+        /// <summary>割引内容（現在の表示言語）</summary>
+        public string GetDiscountLabelLocalized() => GetDiscountLabel(AppLocalizer.CurrentLanguage);
+
+        /// <summary>状態（停止／終了／募集中／未開始）を現在の表示言語で返す。</summary>
+        public string GetStatusLabelLocalized(DateTime today) => GetStatusLabel(AppLocalizer.CurrentLanguage, today);
 
         /// <summary>状態ラベル。一覧の色分け（FormCampaign）と同じ順に判定する。</summary>
         internal string GetStatusLabel(AppLanguage lang, DateTime today)

@@ -30,11 +30,6 @@ namespace ObtaFen.Net.Classes
         /// <summary>スタッフQR文字列の先頭</summary>
         public const string StaffQrPrefix = "MPNSTAFF|v1|";
 
-        /// <summary>テスト用: true の間はレジストリを読み書きしない</summary>
-        public static bool DisableRegistryForTest { get; set; } = false;
-        /// <summary>テスト用: 空でなければ ResolveGroupDirectory がこのフォルダを返す</summary>
-        public static string CustomGroupDirForTest { get; set; } = string.Empty;
-
         private const string RegPath = @"Software\ObtaFen\data";
 
         #region 設定・フォルダ
@@ -42,11 +37,6 @@ namespace ObtaFen.Net.Classes
         public static GroupSyncSettings LoadSettings()
         {
             GroupSyncSettings st = new GroupSyncSettings();
-            if (DisableRegistryForTest)
-            {
-                if (!string.IsNullOrEmpty(CustomGroupDirForTest)) st.GroupDir = CustomGroupDirForTest;
-                return st;
-            }
             try
             {
                 using (RegistryKey rk = Registry.CurrentUser.OpenSubKey(RegPath, false))
@@ -65,7 +55,7 @@ namespace ObtaFen.Net.Classes
 
         public static void SaveSettings(GroupSyncSettings s)
         {
-            if (s == null || DisableRegistryForTest) return;
+            if (s == null) return;
             try
             {
                 using (RegistryKey rk = Registry.CurrentUser.CreateSubKey(RegPath))
@@ -104,7 +94,6 @@ namespace ObtaFen.Net.Classes
         /// </summary>
         public static string ResolveGroupDirectory(string configuredDir)
         {
-            if (!string.IsNullOrEmpty(CustomGroupDirForTest)) return CustomGroupDirForTest;
             string raw = !string.IsNullOrWhiteSpace(configuredDir)
                 ? configuredDir.Trim()
                 : (LoadSettings().GroupDir ?? AutoCloudToken).Trim();
@@ -119,7 +108,7 @@ namespace ObtaFen.Net.Classes
             try
             {
                 string id = Convert.ToString(CommonProperties.ShopID);
-                if (string.IsNullOrWhiteSpace(id) && !DisableRegistryForTest) id = Convert.ToString(Functions.GetRegistry("SHOP_ID"));
+                if (string.IsNullOrWhiteSpace(id)) id = Convert.ToString(Functions.GetRegistry("SHOP_ID"));
                 if (string.IsNullOrWhiteSpace(id))
                     id = DataAccess.SelectOne("SELECT ID FROM M_SHOP ORDER BY ID LIMIT 1", string.IsNullOrEmpty(masterDb) ? CommonProperties.MasterDatabase : masterDb);
                 return (id ?? string.Empty).Trim();

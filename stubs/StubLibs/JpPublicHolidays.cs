@@ -38,7 +38,7 @@ namespace JpPublicHolidays
 		/// <summary>
 		/// 1年分の祝日・休日を日付順で返す
 		/// </summary>
-		public static List<Holiday> ForYear(int y)
+		private static List<Holiday> ForYear(int y)
 		{
 			var days = new SortedDictionary<DateTime, string>();
 			Action<int, int, string> add = (m, d, name) => days[new DateTime(y, m, d)] = name;

@@ -1,7 +1,10 @@
-// 暗号化クラウドバックアップ・サーバーのスタンドイン（CloudBackupManager の /api/v1/backups）。
-// PUT で .mpbak を受け取り（MPBK で始まる本体のみ）、ライセンストークン（X-MPN-License-Token）ごとの
-// フォルダに保存して最新10件だけ残す。GET で一覧（fileName / sizeBytes / uploadedAt）と本体を返す。
-// トークンが無い要求は 401。アプリ側はレジストリ CLOUD_BACKUP_ENDPOINT かクラウド画面の接続先URLで BaseUrl を指定する。
+/*
+ * Stand-in for the encrypted cloud backup server (CloudBackupManager's /api/v1/backups). PUT takes
+ * a .mpbak (only a body starting with MPBK) and keeps it in a folder per licence token
+ * (X-MPN-License-Token), only the newest 10; GET returns the list (fileName / sizeBytes /
+ * uploadedAt) and the files. A request without a token gets 401. The program is pointed at
+ * BaseUrl by the registry value CLOUD_BACKUP_ENDPOINT or the endpoint box of the cloud screen.
+ */
 using System;
 using System.IO;
 using System.Linq;
@@ -23,8 +26,6 @@ namespace StubServers
         {
             _root = Path.GetFullPath(dir ?? Path.Combine(Path.GetTempPath(), "ObtaFenCloudStub"));
         }
-
-        public override string ServiceName => "cloud";
 
         protected override void Handle(HttpListenerContext ctx)
         {

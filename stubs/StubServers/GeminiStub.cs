@@ -31,8 +31,6 @@ namespace StubServers
             _key = apiKey ?? "";
         }
 
-        public override string ServiceName => "gemini";
-
         /// <summary>待受を始め、本体に設定するURLを返す</summary>
         public string Start()
         {

@@ -27,11 +27,6 @@ namespace StubServers
 			new[] { "4900000001044", "サンプル スパークリングワイン 750ml", "サンプルワイナリー", "ワイン", "750ml", "12" },
 		};
 
-		/// <summary>dir is not used (Program passes the optional folder argument to every service).</summary>
-		public JanLookupStub(string dir) { }
-
-		public override string ServiceName => "jan";
-
 		protected override void Handle(HttpListenerContext ctx)
 		{
 			NameValueCollection q = ctx.Request.QueryString;

@@ -1,9 +1,9 @@
 /*
- * LINE Messaging API のスタンドイン（127.0.0.1）。
- * POST /v2/bot/message/push（"to" 必須）と /v2/bot/message/broadcast に 200 {} を返す。
- * Authorization: Bearer <Token> が一致しなければ 401。受けた本文は Messages に残り、
- * GET /stub/messages で JSON 配列として読める。
- * 本体の向け先はレジストリ HKCU\Software\ObtaFen\data の LINE_API_BASE_URL（例 http://127.0.0.1:18601）。
+ * Stand-in for the LINE Messaging API (127.0.0.1). POST /v2/bot/message/push ("to" required) and
+ * /v2/bot/message/broadcast answer 200 {}; without a matching Authorization: Bearer <Token>, 401.
+ * The bodies received are kept in Messages and read as a JSON array at GET /stub/messages. The
+ * program is pointed at it by the registry value LINE_API_BASE_URL in HKCU\Software\ObtaFen\data
+ * (e.g. http://127.0.0.1:18601).
  */
 using System;
 using System.Collections.Generic;
@@ -25,8 +25,6 @@ namespace StubServers
         public new string BaseUrl => "http://127.0.0.1:" + Port;
 
         public LineStub(int port) : base(port) { }
-
-        public override string ServiceName => "line";
 
         public string Start()
         {

@@ -1,15 +1,15 @@
 /*
- * スタンドイン・サーバー群の起動プログラム（127.0.0.1 のみで待ち受け）。
- * 使い方: mono StubServers.exe <サービス名>[=ポート] ...
- *   line=18601       LINE Messaging API（push / broadcast）
- *   slackhook=18602  Slack Incoming Webhook
- *   smtp=18625       SMTP 受信
- *   slackapi=18603   Slack Web API（写真取込。./slack/<チャンネルID>/ の画像、トークンは環境変数 SLACK_BOT_TOKEN）
- *   gemini=18604     Gemini generateContent（画像を tesseract で読んで返す）
- *   update=18701     アップデート配信（latest.json とインストーラー、./updates フォルダ）
- *   cloud=18702      暗号化クラウドバックアップ（/api/v1/backups）
- *   jan=18703        JAN 商品検索（Yahoo!ショッピング / JANCODE LOOKUP）
- * Ctrl+C で終了。
+ * Starts the stand-in servers (listening on 127.0.0.1 only).
+ * Usage: mono StubServers.exe <service>[=port] ...
+ *   line=18601       LINE Messaging API (push / broadcast)
+ *   slackhook=18602  Slack incoming webhook
+ *   smtp=18625       SMTP receiver
+ *   slackapi=18603   Slack Web API (photo import; images in ./slack/<channel ID>/, token from SLACK_BOT_TOKEN)
+ *   gemini=18604     Gemini generateContent (reads the image with tesseract)
+ *   update=18701     update server (latest.json and the installer, ./updates folder)
+ *   cloud=18702      encrypted cloud backup (/api/v1/backups)
+ *   jan=18703        JAN lookup (Yahoo! Shopping / JANCODE LOOKUP)
+ * Ctrl+C ends it.
  */
 using System;
 using System.Threading;
@@ -33,7 +33,7 @@ namespace StubServers
                     case "gemini": Console.WriteLine("Gemini: " + new GeminiStub(port > 0 ? port : 18604).Start()); break;
                     case "update": Console.WriteLine("Update: " + ((UpdateStub)new UpdateStub(null).Start(port > 0 ? port : 18701)).ManifestUrl); break;
                     case "cloud": Console.WriteLine("Cloud backup: " + new CloudBackupStub(null).Start(port > 0 ? port : 18702).BaseUrl); break;
-                    case "jan": Console.WriteLine("JAN lookup: " + new JanLookupStub(null).Start(port > 0 ? port : 18703).BaseUrl); break;
+                    case "jan": Console.WriteLine("JAN lookup: " + new JanLookupStub().Start(port > 0 ? port : 18703).BaseUrl); break;
                     default: Console.Error.WriteLine("不明なサービス: " + p[0]); break;
                 }
             }

@@ -1,8 +1,8 @@
 /*
- * Slack Incoming Webhook のスタンドイン（127.0.0.1）。
- * POST /services/... に {"text":...} があれば 200 "ok"、無ければ 400 "no_text"。
- * 受けた本文は Messages に残り、GET /stub/messages で JSON 配列として読める。
- * 本体の SlackWebhookUrl に http://127.0.0.1:18602/services/T000/B000/XXXX のように設定する。
+ * Stand-in for a Slack incoming webhook (127.0.0.1). POST /services/... answers 200 "ok" when the
+ * body has {"text":...}, else 400 "no_text". The bodies received are kept in Messages and read as
+ * a JSON array at GET /stub/messages. Set the program's SlackWebhookUrl to e.g.
+ * http://127.0.0.1:18602/services/T000/B000/XXXX.
  */
 using System;
 using System.Collections.Generic;
@@ -23,8 +23,6 @@ namespace StubServers
         public string WebhookUrl => BaseUrl + "/services/T000/B000/stubwebhook";
 
         public SlackWebhookStub(int port) : base(port) { }
-
-        public override string ServiceName => "slackhook";
 
         public string Start()
         {

@@ -1,7 +1,7 @@
 /*
- * SMTP 受信のスタンドイン（127.0.0.1、平文のみ・STARTTLS なし）。
- * EHLO/HELO, AUTH LOGIN/PLAIN（どの資格情報も受理）, MAIL, RCPT, DATA, RSET, NOOP, QUIT に応答し、
- * 受けたメールを Messages に残す（本体の送信設定は SSL を OFF にする）。
+ * Stand-in for an SMTP receiver (127.0.0.1, plain text only, no STARTTLS). It answers EHLO/HELO,
+ * AUTH LOGIN/PLAIN (any credentials accepted), MAIL, RCPT, DATA, RSET, NOOP and QUIT, and keeps
+ * the mails received in Messages (turn SSL off in the program's mail settings).
  */
 using System;
 using System.Collections.Generic;

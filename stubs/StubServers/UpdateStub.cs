@@ -1,13 +1,14 @@
-// アップデート配信サーバー（latest.json とインストーラー）のスタンドイン。
-// フォルダ内の ObtaFenNet_Setup_v<版>.exe のうち最も新しい版を latest.json として配信し、
-// ファイル本体も配信する（sha256・fileSizeBytes は実ファイルから計算）。
-// アプリ側はレジストリ UPDATE_MANIFEST_URL を <BaseUrl>updates/latest.json に向ける。
+/*
+ * Stand-in for the update server (latest.json and the installer). It serves the newest
+ * ObtaFenNet_Setup_v<version>.exe in its folder as latest.json, with sha256 and fileSizeBytes of
+ * the real file, and the file itself; an empty folder gets 404 (no update). The program is pointed
+ * at it by the registry value UPDATE_MANIFEST_URL = <BaseUrl>updates/latest.json.
+ */
 using System;
 using System.IO;
 using System.Linq;
 using System.Net;
 using System.Security.Cryptography;
-using System.Text;
 
 namespace StubServers
 {
@@ -16,13 +17,11 @@ namespace StubServers
         private const string Prefix = "ObtaFenNet_Setup_v";
         private readonly string _dir;
 
-        /// <summary>dir 省略時は ./updates。インストーラーが無ければ試験用のダミー（v9.9.9）を置く。</summary>
+        /// <summary>dir 省略時は ./updates。</summary>
         public UpdateStub(string dir)
         {
             _dir = Path.GetFullPath(dir ?? "updates");
         }
-
-        public override string ServiceName => "update";
 
         public string ManifestUrl => BaseUrl + "updates/latest.json";
 
@@ -54,11 +53,7 @@ namespace StubServers
 
         private string FindLatest()
         {
-            if (!Directory.Exists(_dir) || Directory.GetFiles(_dir, Prefix + "*.exe").Length == 0)
-            {
-                Directory.CreateDirectory(_dir);
-                File.WriteAllText(Path.Combine(_dir, Prefix + "9.9.9.exe"), "dummy installer (stand-in)\n", Encoding.ASCII);
-            }
+            if (!Directory.Exists(_dir)) return null;
             return Directory.GetFiles(_dir, Prefix + "*.exe")
                 .OrderByDescending(f => ParseVersion(VersionOf(f)))
                 .FirstOrDefault();
