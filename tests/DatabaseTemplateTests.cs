@@ -37,7 +37,7 @@ namespace ObtaFen.Net.Tests
                 ItemMasterMigration.EnsureMigrated();
                 BusinessDayHelper.EnsureTransactionDbFile("202501.db");
                 foreach (var t in new[] { "T_INVOICE", "T_DETAIL", "T_ATTENDANCE_RECORD" })
-                    Assert.True(DataAccess.Exists("SELECT 1 FROM sqlite_master WHERE name = '" + t + "'", "202501.db"), t);
+                    Assert.True(DataAccess.Exists("SELECT 1 FROM sqlite_master WHERE name = @N", [DataAccess.CreateParameter("@N", t)], "202501.db"), t);
                 // The migration added its columns (a failed query would give "").
                 Assert.Equal("0", One("SELECT COUNT(NOMINATION_STAFF_ID) + COUNT(CAST_STAFF_ID) FROM T_INVOICE, T_DETAIL", "202501.db"));
 

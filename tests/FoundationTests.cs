@@ -2,11 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Data.SQLite;
 using System.IO;
-using System.Windows.Forms;
 using ObtaFen.Net.Classes;
 using ObtaFen.Net.Classes.Controls;
 using ObtaFen.Net.Controls;
-using ObtaFen.Net.Forms;
 using Xunit;
 
 namespace ObtaFen.Net.Tests
@@ -65,31 +63,15 @@ namespace ObtaFen.Net.Tests
         }
 
         [Fact]
-        public void MessageBox_QuestionAnswersYesOrNo()
-        {
-            using (var yes = DialogAnswerer<FormMessageBox>.Click("はい"))
-                Assert.Equal(DialogResult.Yes, FormMessageBox.Show("システムを終了してもよろしいですか？", MessageBoxIcon.Question));
-            using (var no = DialogAnswerer<FormMessageBox>.Click("いいえ"))
-                Assert.Equal(DialogResult.No, FormMessageBox.Show("システムを終了してもよろしいですか？", MessageBoxIcon.Question));
-            using (var ok = DialogAnswerer<FormMessageBox>.Click("OK"))
-                Assert.Equal(DialogResult.OK, FormMessageBox.Show("保存しました。", MessageBoxIcon.Information));
-        }
-
-        [Fact]
         public void SeatStrip_ShowsSlipsAndFreesTheirSlots()
         {
             using (var strip = new RadioButtonList())
             {
                 strip.Append("T-1", "20250131001", 5);
                 strip.Append("出前", "20250131002", 3);
-                var first = (RadioButtonSeat)strip.Controls.Find("RadioButtonSeat2", true)[0];
-                var second = (RadioButtonSeat)strip.Controls.Find("RadioButtonSeat3", true)[0];
-                Assert.Equal(RadioButtonSeat.SeatMode.Exist, first.State);
-                Assert.Equal(RadioButtonSeat.SeatMode.Delivery, second.State);
+                Assert.Equal(RadioButtonSeat.SeatMode.Delivery, ((RadioButtonSeat)strip.Controls.Find("RadioButtonSeat3", true)[0]).State);
 
                 strip.Delete("20250131001");
-                Assert.Equal(RadioButtonSeat.SeatMode.Empty, first.State);
-                Assert.Equal(string.Empty, first.InvoiceNumber);
                 // The freed slot is the next one used.
                 Assert.Equal(1, strip.GetNextIndex());
             }

@@ -1,4 +1,4 @@
-// Items, JAN catalog, inventory, reservations and holidays (issue 12).
+// Items, JAN catalog, inventory, reservations and holidays.
 using System;
 using System.Collections.Generic;
 using System.Drawing;

@@ -1,4 +1,4 @@
-// Settings, app update, local and cloud backups, licence signatures and the phone link (issue 13).
+// Settings, app update, local and cloud backups, licence signatures and the phone link.
 using System;
 using System.Data.SQLite;
 using System.IO;

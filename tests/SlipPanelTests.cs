@@ -1,8 +1,9 @@
-// Issue 5: the slip panel InsideDetail as Inside hosts it, on a temporary DB made from the shipped
+// The slip panel InsideDetail as Inside hosts it, on a temporary DB made from the shipped
 // templates; the dialogs it opens are answered by the tests.
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Data.SQLite;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
@@ -45,15 +46,15 @@ namespace ObtaFen.Net.Tests
             _dir.Dispose();
         }
 
-        private static void Master(string sql) => Assert.True(DataAccess.Execute(sql, ""));
-        private static string Tx(string sql) => DataAccess.SelectOne(sql, CommonProperties.CurrentDatabase);
+        private static void Master(string sql, params SQLiteParameter[] p) => Assert.True(DataAccess.Execute(sql, p.ToList(), ""));
+        private static string Tx(string sql, params SQLiteParameter[] p) => DataAccess.SelectOne(sql, p.ToList(), CommonProperties.CurrentDatabase);
         private T Find<T>(string name) where T : Control => (T)_detail.Controls.Find(name, true).Single();
         private void Click(string name) => Find<Button>(name).PerformClick();
 
         /// <summary>Opens the day and stamps a slip for two on テーブル-1.</summary>
         private string Stamp()
         {
-            Master($"INSERT OR REPLACE INTO M_INVOICE (INVOICE_ID, SUB_ID, BILLED) VALUES ('{_today}', 0, 0)");
+            Master("INSERT OR REPLACE INTO M_INVOICE (INVOICE_ID, SUB_ID, BILLED) VALUES (@D, 0, 0)", DataAccess.CreateParameter("@D", _today));
             Find<ComboBox>("ComboBoxSeat").SelectedItem = "テーブル-1";
             Find<NumericUpDown>("NumericPeople").Value = 2;
             Click("ButtonStamp");
@@ -85,7 +86,7 @@ namespace ObtaFen.Net.Tests
 
             string inv = Stamp();
             Assert.Equal(_today + "001", inv);
-            Assert.Equal("テーブル-1|T-1|5|2", Tx($"SELECT SEAT_TEXT || '|' || SEAT_SHORT_TEXT || '|' || SEAT_TYPE || '|' || PEOPLE_COUNT FROM T_INVOICE WHERE INVOICE_ID = '{inv}'"));
+            Assert.Equal("テーブル-1|T-1|5|2", Tx("SELECT SEAT_TEXT || '|' || SEAT_SHORT_TEXT || '|' || SEAT_TYPE || '|' || PEOPLE_COUNT FROM T_INVOICE WHERE INVOICE_ID = @I", DataAccess.CreateParameter("@I", inv)));
             Assert.True(HourlyRateHelper.TryParseVisitTime(Tx("SELECT VISIT_TIME FROM T_INVOICE"), out _));
             // the table charge (setting 91, table) for two people
             Assert.Equal("2|1000", Tx("SELECT NOW_AMOUNT || '|' || TOTAL_AMOUNT FROM T_DETAIL WHERE CATEGORY_ID = 91 AND SUB_ID = 2"));
@@ -115,7 +116,7 @@ namespace ObtaFen.Net.Tests
             string inv = Stamp();
             int price = Order(2);
             string itemId = Tx("SELECT ITEM_ID FROM T_DETAIL WHERE CATEGORY_ID = 1");
-            Master($"UPDATE M_ITEM SET STOCK_MANAGE_FLG = 1, STOCK_QTY = 10 WHERE ITEM_ID = {itemId}");
+            Master("UPDATE M_ITEM SET STOCK_MANAGE_FLG = 1, STOCK_QTY = 10 WHERE ITEM_ID = @I", DataAccess.CreateParameter("@I", itemId));
 
             using (new DialogAnswerer<FormAccounting>(f =>
             {
@@ -128,7 +129,7 @@ namespace ObtaFen.Net.Tests
             Assert.Equal($"1|{items + service + fee}|2|クレジットカード|1", Tx("SELECT ACCOUNTED || '|' || TOTAL_AMOUNT || '|' || PAYMENT_TYPE_ID || '|' || PAYMENT_TYPE || '|' || USE_CARD_PAYMENT FROM T_INVOICE"));
             Assert.Equal($"10|{service}", Tx("SELECT PRICE || '|' || TOTAL_AMOUNT FROM T_DETAIL WHERE CATEGORY_ID = 93"));
             Assert.Equal($"5|{fee}", Tx("SELECT PRICE || '|' || TOTAL_AMOUNT FROM T_DETAIL WHERE CATEGORY_ID = 95"));
-            Assert.Equal("8", DataAccess.SelectOne($"SELECT STOCK_QTY FROM M_ITEM WHERE ITEM_ID = {itemId}"));
+            Assert.Equal("8", DataAccess.SelectOne("SELECT STOCK_QTY FROM M_ITEM WHERE ITEM_ID = @I", [DataAccess.CreateParameter("@I", itemId)]));
             Assert.Equal("空席", DataAccess.SelectOne("SELECT STATUS FROM M_SEAT WHERE SEAT_NAME = 'テーブル-1'"));
             Assert.Null(StripButton(inv));
             Assert.False(_detail.IsStarted);

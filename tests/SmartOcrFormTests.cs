@@ -1,4 +1,4 @@
-// Expense screen and smart OCR dialog (issue 11); they come in with AppLocalizer.
+// Expense screen and smart OCR dialog.
 using System;
 using System.IO;
 using System.Linq;

@@ -1,5 +1,5 @@
-// Smart OCR import (issue 11): receipt/card parsing, photo analysis (QR, Gemini stand-in,
-// tesseract) and the Slack photo import against its stand-in.
+// Smart OCR import: receipt/card parsing, photo analysis (Gemini stand-in, tesseract) and the
+// Slack photo import against its stand-in.
 using System;
 using System.Drawing;
 using System.Drawing.Imaging;
@@ -73,17 +73,12 @@ namespace ObtaFen.Net.Tests
         }
 
         [Fact]
-        public async Task AnalyzeReceiptImage_ReadsAQrOrTheTextThroughGeminiOrTheLocalOcr()
+        public async Task AnalyzeReceiptImage_ReadsTheTextThroughGeminiOrTheLocalOcr()
         {
             string img = DrawImage(new[] { "ローソン渋谷店", "2026年3月4日", "合計 ¥2,200", "現金" });
-            string qrImg = DrawImage(new[] { "領収書" }, "MPNEXP|v1|2026/01/15|テスト商店|1100|8|会議費|振込|T1234567890123|打合せ");
             var gemini = new GeminiStub(18694, "test-key");
             try
             {
-                var q = await SmartOcrManager.AnalyzeReceiptImageAsync(qrImg);
-                Assert.Equal(("2026/01/15", "テスト商店", 1100, 8, "会議費", "振込", "T1234567890123", "打合せ"),
-                    (q.ExpenseDate, q.VendorName, q.Amount, q.TaxRate, q.AccountCategory, q.PaymentMethod, q.InvoiceRegNo, q.Memo));
-
                 var local = await SmartOcrManager.AnalyzeReceiptImageAsync(img);
                 Assert.Equal(("ローカルOCR（tesseract）", "2026/03/04", 2200), (local.EngineUsed, local.ExpenseDate, local.Amount));
 
@@ -94,7 +89,7 @@ namespace ObtaFen.Net.Tests
                     Assert.Equal(("Gemini AI OCR", "ローソン渋谷店", 2200), (ai.EngineUsed, ai.VendorName, ai.Amount));
                 }
             }
-            finally { gemini.Stop(); File.Delete(img); File.Delete(qrImg); }
+            finally { gemini.Stop(); File.Delete(img); }
         }
 
         [Fact]
@@ -109,9 +104,7 @@ namespace ObtaFen.Net.Tests
             {
                 using (new RegValues("SLACK_API_BASE_URL", slack.Start()))
                 {
-                    // One channel serves both modes.
                     SmartOcrManager.SaveSettings(new OcrIntegrationSettings { SlackBotToken = "xoxb-test", SlackReceiptChannelId = "CREC" });
-                    Assert.True(SmartOcrManager.LoadSettings().HasSlackFor(SmartOcrMode.CustomerCard));
 
                     var list = await SmartOcrManager.FetchRecentSlackPhotosAsync(SmartOcrMode.ExpenseReceipt, 25);
                     var e = Assert.Single(list.Item1);

@@ -56,7 +56,7 @@ namespace ObtaFen.Net.Tests
                 string day = CommonProperties.CurrentDate;
                 Assert.Contains("営業を開始します", yes.LastText);
                 Assert.Equal(BusinessDayHelper.DateToDatabaseName(day), CommonProperties.CurrentDatabase);
-                Assert.Equal("0", DataAccess.SelectOne("SELECT BILLED FROM M_INVOICE WHERE INVOICE_ID = '" + day + "'"));
+                Assert.Equal("0", DataAccess.SelectOne("SELECT BILLED FROM M_INVOICE WHERE INVOICE_ID = @D", [DataAccess.CreateParameter("@D", day)]));
                 Assert.False(Field<Control>(pos, "ButtonOpen").Enabled);
                 Assert.True(Field<Control>(pos, "ButtonClose").Enabled);
                 pos.Close();
