@@ -542,7 +542,7 @@ namespace ObtaFen.Net.Classes
             }
             catch (NotImplementedException)
             {
-                // Mono は ECDsaCng を実装していないため、同じ公開鍵・同じ署名を BouncyCastle で検証する
+                // Mono lacks ECDsaCng, so the same key and signature are checked with BouncyCastle.
                 return VerifyEcdsaP256Portable(payloadBytes, sig64Bytes);
             }
             catch
@@ -552,8 +552,8 @@ namespace ObtaFen.Net.Classes
         }
 
         /// <summary>
-        /// VerifyEcdsaP256 と同じ検証（P-256・SHA-256・r‖s 各32バイト・固定の X/Y 公開鍵）を
-        /// BouncyCastle で行う。例外はすべて検証失敗として扱う。
+        /// The check of VerifyEcdsaP256 (P-256, SHA-256, r‖s of 32 bytes each, the fixed X/Y public
+        /// key) done with BouncyCastle. Any exception counts as a failed verification.
         /// </summary>
         private static bool VerifyEcdsaP256Portable(byte[] payloadBytes, byte[] sig64Bytes)
         {

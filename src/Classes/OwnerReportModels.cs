@@ -1,6 +1,7 @@
 /*
- * オーナー連携（日報・営業中速報・月次パック・LINE/Slack/メール送信）の設定とデータ型。
- * OwnerReportManager が値を詰め、FormOwnerReport / FormPos / FormMobileLinkHub が表示・送信する。
+ * Settings and data types of the owner link (daily report, mid-shift snapshot, monthly pack, and
+ * sending by LINE, Slack and mail). OwnerReportManager fills them in; FormOwnerReport, FormPos and
+ * FormMobileLinkHub show and send them.
  */
 using System;
 using System.Collections.Generic;

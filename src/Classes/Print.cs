@@ -1898,8 +1898,8 @@ namespace ObtaFen.Net.Classes
             ExcelManager.SaveAsPDF(folderPath, folderPath + ".pdf");
 
             // With only FileName set, .NET Framework's default UseShellExecute of true opens the
-            // PDF in the program associated with PDF files. Excel が無く PDF ができなかったときは
-            // 開かない（xlsx はデスクトップに残る。出勤簿の PDF と同じ扱い）。
+            // PDF in the program associated with PDF files. Without Excel there is no PDF and
+            // nothing opens (the xlsx stays on the desktop, as with the attendance PDF).
             if (File.Exists(folderPath + ".pdf"))
             {
                 Process p = new Process();

@@ -1,7 +1,9 @@
 /*
- * スマート取込（名刺・免許証／領収書）の中核。設定の保存・読込、ネットワーク判定、QR生成、
- * 画像→文字（QR読取 → Gemini → ローカルOCR の順）、文字→項目の解析、Slack写真の取得と取込済みマークを担う。
- * Windows標準OCR（Windows.Media.Ocr）はこのOSに無いため、ローカルOCRは tesseract コマンド（jpn+eng）で行う。
+ * The core of the smart import (business cards and driving licences, receipts). It saves and loads
+ * the settings, judges the network, makes QR codes, turns an image into text (QR code, then
+ * Gemini, then the local OCR), parses the text into fields, and fetches Slack photos and marks
+ * them imported. Windows's built-in OCR (Windows.Media.Ocr) is absent on this OS, so the local OCR
+ * is the tesseract command (jpn+eng).
  */
 using System;
 using System.Collections.Generic;

@@ -1,8 +1,9 @@
 /*
- * アプリのアップデート画面（システム設定 →「アップデート確認」）。
- * UpdateManager の API をそのまま使う：現在のバージョン表示、配信URL（latest.json）と起動時自動確認の
- * 保存、更新確認、営業中のインストール拒否、更新前の安全バックアップ、ダウンロードと SHA-256 検証
- * （進捗バー付き）、インストーラー起動後のアプリ終了、USB 等のインストーラーからの手動更新。
+ * The app update screen (システム設定 → アップデート確認), on UpdateManager's API as it is: shows
+ * the current version, saves the manifest URL (latest.json) and the check at start, checks for an
+ * update, refuses to install during business, makes a safety backup before updating, downloads
+ * and checks SHA-256 (with a progress bar), closes the app once the installer starts, and updates
+ * by hand from an installer on a USB drive or the like.
  */
 using System;
 using System.Drawing;

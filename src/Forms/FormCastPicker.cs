@@ -1,7 +1,7 @@
 /*
- * 担当キャストを M_STAFF からドロップダウンで選ぶモーダルダイアログ。allowNone のときだけ先頭に
- * 「（なし）」(ID 0) を置き、currentStaffId を初期選択にする。決定で SelectedStaffId /
- * SelectedStaffName を設定して OK を返す。
+ * A modal dialog that picks the cast member in charge from M_STAFF in a drop-down. Only with
+ * allowNone does it put 「（なし）」 (ID 0) first; currentStaffId is selected at the start.
+ * Confirming sets SelectedStaffId and SelectedStaffName and returns OK.
  */
 using System;
 using System.Data;

@@ -1,8 +1,9 @@
 /*
- * オーナー連携・LINE 画面：連携設定（保存先フォルダ・LINE・Slack・メール、各テスト送信）、
- * 営業日報（作成・プレビュー・保存・送信）、オーナー月次パック（zip 出力・メール添付）、
- * 公式LINE一斉配信（下書き作成・配信）の4タブ。処理はすべて OwnerReportManager に渡し、
- * 設定は BuildSettingsFromUi で画面から組み立てて SaveSettings で丸ごと保存する。
+ * The owner link and LINE screen, in four tabs: link settings (save folder, LINE, Slack, mail,
+ * each with a test send), the daily business report (make, preview, save, send), the owner's
+ * monthly pack (zip, mail attachment) and the official LINE broadcast (draft, send). All the work
+ * goes to OwnerReportManager; BuildSettingsFromUi builds the settings from the screen and
+ * SaveSettings saves them whole.
  */
 using System;
 using System.Drawing;

@@ -1,7 +1,7 @@
 /*
- * 金額入力タイル用のモーダルダイアログ。商品名（初期値あり）と金額を入力させ、allowSignToggle の
- * ときだけ ＋／－ 切替ボタンを出す。決定で EnteredPrice（符号付き）と EnteredItemName を設定して
- * OK を返す。金額 0 は不可。
+ * A modal dialog for the price-entry tiles. It asks for the item name (prefilled) and the amount,
+ * and shows the ＋／－ toggle only with allowSignToggle. Confirming sets EnteredPrice (signed) and
+ * EnteredItemName and returns OK; an amount of 0 is refused.
  */
 using System;
 using System.Drawing;

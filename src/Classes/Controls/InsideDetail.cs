@@ -1,10 +1,11 @@
 /*
- * 伝票パネル。Inside が席ボタン列（RadioButtonList）と組にして表示する。新規状態で席・人数・
- * お客様を選んで打刻すると T_INVOICE に伝票を書き込んでから Stamp_Click を上げ、Inside がボタンを
- * 追加する（ボタンの選択で Read が再入するため、書き込みが先）。開いている伝票では注文（FormMenu）、
- * 席移動、人数、お客様、指名、見積、破棄、会計（FormAccounting）を扱い、明細は T_DETAIL に
- * MobileLinkServer.HandleOrderPost と同じ規則でまとめる。Dispose_Click / Accounting_Click /
- * SeatChanged はボタンのある開いた伝票についてだけ、InvoiceNumber がその伝票を指している間に上げる。
+ * The slip panel, shown by Inside beside the seat button strip (RadioButtonList). In the new
+ * state, choosing the seat, party size and customer and stamping writes the slip to T_INVOICE and
+ * then raises Stamp_Click, on which Inside adds a button (the write comes first, as selecting the
+ * button re-enters Read). On an open slip it handles orders (FormMenu), seat moves, party size,
+ * customer, nomination, estimate, discard and checkout (FormAccounting), and merges the lines in
+ * T_DETAIL by the rules of MobileLinkServer.HandleOrderPost. Dispose_Click, Accounting_Click and
+ * SeatChanged are raised only for an open slip with a button, while InvoiceNumber points at it.
  */
 using System;
 using System.Collections.Generic;
@@ -226,8 +227,8 @@ namespace ObtaFen.Net.Classes.Controls
 
         #region public methods
         /// <summary>
-        /// 起動時に一度だけ呼ばれる。未会計のまま残った伝票の席ボタンを作り直し、席の空き状況を
-        /// 開いている伝票から作り直す。
+        /// 起動時と、日締めの後に終了しなかったとき（FormPos）に呼ばれる。未会計のまま残った伝票の
+        /// 席ボタンを作り直し、席の空き状況を開いている伝票から作り直す。
         /// </summary>
         public void Initialize()
         {
