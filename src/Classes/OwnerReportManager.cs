@@ -462,9 +462,11 @@ namespace ObtaFen.Net.Classes
 
                 try
                 {
-                    // 経費はマスタDBの T_EXPENSE から当日分（日付 yyyy/MM/dd、ExpenseManager の形式）。
-                    // A null payment method is counted as cash, so CASH_TOT includes rows with no
-                    // method recorded.
+                    // The day's expenses from T_EXPENSE in the master DB (dates yyyy/MM/dd, as
+                    // ExpenseManager writes them), made first as the expense screen does. A null
+                    // payment method is counted as cash, so CASH_TOT includes rows with no method
+                    // recorded.
+                    ExpenseManager.EnsureExpenseSchema(master);
                     DataTable ex = DataAccess.Select(
                         @"SELECT IFNULL(SUM(AMOUNT), 0) AS TOT,
 						         IFNULL(SUM(CASE WHEN IFNULL(PAYMENT_METHOD, '現金') = '現金' THEN AMOUNT ELSE 0 END), 0) AS CASH_TOT
@@ -482,8 +484,8 @@ namespace ObtaFen.Net.Classes
                 try
                 {
                     // SelectOne returns text. If it does not parse as a whole number,
-                    // PurchaseTotalToday stays 0.
-                    // 仕入はマスタDBの T_PURCHASE_LOG（InventoryManager.RecordPurchase が yyyy/MM/dd で記録）
+                    // PurchaseTotalToday stays 0. Purchases are T_PURCHASE_LOG in the master DB
+                    // (InventoryManager.RecordPurchase writes yyyy/MM/dd).
                     string purTot = DataAccess.SelectOne(
                         "SELECT IFNULL(SUM(TOTAL_COST), 0) FROM T_PURCHASE_LOG WHERE PURCHASE_DATE = @BDAY",
                         new List<SQLite.SQLiteParameter> { DataAccess.CreateParameter("@BDAY", bDateSlash) },

@@ -632,6 +632,7 @@ namespace ObtaFen.Net.Classes
 					CreateNoWindow = true,
 					StandardOutputEncoding = Encoding.UTF8
 				};
+				psi.EnvironmentVariables["OMP_THREAD_LIMIT"] = "1"; // 混んだマシンでは複数スレッドだと数分かかる
 				using (Process p = Process.Start(psi))
 				{
 					Task<string> err = p.StandardError.ReadToEndAsync();

@@ -79,6 +79,7 @@ namespace StubServers
                 File.WriteAllBytes(tmp, image);
                 var psi = new ProcessStartInfo("tesseract", "\"" + tmp + "\" stdout -l jpn+eng")
                 { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true, StandardOutputEncoding = Encoding.UTF8 };
+                psi.EnvironmentVariables["OMP_THREAD_LIMIT"] = "1"; // 混んだマシンでは複数スレッドだと数分かかる
                 using (Process p = Process.Start(psi))
                 {
                     p.StandardError.ReadToEndAsync();
