@@ -1,4 +1,4 @@
-// Items, JAN catalog, inventory, reservations and holidays (issue 12).
+// Items, JAN catalog, inventory, reservations and holidays.
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -29,7 +29,7 @@ namespace ObtaFen.Net.Tests
             const string data = @"HKEY_CURRENT_USER\Software\ObtaFen\data";
             var saved = SmartOcrManager.LoadSettings();
             using (new TempWorkDir(copyTemplates: true))
-            using (var stub = new StubServers.JanLookupStub(null).Start())
+            using (var stub = new StubServers.JanLookupStub().Start())
             {
                 try
                 {
