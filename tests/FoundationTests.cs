@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Data.SQLite;
 using System.IO;
 using ObtaFen.Net.Classes;
-using ObtaFen.Net.Classes.Controls;
-using ObtaFen.Net.Controls;
 using Xunit;
 
 namespace ObtaFen.Net.Tests
@@ -59,21 +57,6 @@ namespace ObtaFen.Net.Tests
                 Assert.Equal("20250131", carried.BusinessDate);
                 Assert.Equal("202501.db", carried.DatabaseFileName);
                 Assert.True(carried.IsPastCalendarBusinessDay);
-            }
-        }
-
-        [Fact]
-        public void SeatStrip_ShowsSlipsAndFreesTheirSlots()
-        {
-            using (var strip = new RadioButtonList())
-            {
-                strip.Append("T-1", "20250131001", 5);
-                strip.Append("出前", "20250131002", 3);
-                Assert.Equal(RadioButtonSeat.SeatMode.Delivery, ((RadioButtonSeat)strip.Controls.Find("RadioButtonSeat3", true)[0]).State);
-
-                strip.Delete("20250131001");
-                // The freed slot is the next one used.
-                Assert.Equal(1, strip.GetNextIndex());
             }
         }
     }

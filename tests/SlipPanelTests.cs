@@ -168,6 +168,21 @@ namespace ObtaFen.Net.Tests
         }
 
         [Fact]
+        public void SeatStrip_ShowsSlipsAndFreesTheirSlots()
+        {
+            using (var strip = new RadioButtonList())
+            {
+                strip.Append("T-1", "20250131001", 5);
+                strip.Append("出前", "20250131002", 3);
+                Assert.Equal(RadioButtonSeat.SeatMode.Delivery, ((RadioButtonSeat)strip.Controls.Find("RadioButtonSeat3", true)[0]).State);
+
+                strip.Delete("20250131001");
+                // The freed slot is the next one used.
+                Assert.Equal(1, strip.GetNextIndex());
+            }
+        }
+
+        [Fact]
         public void SlipPreview_DrawsTextAtItsPlaceOnTheRoll()
         {
             // On Mono, text drawn in millimetre page units used to land in the top-left corner.
