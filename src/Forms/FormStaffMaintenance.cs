@@ -1779,8 +1779,9 @@ WHERE ID = @ID";
                 lblWelfare, NumericWelfareFeeDaily, lblWelfareUnit, CheckBoxNightPremium
             });
 
-            // Moves the four main action buttons below the payroll rows, overriding the positions
-            // the designer set.
+            // Moves the four main action buttons below the payroll rows, and the two QR buttons
+            // below those (growing the panel to hold them), overriding the positions the designer
+            // set.
             ButtonNew.Location = new Point(36, 892);
             ButtonNew.Size = new Size(316, 60);
             ButtonSave.Location = new Point(374, 892);
@@ -1789,6 +1790,9 @@ WHERE ID = @ID";
             ButtonDelete.Size = new Size(316, 60);
             ButtonRestore.Location = new Point(374, 960);
             ButtonRestore.Size = new Size(316, 60);
+            ButtonIssueHelpQr.Location = new Point(36, 1028);
+            ButtonImportHelpQr.Location = new Point(374, 1028);
+            PanelDetail.Height = 1100;
         }
 
         /// <summary>
