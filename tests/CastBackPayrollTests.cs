@@ -1,6 +1,9 @@
 using System;
+using System.Collections.Generic;
+using System.Data.SQLite;
 using System.IO;
 using System.Linq;
+using NPOI.XSSF.UserModel;
 using ObtaFen.Net.Classes;
 using ObtaFen.Net.Forms;
 using Xunit;
@@ -90,6 +93,24 @@ namespace ObtaFen.Net.Tests
                 string xlsx = Path.Combine(dir.Root, "ledger.xlsx");
                 PayrollManager.ExportMonthlyPayrollExcel("202501", rows, 1, xlsx);
                 Assert.True(new FileInfo(xlsx).Length > 0);
+            }
+        }
+
+        [Fact]
+        public void AttendanceSheet_LastShift_CountsHoursToTheShopsClosingTime()
+        {
+            using (var dir = Shop())
+            {
+                DataAccess.Execute("INSERT INTO M_SHOP (ID, CLOSE_TIME) VALUES (1, @CLOSE)", new List<SQLiteParameter> { DataAccess.CreateParameter("@CLOSE", "3:00") });
+                DataAccess.Execute("INSERT INTO M_SHIFT (YM, DAY, STAFF_ID, SHIFT_TEXT, START_TIME, END_TIME) VALUES ('202501', 10, 1, '', @START, @END), ('202501', 11, 1, '', @START, '01:00')",
+                    new List<SQLiteParameter> { DataAccess.CreateParameter("@START", "20:00"), DataAccess.CreateParameter("@END", "LAST") });
+                Print.CustomAttendanceDirForTest = dir.Root;
+                try
+                {
+                    var sheet = new XSSFWorkbook(Print.CreateAttendanceRecordFile("202501", "1")).GetSheetAt(0);
+                    Assert.Equal("12.00 h", sheet.GetRow(5).GetCell(4).StringCellValue); // シフト予定時間計: 7 h to LAST (3:00) + 5 h
+                }
+                finally { Print.CustomAttendanceDirForTest = string.Empty; }
             }
         }
 

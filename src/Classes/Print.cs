@@ -1327,6 +1327,7 @@ namespace ObtaFen.Net.Classes
 
             // 月次シフト時間
             var shiftMap = new Dictionary<int, ShiftTimeEntry>();
+            string shopCloseTime = DataAccess.SelectOne("SELECT CLOSE_TIME FROM M_SHOP ORDER BY ID LIMIT 1", masterDb);
             try
             {
                 // Shift lookup failures are swallowed like the staff lookup; an empty shiftMap
@@ -1522,15 +1523,11 @@ namespace ObtaFen.Net.Classes
                     else if (!string.IsNullOrWhiteSpace(shiftEntry.StartTime) && !string.IsNullOrWhiteSpace(shiftEntry.EndTime))
                     {
                         scheduledCell = (shiftEntry.IsDohan ? "★同伴 " : "") + shiftEntry.StartTime + "〜" + shiftEntry.EndTime;
-                        if (ShiftTimeEntry.TryParseTimeOfDay(shiftEntry.StartTime, out var ss) && ShiftTimeEntry.TryParseTimeOfDay(shiftEntry.EndTime, out var se))
-                        {
-                            // An end earlier than the start is taken to run past midnight, adding
-                            // 24 hours; for example 20:00 to 02:00 gives 6 hours, and equal times
-                            // give 0.
-                            double diff = se >= ss ? (se - ss).TotalHours : (se.Add(TimeSpan.FromHours(24)) - ss).TotalHours;
-                            dayScheduledHours = Math.Max(0d, diff);
-                            scheduledHours += dayScheduledHours;
-                        }
+                        // Hours are taken as 月間シフト表 takes them: an end earlier than the start
+                        // runs past midnight (20:00 to 02:00 gives 6 hours), and LAST ends at the
+                        // shop's closing time.
+                        dayScheduledHours = shiftEntry.CalcHours(shopCloseTime);
+                        scheduledHours += dayScheduledHours;
                     }
                     else if (!string.IsNullOrWhiteSpace(shiftEntry.ShiftText))
                     {
