@@ -247,8 +247,11 @@ namespace ObtaFen.Net.Forms
                 int totalW = Math.Max(240, FlowCategoryButtons.ClientSize.Width - 6);
                 int columns = Math.Min(Math.Max(1, itemCount), 4);
                 int pillW = Math.Max(90, totalW / columns - 10);
-                // A 62-pixel panel gives 52-pixel pills, and the height never falls below 34.
-                int pillH = Math.Max(34, FlowCategoryButtons.ClientSize.Height - 10);
+                // The rows share the panel's height, so every pill stays inside it: a 62-pixel
+                // panel gives 52-pixel pills in one row and 23-pixel pills in each of two rows
+                // (five to eight categories).
+                int rows = (itemCount + columns - 1) / columns;
+                int pillH = (FlowCategoryButtons.ClientSize.Height - 4) / rows - 6;
                 // One scaled font is created per rebuild and shared by every pill of that rebuild.
                 Font pillFont = UiAutoScaler.CreateScaledFont(this, "メイリオ", 14.5f, FontStyle.Bold);
 
