@@ -143,5 +143,32 @@ namespace ObtaFen.Net.Tests
                 Assert.Contains(history, h => h.EventType == "棚卸" && h.AfterQty == 4);
             }
         }
+
+        [Fact]
+        public void Stocktake_CountConfirmedWithEnterOnTheFirstRow_KeepsTheFormAndTheCount()
+        {
+            using (new TempWorkDir(copyTemplates: true))
+            {
+                NewMaster();
+                foreach (var item in InventoryManager.GetAllItems().Take(2)) InventoryManager.RecordPurchase(item.ItemId, 5, 100, "");
+                using (var form = new FormInventory())
+                {
+                    form.Show();
+                    F<Button>(form, "_btnTabStocktake").PerformClick();
+                    F<Button>(form, "_btnCntLoadAllManaged").PerformClick();
+                    var grid = F<DataGridView>(form, "_dgvStocktake");
+                    grid.CurrentCell = grid.Rows[0].Cells[4];
+                    grid.BeginEdit(true);
+                    grid.EditingControl.Text = "3";
+                    // Enter in the edit box, as typed: it ends the edit and moves to the next row.
+                    typeof(Control).GetMethod("ProcessDialogKey", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(grid.EditingControl, new object[] { Keys.Enter });
+                    Application.DoEvents();
+
+                    Assert.True(form.Visible);
+                    Assert.Equal(3, F<List<StocktakeEntry>>(form, "_stocktakeEntries")[0].ActualQty);
+                    Assert.Equal("3", grid.Rows[0].Cells[4].Value.ToString());
+                }
+            }
+        }
     }
 }

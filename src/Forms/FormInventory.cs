@@ -1626,8 +1626,9 @@ namespace ObtaFen.Net.Forms
                     {
                         entry.ActualQty = Math.Max(0, parsedVal);
                     }
-                    // The grid is rebuilt so the diff, diff cost and summary follow the new count.
-                    RefreshStocktakeGrid(entry.ItemId);
+                    // The grid is rebuilt so the diff, diff cost and summary follow the new count,
+                    // after the edit has ended: rows cannot be cleared while it is still ending.
+                    BeginInvoke((Action)(() => RefreshStocktakeGrid(entry.ItemId)));
                 }
             }
         }
