@@ -133,6 +133,23 @@ namespace ObtaFen.Net.Tests
         }
 
         [Fact]
+        public void History_ReceiptForAnUncollectedSlip_IsRefused()
+        {
+            using (new TempWorkDir(copyTemplates: true))
+            using (var form = new FormHistory())
+            using (var box = new DialogAnswerer<FormMessageBox>(f => Click(f, "OK")))
+            {
+                MonthFiles("202501.db");
+                Slip("202501.db", "20250115001", 0, 1, 5000);
+                ReceiptDirectPrinter.SuppressPreviewUiForTest = true;
+                form.Show();
+                Click(form, "領収書再発行");
+                Assert.Equal(1, box.Answered);
+                Assert.Contains("未収金の伝票には領収書を発行できません", box.LastText);
+            }
+        }
+
+        [Fact]
         public void NewShop_Saved_WritesShopIdToRegistryAndCommonProperties()
         {
             object previous = Functions.GetRegistry("SHOP_ID");

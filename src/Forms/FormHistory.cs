@@ -2,7 +2,7 @@
  * Sales history. The month list holds every yyyyMM.db transaction file in the DB folder, newest
  * first. Choosing a month lists its settled and uncollected slips (deleted ones left out), choosing
  * a slip lists its lines, and the two reissue buttons print the purchase slip or the receipt of the
- * chosen slip from that month's file.
+ * chosen slip from that month's file (the receipt only once an uncollected slip has been paid).
  */
 using System;
 using System.Collections.Generic;
@@ -68,7 +68,13 @@ namespace ObtaFen.Net.Forms
             var buttonSlip = FormAccountsReceivable.CreateButton("お買上票再発行", new Point(24, 862), Color.FromArgb(46, 117, 182));
             buttonSlip.Click += (s, e) => { if (SelectedInvoice.Length > 0) Print.CreatePurchaseSlip(SelectedInvoice, MonthFile); };
             var buttonReceipt = FormAccountsReceivable.CreateButton("領収書再発行", new Point(304, 862), Color.FromArgb(46, 117, 182));
-            buttonReceipt.Click += (s, e) => { if (SelectedInvoice.Length > 0) Print.CreateReceipt(SelectedInvoice, FormAccounting.mode.Private, false, MonthFile); };
+            buttonReceipt.Click += (s, e) =>
+            {
+                if (SelectedInvoice.Length == 0) return;
+                // 入金消込の前（状態が未収金）の伝票には領収書を出さない
+                if (_gridInvoice.CurrentRow.Cells["状態"].Value?.ToString() == "未収金") FormMessageBox.Show("未収金の伝票には領収書を発行できません。\n入金消込の後に再発行してください。", MessageBoxIcon.Warning);
+                else Print.CreateReceipt(SelectedInvoice, FormAccounting.mode.Private, false, MonthFile);
+            };
             var buttonClose = FormAccountsReceivable.CreateButton("閉じる", new Point(1316, 862), Color.DimGray);
             buttonClose.Click += (s, e) => Close();
             Controls.AddRange(new Control[] { _comboBoxMonth, _labelSummary, _gridInvoice, _gridDetail, buttonSlip, buttonReceipt, buttonClose });
