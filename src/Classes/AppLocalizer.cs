@@ -2437,6 +2437,8 @@ _dict = new Dictionary<string, string[]>(StringComparer.Ordinal)
 
     {"入金を登録しました。\n領収書は会計履歴から発行できます。", new[] { "已登記收款。\n收據可從結帳紀錄開立。", "已登记收款。\n收据可从结账记录开具。", "Payment recorded.\nReceipts can be issued from History." }},
 
+    {"未収金の伝票には領収書を発行できません。\n入金消込の後に再発行してください。", new[] { "未收帳單無法開立收據。\n請於收款沖銷後再補發。", "未收账单无法开具收据。\n请在收款核销后再补打。", "No receipt can be issued for an unpaid slip.\nReissue it after recording the payment." }},
+
     {"決定", new[] { "確定", "确定", "OK" }},
 
     {"担当キャストを選択してください。", new[] { "請選擇負責公關。", "请选择负责公关。", "Please select a cast member." }},
