@@ -119,12 +119,22 @@ namespace ObtaFen.Net.Classes
         private sealed class KeepAwakeScope : IDisposable
         {
             /// <summary>
+            /// Context of the thread that set the keep-awake state; the state is per thread, so the
+            /// release is sent back to it.
+            /// </summary>
+            private readonly SynchronizationContext _context = SynchronizationContext.Current;
+            /// <summary>
             /// Passing only ES_CONTINUOUS clears the system and display requirements set in
             /// AcquireKeepAwake; exceptions are ignored so that Dispose never throws out of a using
             /// block.
             /// </summary>
             public void Dispose()
             {
+                if (_context != null && _context != SynchronizationContext.Current)
+                {
+                    try { _context.Post(_ => { try { SetThreadExecutionState(ES_CONTINUOUS); } catch { } }, null); } catch { }
+                    return;
+                }
                 try { SetThreadExecutionState(ES_CONTINUOUS); } catch { }
             }
         }
