@@ -28,12 +28,14 @@ namespace ObtaFen.Net.Classes.Controls
         /// </summary>
         protected override void OnPaint(PaintEventArgs pe)
         {
-            GraphicsPath p = new GraphicsPath();
-            p.AddArc(0, 0, 10, 10, 180, 90);
-            p.AddArc(Width - 10, 0, 10, 10, 270, 90);
-            p.AddArc(Width - 10, Height - 10, 10, 10, 0, 90);
-            p.AddArc(0, Height - 10, 10, 10, 90, 90);
-            this.Region = new Region(p);
+            using (GraphicsPath p = new GraphicsPath())
+            {
+                p.AddArc(0, 0, 10, 10, 180, 90);
+                p.AddArc(Width - 10, 0, 10, 10, 270, 90);
+                p.AddArc(Width - 10, Height - 10, 10, 10, 0, 90);
+                p.AddArc(0, Height - 10, 10, 10, 90, 90);
+                this.Region = new Region(p);
+            }
             base.OnPaint(pe);
         }
 
@@ -170,8 +172,12 @@ namespace ObtaFen.Net.Classes.Controls
 
         public void Delete(string InvoiceNumber)
         {
-            // The invoice must be on a shown slot, since the result is used without a null check.
+            // An invoice that is not on a shown slot has nothing to clear.
             RadioButtonSeat rbs = GetTargetControl(InvoiceNumberToIndex(InvoiceNumber));
+            if (rbs == null)
+            {
+                return;
+            }
 
             rbs.Text = string.Empty;
             rbs.InvoiceNumber = string.Empty;
@@ -185,9 +191,13 @@ namespace ObtaFen.Net.Classes.Controls
 
         public void Edit(string InvoiceNumber, string text, int seattype)
         {
-            // Same lookup and precondition as Delete. Unlike Append, the slot's InvoiceNumber is
+            // Same lookup as Delete. Unlike Append, the slot's InvoiceNumber is
             // left unchanged.
             RadioButtonSeat rbs = GetTargetControl(InvoiceNumberToIndex(InvoiceNumber));
+            if (rbs == null)
+            {
+                return;
+            }
 
             rbs.Text = text;
             // Selects the edited slot, raising CheckedChanged for it.
