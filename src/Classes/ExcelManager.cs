@@ -53,7 +53,7 @@ namespace ObtaFen.Net.Classes
                 // reset it to null.
                 if (_workbook != null)
                 {
-                    _workbook.Close();
+                    _workbook.Close(false);
                     System.Runtime.InteropServices.Marshal.ReleaseComObject(_workbook);
                     _workbook = null;
                 }

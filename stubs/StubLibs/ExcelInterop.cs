@@ -33,7 +33,7 @@ namespace Microsoft.Office.Interop.Excel
     {
         Sheets Worksheets { get; }
         void ExportAsFixedFormat(XlFixedFormatType Type, object Filename, XlFixedFormatQuality Quality, object IncludeDocProperties, object IgnorePrintAreas, object From, object To, object OpenAfterPublish, object FixedFormatExtClassPtr);
-        void Close();
+        void Close(object SaveChanges);
     }
 
     public class ApplicationClass : Application
