@@ -112,7 +112,7 @@ namespace ObtaFen.Net.Classes
             {
                 this.Barcode += e.KeyChar.ToString();   // スキャナーから送られてくるバーコードを取得
                 // A CR or LF ends the scan. The character is already in Barcode, and SetItem trims
-                // a trailing '\r' before the lookup.
+                // a trailing '\r' or '\n' before the lookup.
                 if (e.KeyChar == '\n' || e.KeyChar == '\r')
                 {
                     e.Handled = true;
@@ -535,8 +535,8 @@ namespace ObtaFen.Net.Classes
         /// </summary>
         private void SetItem()
         {
-            // Only a trailing CR is stripped. Any LF stays part of the text that is searched for.
-            string barcodeText = this.Barcode.TrimEnd('\r');
+            // Trailing CR and LF characters are stripped before the lookup.
+            string barcodeText = this.Barcode.TrimEnd('\r', '\n');
 
             const string QUERY = "SELECT 0 AS NO, *, 1 AS COUNT, PRICE AS TOTAL, 0 AS CAST_STAFF_ID, '' AS CAST_STAFF_NAME FROM V_ITEM_LIST WHERE BARCODE = @BARCODE";
             var parameters = new List<SQLiteParameter> { DataAccess.CreateParameter("@BARCODE", barcodeText) };
