@@ -708,7 +708,17 @@ namespace ObtaFen.Net.Classes
                     {
                         WaitPanel1.TitleText = "売上票出力中";
                         WaitPanel1.Visible = true;
-                        Print.CreateSalesSlip();
+                        try
+                        {
+                            Print.CreateSalesSlip();
+                        }
+                        catch (Exception ex)
+                        {
+                            WaitPanel1.Visible = false;
+                            AppLogger.Error("FormPos.CreateSalesSlip failed", ex);
+                            FormMessageBox.Show("売上票の出力中にエラーが発生しました。\n" + ex.Message, MessageBoxIcon.Error);
+                            return;
+                        }
                         WaitPanel1.Visible = false;
                     }
                     // Setting BILLED = 1 on the day's M_INVOICE row is what marks the day as
@@ -1834,6 +1844,7 @@ namespace ObtaFen.Net.Classes
             catch (Exception ex)
             {
                 AppLogger.Error("FormPos.Open failed", ex);
+                FormMessageBox.Show("開店処理中にエラーが発生しました。\n" + ex.Message, MessageBoxIcon.Error);
             }
 
         }
