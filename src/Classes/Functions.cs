@@ -73,10 +73,12 @@ namespace ObtaFen.Net.Classes
         {
             // The address comes from an external service, so it is the public address seen from
             // outside, not a local adapter's. Network or parse errors propagate to the caller.
-            System.Net.WebClient webClient = new System.Net.WebClient();
-            string ipString = webClient.DownloadString("https://ipinfo.io/ip");
-            System.Net.IPAddress ipAddress = System.Net.IPAddress.Parse(ipString);
-            return ipAddress;
+            using (System.Net.WebClient webClient = new System.Net.WebClient())
+            {
+                string ipString = webClient.DownloadString("https://ipinfo.io/ip");
+                System.Net.IPAddress ipAddress = System.Net.IPAddress.Parse(ipString);
+                return ipAddress;
+            }
         }
 
         public static string GetInvoiceNumber()
