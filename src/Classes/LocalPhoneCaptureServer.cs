@@ -133,6 +133,8 @@ namespace ObtaFen.Net.Classes
 				client.ReceiveTimeout = 15000;
 				client.SendTimeout = 10000;
 
+				using (CancellationTokenSource idle = new CancellationTokenSource())
+				using (idle.Token.Register(() => client.Close()))
 				using (System.Net.Sockets.NetworkStream stream = client.GetStream())
 				{
 					// The request line and headers must fit in 8192 bytes; body bytes that arrive
@@ -144,6 +146,7 @@ namespace ObtaFen.Net.Classes
 					/* ヘッダー終端（\r\n\r\n）が現れるまで読む */
 					while (totalRead < headerBuf.Length)
 					{
+						idle.CancelAfter(client.ReceiveTimeout);
 						int n = await stream.ReadAsync(headerBuf, totalRead, headerBuf.Length - totalRead);
 						if (n <= 0) break;
 						totalRead += n;
@@ -225,6 +228,7 @@ namespace ObtaFen.Net.Classes
 						// short and the request drops through to the 404 response.
 						while (pos < contentLength)
 						{
+							idle.CancelAfter(client.ReceiveTimeout);
 							int n = await stream.ReadAsync(body, pos, contentLength - pos);
 							if (n <= 0) break;
 							pos += n;
