@@ -518,7 +518,7 @@ namespace ObtaFen.Net.Classes
                             }
 
                             // pos counts the body bytes already in hand and is clamped to zero.
-                            int pos = Math.Max(0, bodyBytesInBuf);
+                            int pos = Math.Min(contentLength, Math.Max(0, bodyBytesInBuf));
                             // Expect: 100-continue 対応（スマホの fetch API 対策）
                             if (expectContinue && pos < contentLength)
                             {
@@ -1984,8 +1984,8 @@ async function loadTimecard(){
     const stBadge=st.status===1?`<span class=\""badge b-in\"">出勤中 ${esc(st.enterTime)}〜</span>`
       :(st.status===2?`<span class=\""badge b-out\"">退勤済 ${esc(st.enterTime)}-${esc(st.exitTime)}</span>`:`<span class=\""badge b-wait\"">未出勤</span>`);
     const shBadge=st.shiftText?`<span class=\""badge ${st.isOff?'b-off':'b-sh'}\"">${esc(st.shiftText)}</span>`:'';
-    const btn=st.status===0?`<button class=\""pbtn pbtn-in\"" onclick=\""punch(${st.id},'in','${esc(st.name)}')\"">出勤打刻</button>`
-      :(st.status===1?`<button class=\""pbtn pbtn-out\"" onclick=\""punch(${st.id},'out','${esc(st.name)}')\"">退勤打刻</button>`
+    const btn=st.status===0?`<button class=\""pbtn pbtn-in\"" onclick=\""punch(${st.id},'in',${esc(JSON.stringify(st.name))})\"">出勤打刻</button>`
+      :(st.status===1?`<button class=\""pbtn pbtn-out\"" onclick=\""punch(${st.id},'out',${esc(JSON.stringify(st.name))})\"">退勤打刻</button>`
       :`<button class=\""pbtn pbtn-done\"" disabled>打刻済</button>`);
     return `<div class=\""staff-card\""><div><div style=\""font-size:16px;font-weight:800;\"">${esc(st.name)}${st.isHelper?' <small style=\""color:#c4b5fd;\"">【応援】</small>':''}</div><div style=\""margin-top:5px;\"">${stBadge}${shBadge}</div></div>${btn}</div>`;
   }).join('');
