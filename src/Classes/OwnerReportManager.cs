@@ -732,9 +732,9 @@ namespace ObtaFen.Net.Classes
             try
             {
                 string sysToday = DateTime.Now.ToString("yyyyMMdd");
-                // Without an explicit transaction file, this reads the file for the system clock's
-                // month, which can differ from ym near a month boundary.
-                string txYm = !string.IsNullOrEmpty(txDbName) ? ym : sysToday.Substring(0, 6) + ".db";
+                // Without an explicit transaction file, this reads the file for the business
+                // date's month, so records filed under the business date are found.
+                string txYm = !string.IsNullOrEmpty(txDbName) ? ym : bDate.Substring(0, 6) + ".db";
                 if (File.Exists(Functions.GetDatabaseFilePath(txYm)))
                 {
                     // Matching either the calendar date or the business date picks up staff whose
