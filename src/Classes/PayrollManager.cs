@@ -281,7 +281,7 @@ namespace ObtaFen.Net.Classes
                 pool[sid] = new PayrollStaffRow
                 {
                     StaffId = sid,
-                    StaffName = r["NAME"]?.ToString() ?? string.Format("スタッフ{0}", sid),
+                    StaffName = r.IsNull("NAME") ? string.Format("スタッフ{0}", sid) : r["NAME"].ToString(),
                     StaffType = Extensions.ToInt32(r["STAFF_TYPE"].ToString()),
                     HomeShopName = r["HOME_SHOP_NAME"]?.ToString() ?? string.Empty,
                     HourlyWage = Math.Max(0, Extensions.ToInt32(r["HOURLY_WAGE"].ToString())),
