@@ -1235,14 +1235,14 @@ namespace ObtaFen.Net.Classes
                     break;
 
                 case RuleStyle.Dashed:
-                    using (var p = new Pen(Color.Black, 0.25f) { DashStyle = System.Drawing.Drawing2D.DashStyle.Custom, DashPattern = new float[] { 4f, 3f } })
+                    using (var p = new Pen(Color.Black, 0.25f) { DashStyle = System.Drawing.Drawing2D.DashStyle.Custom, DashPattern = new float[] { 4f / 0.25f, 3f / 0.25f } })
                     {
                         g.DrawLine(p, xMm, yMm, xMm + widthMm, yMm);
                     }
                     break;
 
                 case RuleStyle.Dotted:
-                    using (var p = new Pen(Color.Black, 0.22f) { DashStyle = System.Drawing.Drawing2D.DashStyle.Custom, DashPattern = new float[] { 1.5f, 2.5f } })
+                    using (var p = new Pen(Color.Black, 0.22f) { DashStyle = System.Drawing.Drawing2D.DashStyle.Custom, DashPattern = new float[] { 1.5f / 0.22f, 2.5f / 0.22f } })
                     {
                         g.DrawLine(p, xMm, yMm, xMm + widthMm, yMm);
                     }
