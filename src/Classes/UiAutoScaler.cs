@@ -1022,7 +1022,7 @@ namespace ObtaFen.Net.Classes
                 {
                     if (col.MinimumWidth < required)
                     {
-                        try { col.MinimumWidth = Math.Min(required, 280); }
+                        try { col.MinimumWidth = Math.Max(col.MinimumWidth, Math.Min(required, 280)); }
                         catch { }
                     }
                 }
