@@ -74,6 +74,15 @@ namespace ObtaFen.Net.Controls
         private void CreateItems()
         {
             //コントロールが追加されていたならクリアする
+            for (int i = this.FlowLayoutPanel1.Controls.Count - 1; i >= 0; i--)
+            {
+                ExpandRadioButton oldRadioButtonEx = this.FlowLayoutPanel1.Controls[i] as ExpandRadioButton;
+                if (oldRadioButtonEx != null)
+                {
+                    oldRadioButtonEx.CheckedChanged -= new System.EventHandler(this.RadioButtonEx_CheckedChanged);
+                    oldRadioButtonEx.Dispose();
+                }
+            }
             this.FlowLayoutPanel1.Controls.Clear();
 
             for (int i = 0; i < ItemCount; i++)
@@ -119,6 +128,10 @@ namespace ObtaFen.Net.Controls
             if (defaultRadioButtonEx != null)
             {
                 CurrentRadioButtonEx = defaultRadioButtonEx;
+            }
+            else
+            {
+                CurrentRadioButtonEx = new ExpandRadioButton();
             }
 
             Reduce();
