@@ -119,6 +119,11 @@ namespace ObtaFen.Net.Controls
             foreach (DataRow row in orderedCategoryRows)
             {
                 int id = row["CATEGORY_ID"].ToString().ToInt32();
+                if (!IsDelivery && (id == 94 || id == 97))
+                {
+                    continue;
+                }
+
                 var filtered = new List<SQLiteParameter> { DataAccess.CreateParameter("@CATEGORY_ID", id) };
                 // In delivery mode only rows with DELIVERY = 1 are listed; DISTINCT yields one
                 // row, and so one button, per distinct combination of the four columns.
