@@ -132,12 +132,14 @@ namespace ObtaFen.Net.Controls
                 // Four arcs of diameter 10, added clockwise from the top-left corner, join into a
                 // rounded rectangle; the Region is rebuilt on every paint so it follows the
                 // current Width and Height.
-                GraphicsPath gp = new GraphicsPath();
-                gp.AddArc(0, 0, 10, 10, 180, 90);
-                gp.AddArc(this.Width - 10, 0, 10, 10, 270, 90);
-                gp.AddArc(this.Width - 10, this.Height - 10, 10, 10, 0, 90);
-                gp.AddArc(0, this.Height - 10, 10, 10, 90, 90);
-                this.Region = new Region(gp);
+                using (GraphicsPath gp = new GraphicsPath())
+                {
+                    gp.AddArc(0, 0, 10, 10, 180, 90);
+                    gp.AddArc(this.Width - 10, 0, 10, 10, 270, 90);
+                    gp.AddArc(this.Width - 10, this.Height - 10, 10, 10, 0, 90);
+                    gp.AddArc(0, this.Height - 10, 10, 10, 90, 90);
+                    this.Region = new Region(gp);
+                }
 
                 base.OnPaint(pevent);
             }
@@ -176,7 +178,8 @@ namespace ObtaFen.Net.Controls
             pevent.Graphics.Clear(BackColor);
 
             // Draw glyph background
-            pevent.Graphics.Transform = GetStretchMatrix(new Rectangle(0, 0, 16, 16), rect_glyph);
+            using (Matrix stretch = GetStretchMatrix(new Rectangle(0, 0, 16, 16), rect_glyph))
+                pevent.Graphics.Transform = stretch;
             // The transform just set scales the 16x16 path space onto rect_glyph; for example
             // GlyphSize 24 gives a scale of 24 / 16 = 1.5. A disabled box is always filled gray,
             // whatever its Checked state.
@@ -405,7 +408,9 @@ namespace ObtaFen.Net.Controls
             // MiddleCenter; every other alignment sets them side by side. For example, text
             // measured at 60x20 with GlyphSize 16 gives 76x20 for MiddleLeft and 60x36 for
             // TopCenter.
-            SizeF sz_text = CreateGraphics().MeasureString(Text, Font);
+            SizeF sz_text;
+            using (Graphics g = CreateGraphics())
+                sz_text = g.MeasureString(Text, Font);
             int w, h;
             switch (CheckAlign)
             {
@@ -484,11 +489,17 @@ namespace ObtaFen.Net.Controls
         /// <param name="disposing">マネージ リソースを破棄する場合は true を指定し、その他の場合は false を指定します。</param>
         protected override void Dispose(bool disposing)
         {
-            // Only managed components are released, and only on explicit disposal; the base class
-            // is always disposed.
+            // Managed components, the glyph brush and the glyph paths are released only on
+            // explicit disposal; the base class is always disposed.
             if (disposing && (components != null))
             {
                 components.Dispose();
+            }
+            if (disposing)
+            {
+                _glyphBrush.Dispose();
+                _glyphPath.Dispose();
+                _glyphBackPath.Dispose();
             }
             base.Dispose(disposing);
         }
