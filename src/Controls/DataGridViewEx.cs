@@ -1,7 +1,7 @@
 /*
  * A DataGridView that is double buffered, draws its headers from the grid's own header styles
- * rather than from visual styles, and clips itself to a rounded rectangle recomputed on every
- * paint.
+ * rather than from visual styles, and clips itself to a rounded rectangle recomputed whenever
+ * its size changes.
  */
 using System.ComponentModel;
 using System.Drawing;
@@ -13,6 +13,7 @@ namespace ObtaFen.Net.Controls
     public class DataGridViewEx : DataGridView
     {
         private System.ComponentModel.IContainer components;
+        private Size regionSize;
         public DataGridViewEx()
         {
             InitializeComponent();
@@ -25,13 +26,19 @@ namespace ObtaFen.Net.Controls
         protected override void OnPaint(PaintEventArgs pe)
         {
             // Four 10-pixel-diameter corner arcs form a rounded rectangle; rebuilding the Region
-            // on each paint keeps the clip matched to the current size after resizes.
-            GraphicsPath gp = new GraphicsPath();
-            gp.AddArc(0, 0, 10, 10, 180, 90);
-            gp.AddArc(this.Width - 10, 0, 10, 10, 270, 90);
-            gp.AddArc(this.Width - 10, this.Height - 10, 10, 10, 0, 90);
-            gp.AddArc(0, this.Height - 10, 10, 10, 90, 90);
-            this.Region = new Region(gp);
+            // whenever the size changes keeps the clip matched to the current size after resizes.
+            if (this.Size != regionSize)
+            {
+                regionSize = this.Size;
+                using (GraphicsPath gp = new GraphicsPath())
+                {
+                    gp.AddArc(0, 0, 10, 10, 180, 90);
+                    gp.AddArc(this.Width - 10, 0, 10, 10, 270, 90);
+                    gp.AddArc(this.Width - 10, this.Height - 10, 10, 10, 0, 90);
+                    gp.AddArc(0, this.Height - 10, 10, 10, 90, 90);
+                    this.Region = new Region(gp);
+                }
+            }
 
             base.OnPaint(pe);
         }
