@@ -1,5 +1,5 @@
 /*
- * A ListView whose visible area is clipped to rounded corners each time it paints, while the list
+ * A ListView whose visible area is clipped to rounded corners each time it is resized, while the list
  * drawing itself is left to the base class.
  */
 using System.ComponentModel;
@@ -28,6 +28,19 @@ namespace ObtaFen.Net.Controls
             this.Region = new System.Drawing.Region(path);
             //描画処理自体は親クラスのOnPaint()メソッドを呼びだす
             base.OnPaint(pe);
+        }
+
+        protected override void OnSizeChanged(System.EventArgs e)
+        {
+            base.OnSizeChanged(e);
+            // 角を丸く（サイズ変更時に領域を作り直す）
+            System.Drawing.Drawing2D.GraphicsPath path = new System.Drawing.Drawing2D.GraphicsPath();
+            path.AddArc(0, 0, 10, 10, 180, 90);
+            path.AddArc(this.Width - 10, 0, 10, 10, 270, 90);
+            path.AddArc(this.Width - 10, this.Height - 10, 10, 10, 0, 90);
+            path.AddArc(0, this.Height - 10, 10, 10, 90, 90);
+            this.Region = new System.Drawing.Region(path);
+            path.Dispose();
         }
 
         #region "Component Designer generated code"
