@@ -25,6 +25,7 @@ namespace ObtaFen.Net.Controls
             path.AddArc(this.Width - 10, this.Height - 10, 10, 10, 0, 90);
             path.AddArc(0, this.Height - 10, 10, 10, 90, 90);
             this.Region = new System.Drawing.Region(path);
+            path.Dispose();
             //描画処理自体は親クラスのOnPaint()メソッドを呼びだす
             base.OnPaint(pe);
         }
