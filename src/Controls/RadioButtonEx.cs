@@ -78,6 +78,7 @@ namespace ObtaFen.Net.Controls
                 {
                     AutoSizing();
                 }
+                this.Invalidate();
             }
         }
         /// <summary>
@@ -132,6 +133,7 @@ namespace ObtaFen.Net.Controls
             // For non-Normal appearance the region is rebuilt from the current size, with each arc
             // in a 10-pixel box (radius 5), before base painting.
             this.Region = new System.Drawing.Region(path);
+            path.Dispose();
             //描画処理自体は親クラスのOnPaint()メソッドを呼びだす
             base.OnPaint(pevent);
         }
@@ -173,7 +175,7 @@ namespace ObtaFen.Net.Controls
             // Clearing with BackColor is needed because base painting is skipped, so nothing else
             // erases the old content.
             pevent.Graphics.Clear(BackColor);
-            pevent.Graphics.Transform = GetStretchMatrix(new RectangleF(0, 0, 16, 16), rect);
+            using (Matrix stretch = GetStretchMatrix(new RectangleF(0, 0, 16, 16), rect)) pevent.Graphics.Transform = stretch;
             if (!Enabled)
             {
                 pevent.Graphics.FillPath(Brushes.Gray, _glyphBackPath);
@@ -385,7 +387,8 @@ namespace ObtaFen.Net.Controls
                 Size = new Size(_glyphSize, _glyphSize);
                 return;
             }
-            SizeF textSize = CreateGraphics().MeasureString(Text, Font);
+            SizeF textSize;
+            using (Graphics g = CreateGraphics()) textSize = g.MeasureString(Text, Font);
             // These locals shadow the Width and Height properties until Size is assigned at the
             // end.
             int Width;
@@ -475,6 +478,9 @@ namespace ObtaFen.Net.Controls
             {
                 if (components != null)
                     components.Dispose();
+                _glyphBrush.Dispose();
+                _glyphPath.Dispose();
+                _glyphBackPath.Dispose();
             }
             base.Dispose(disposing);
         }
