@@ -174,8 +174,9 @@ namespace ObtaFen.Net.Forms
                         hours[sid] = (hours.ContainsKey(sid) ? hours[sid] : 0) + h;
                     }
                 }
-                catch
+                catch (Exception ex)
                 {
+                    FormMessageBox.Show($"出勤データの読み込みに失敗しました。表示される日数・時間は正しくない可能性があります。\n{ex.Message}", MessageBoxIcon.Error);
                 }
             }
 
