@@ -612,6 +612,8 @@ namespace ObtaFen.Net.Forms {
 					Int32 newId = DataAccess.SelectOne("SELECT MAX(KEEP_ID) FROM M_BOTTLE_KEEP").ToInt32();
 					FormMessageBox.Show("ボトルキープを登録しました。", MessageBoxIcon.Information);
 					LoadList(newId);
+					DataRow[] added = _bottleTable.Select("KEEP_ID = " + newId.ToString());
+					if(added.Length > 0) BindRowToEditor(added[0]); else _selectedKeepId = newId;
 				}
 			} else {
 				//----- 更新 -----
@@ -863,6 +865,7 @@ namespace ObtaFen.Net.Forms {
 			DataGridViewBottles.RowTemplate.Height = 48;
 			DataGridViewBottles.SelectionMode = DataGridViewSelectionMode.FullRowSelect;
 			DataGridViewBottles.SelectionChanged += new EventHandler(DataGridViewBottles_SelectionChanged);
+			DataGridViewBottles.Sorted += (s, ev) => ApplyRowColors();
 
 			//----- 右パネル（編集） -----
 			PanelRight.BackColor = Color.White;
