@@ -726,6 +726,8 @@ namespace ObtaFen.Net.Forms
             // both grids are cleared and the total label reports that there is no data.
             if (string.IsNullOrEmpty(dbFile) || !File.Exists(Functions.GetDatabaseFilePath(dbFile)))
             {
+                _summaries = new List<CastBackSummary>();
+                _details = new List<CastBackDetailRow>();
                 DataGridViewSummary.DataSource = null;
                 DataGridViewDetails.DataSource = null;
                 LabelGrandTotal.Text = "対象データがありません。";
