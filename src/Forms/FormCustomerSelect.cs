@@ -100,7 +100,7 @@ namespace ObtaFen.Net.Forms
         /// </summary>
         private void FormCustomerSelect_KeyDown(object sender, KeyEventArgs e)
         {
-            if (e.KeyData.HasFlag(Keys.Shift) && e.KeyData.HasFlag(Keys.D8))
+            if (e.KeyData.HasFlag(Keys.Shift) && e.KeyCode == Keys.D8)
             {
                 this.ScanStart = true;
             }
@@ -275,7 +275,7 @@ namespace ObtaFen.Net.Forms
                 _pendingCardDocType= "名刺";
                 _pendingCardImageBytes = null;
 
-                // Initialize refills the combos and attaches another ScanComplete handler.
+                // Initialize refills the combos and reattaches the single ScanComplete handler.
                 // ReadData clears the panel and reloads the list, so the new row appears.
                 this.Initialize();
                 this.ReadData();
@@ -416,6 +416,7 @@ namespace ObtaFen.Net.Forms
 
             // The handler discards the sender and event args it receives and calls ScanCompleted
             // with a new EventArgs.
+            this.ScanComplete = null;
             this.ScanComplete += delegate (object s, EventArgs e)
             { 
                 this.ScanCompleted(this, new EventArgs()); 
@@ -433,6 +434,7 @@ namespace ObtaFen.Net.Forms
             this.TextBoxTel.Text = string.Empty;
             this.TextBoxRemarks.Text = string.Empty;
             this.TextBoxLastVisitDate.Text = string.Empty;
+            this.TextBoxAddress.Text = string.Empty;
 
             this.CustomerDetail.ID = 0;
             this.CustomerDetail.NAME = string.Empty;
@@ -441,6 +443,7 @@ namespace ObtaFen.Net.Forms
             this.CustomerDetail.TEL = string.Empty;
             this.CustomerDetail.REMARKS = string.Empty;
             this.CustomerDetail.LAST_VISIT = string.Empty;
+            this.CustomerDetail.ADDRESS = string.Empty;
         }
 
         /// <summary>
@@ -516,11 +519,11 @@ namespace ObtaFen.Net.Forms
                 this.TextBoxName.Text =  string.Empty;
                 this.TextBoxCompany.Text = string.Empty;
 
-                // Index 0 selects the first year, month 1 and day 1. These stay preselected, and
-                // ButtonAddCustomer_Click joins them into the birthday unless they are changed.
-                this.comboBox1.SelectedIndex = 0;
-                this.comboBox2.SelectedIndex = 0;
-                this.comboBox3.SelectedIndex = 0;
+                // Index -1 leaves year, month and day unselected, so ButtonAddCustomer_Click
+                // stores no birthday unless all three are chosen.
+                this.comboBox1.SelectedIndex = -1;
+                this.comboBox2.SelectedIndex = -1;
+                this.comboBox3.SelectedIndex = -1;
 
                 this.TextBoxTel.Text = string.Empty;
                 this.TextBoxRemarks.Text = string.Empty;
@@ -551,6 +554,12 @@ namespace ObtaFen.Net.Forms
                     comboBox1.Text = dt.Year.ToString();
                     comboBox2.Text = dt.Month.ToString();
                     comboBox3.Text = dt.Day.ToString();
+                }
+                else
+                {
+                    comboBox1.SelectedIndex = -1;
+                    comboBox2.SelectedIndex = -1;
+                    comboBox3.SelectedIndex = -1;
                 }
                 // Only the displayed value is formatted; CustomerDetail.TEL below keeps the raw
                 // column text.
