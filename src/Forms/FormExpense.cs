@@ -141,10 +141,10 @@ namespace ObtaFen.Net.Forms
             var btnPrev = MakeBtn(L("◀ 前月", "◀ 上月", "◀ 上月", "< Prev"), new Point(12, 9), new Size(106, 36), Color.FromArgb(71, 85, 105), Color.White);
             // Stepping back from January moves to December of the previous year, because AddMonths
             // carries the year.
-            btnPrev.Click += (s, e) => { _currentMonth = _currentMonth.AddMonths(-1); ReloadMonth(); };
+            btnPrev.Click += (s, e) => { _currentMonth = _currentMonth.AddMonths(-1); ReloadMonth(); StartNewDraft(); };
             _lblMonth = new Label { Location = new Point(124, 9), Size = new Size(158, 36), Font = new Font(ff, 13f, FontStyle.Bold), ForeColor = Color.FromArgb(15, 23, 42), TextAlign = ContentAlignment.MiddleCenter };
             var btnNext = MakeBtn(L("翌月 ▶", "下月 ▶", "下月 ▶", "Next >"), new Point(288, 9), new Size(106, 36), Color.FromArgb(71, 85, 105), Color.White);
-            btnNext.Click += (s, e) => { _currentMonth = _currentMonth.AddMonths(1); ReloadMonth(); };
+            btnNext.Click += (s, e) => { _currentMonth = _currentMonth.AddMonths(1); ReloadMonth(); StartNewDraft(); };
             _lblSummary = new Label { Location = new Point(414, 9), Size = new Size(772, 36), Font = new Font(ff, 11.2f, FontStyle.Bold), ForeColor = Color.FromArgb(30, 64, 175), TextAlign = ContentAlignment.MiddleRight };
             navP.Controls.AddRange(new Control[] { btnPrev, _lblMonth, btnNext, _lblSummary });
             Controls.Add(navP);
