@@ -226,11 +226,16 @@ namespace ObtaFen.Net.Forms
             {
                 // Old pills are removed from the front one at a time and disposed, which avoids
                 // changing the collection during a foreach and frees their window handles.
+                Font oldPillFont = FlowCategoryButtons.Controls.Count > 0 ? FlowCategoryButtons.Controls[0].Font : null;
                 while (FlowCategoryButtons.Controls.Count > 0)
                 {
                     Control c = FlowCategoryButtons.Controls[0];
                     FlowCategoryButtons.Controls.RemoveAt(0);
                     c.Dispose();
+                }
+                if (oldPillFont != null && !ReferenceEquals(oldPillFont, FlowCategoryButtons.Font))
+                {
+                    oldPillFont.Dispose();
                 }
 
                 int itemCount = ComboBoxItemCategory.Items.Count;
