@@ -191,6 +191,17 @@ namespace ObtaFen.Net.Forms
                 DataAccess.CreateParameter("@FEE_ID", (object) feeCode)
             };
 
+            List<SQLiteParameter> dupeParameters = new List<SQLiteParameter>()
+            {
+                DataAccess.CreateParameter("@FEE_ID", (object) feeCode)
+            };
+
+            if (DataAccess.SelectOne("SELECT COUNT(*) FROM M_CAST_FEE a JOIN M_CAST_FEE b ON a.FEE_TYPE = b.FEE_TYPE AND a.PRICE = b.PRICE WHERE a.FEE_ID = @FEE_ID AND b.FEE_ID <> @FEE_ID AND b.DELETE_FLG = 0", dupeParameters, "").ToInt32() > 0)
+            {
+                FormMessageBox.Show("同じ種別に同じ単価のキャスト料金が既に登録されています。", MessageBoxIcon.Exclamation);
+                return;
+            }
+
             if (DataAccess.Execute("UPDATE M_CAST_FEE SET DELETE_FLG = 0 WHERE FEE_ID = @FEE_ID", parameters, ""))
             {
                 this.ReadCastFees(new int?(feeCode));
