@@ -373,6 +373,20 @@ namespace ObtaFen.Net.Forms
 
             int targetId = SelectedHourlyRateId.Value;
             string targetName = TextBoxHourlyName.Text.Trim();
+            // A live rate with the same plan and price as this one blocks the restore, as in save.
+            var dupParams = new System.Collections.Generic.List<System.Data.SQLite.SQLiteParameter>
+            {
+                DataAccess.CreateParameter("@RATE_ID", targetId)
+            };
+            int dupCount = Extensions.ToInt32(DataAccess.SelectOne(
+                "SELECT COUNT(*) FROM M_HOURLY_RATE h WHERE h.DELETE_FLG = 0 AND h.RATE_ID <> @RATE_ID AND EXISTS (SELECT 1 FROM M_HOURLY_RATE t WHERE t.RATE_ID = @RATE_ID AND t.PLAN_TYPE = h.PLAN_TYPE AND t.PRICE = h.PRICE)",
+                dupParams));
+            if (dupCount > 0)
+            {
+                FormMessageBox.Show("同じプラン・単価の時間料金が既に登録されているため、復元できません。", MessageBoxIcon.Exclamation);
+                return;
+            }
+
             if (FormMessageBox.Show("時間料金「" + targetName + "」を復元します。\nよろしいですか？", MessageBoxIcon.Question) != DialogResult.Yes) return;
 
             var restoreParams = new System.Collections.Generic.List<System.Data.SQLite.SQLiteParameter>
