@@ -1308,8 +1308,8 @@ namespace ObtaFen.Net.Forms
             sheet.FitToPage = true;
             // Landscape A4 because a month of day columns is wider than it is tall.
             sheet.PrintSetup.Landscape = true;
-            // The existing comment marks 8 as A4.
-            sheet.PrintSetup.PaperSize = (short)8; // A4
+            // Paper size code 9 is A4 (NPOI's PaperSize enum counts one lower, for SetPaperSize).
+            sheet.PrintSetup.PaperSize = 9; // A4
 
             // With FitToPage on, a width and height of 1 each scale the whole sheet onto a single
             // printed page.
