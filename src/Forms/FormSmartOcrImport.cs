@@ -723,7 +723,10 @@ namespace ObtaFen.Net.Forms
                 }
                 else
                 {
-                    // Only the status text changes on this branch; the other tabs remain usable.
+                    // The URL box and QR image are cleared and the status text explains the
+                    // failure; the other tabs remain usable.
+                    _txtWifiUrl.Text = string.Empty;
+                    SetQrBitmap(null);
                     _lblWifiStatus.Text = L("ローカルポート待機に失敗しました。画像ファイルまたはSlack取込をご利用ください。",
                         "本機連接埠啟動失敗，請改用圖片檔案或Slack匯入。",
                         "本机端口启动失败，请改用图片文件或Slack导入。",
