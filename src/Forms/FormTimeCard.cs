@@ -1985,9 +1985,9 @@ namespace ObtaFen.Net.Forms
         private void ReDrawCalendarGrid()
         {
             var currentDate = CurrentDate.ToDateTime();
-            // Days 1 to 15 are looked up in the first grid and later days in the second. If no row
-            // matches, nothing is highlighted.
-            if (currentDate.Day <= 15)
+            // Days 1 to 15 (16 in 31-day months) are looked up in the first grid and later days in
+            // the second. If no row matches, nothing is highlighted.
+            if (currentDate.Day <= (currentDate.EndOfMonth().Day.Equals(31) ? 16 : 15))
             {
                 var targetRow = DataGridView2.Rows.Cast<DataGridViewRow>().FirstOrDefault(r => r.Cells["CALENDAR_DATE1"].Value.Equals(CurrentDate.ToDateTime().ToString("yyyy-MM-dd")));
                 if (targetRow != null)
