@@ -36,8 +36,8 @@ namespace ObtaFen.Net.Forms
         public bool IsDohan { get => !string.IsNullOrWhiteSpace(ShiftText) && ShiftText.Contains("同伴"); }
 
         /// <summary>出勤判定（休み以外）</summary>
-        public bool IsWorking { get => !string.IsNullOrWhiteSpace(StartTime) ||
-            (!string.IsNullOrWhiteSpace(ShiftText) && !IsOff); }
+        public bool IsWorking { get => !IsOff && (!string.IsNullOrWhiteSpace(StartTime) ||
+            !string.IsNullOrWhiteSpace(ShiftText)); }
 
         /// <summary>グリッド表示用文字列（休み／出勤時刻・退勤は下段折り返し表示「〜退勤」）</summary>
         public string ToGridDisplay()
