@@ -1770,7 +1770,7 @@ namespace ObtaFen.Net.Classes
 
             // 印刷設定（A4 縦1枚に収める、余白0.35インチ）
             sheet.PrintSetup.Landscape = false;
-            sheet.PrintSetup.PaperSize = (short)PaperSize.A4;
+            sheet.PrintSetup.PaperSize = 9; // A4（NPOI の PaperSize.A4 は SetPaperSize 用で 1 小さく、A3 になる）
             // FitToPage with width and height of 1 scales the whole sheet onto one A4 portrait
             // page when printed or converted; the margins are in inches.
             sheet.FitToPage = true;
