@@ -119,7 +119,7 @@ namespace ObtaFen.Net.Forms
                 if (ScanStart)
                 {
                     // The terminator is appended before the check below, which is why
-                    // ScanCompleted trims '\r' from the buffer.
+                    // ScanCompleted trims '\r' and '\n' from the buffer.
                     Barcode += e.KeyChar.ToString();
                     if (e.KeyChar == '\n' || e.KeyChar == '\r')
                     {
@@ -151,8 +151,8 @@ namespace ObtaFen.Net.Forms
         /// </summary>
         private void ScanCompleted(object sender, EventArgs e)
         {
-            //バッファ内の CR を除去する
-            string barcode = this.Barcode.Trim('\r');
+            //バッファ内の CR・LF を除去する
+            string barcode = this.Barcode.Trim('\r', '\n');
 
             // Builds the barcode by left-padding ID with zeros and keeping the last 11 characters.
             // For ID 42 the joined string is "00000000000042" and the result is "00000000042".
