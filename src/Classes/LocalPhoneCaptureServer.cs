@@ -223,7 +223,7 @@ namespace ObtaFen.Net.Classes
 							System.Buffer.BlockCopy(headerBuf, headerBytes, body, 0, System.Math.Min(preBody, contentLength));
 						}
 
-						int pos = System.Math.Max(0, preBody);
+						int pos = System.Math.Min(contentLength, System.Math.Max(0, preBody));
 						// Reads the rest of the body; if the connection closes early, pos stays
 						// short and the request drops through to the 404 response.
 						while (pos < contentLength)
