@@ -1,5 +1,5 @@
 /*
- * A flat, borderless button that clips itself to a rounded rectangle on every paint and, for
+ * A flat, borderless button that clips itself to a rounded rectangle when its size or corner changes and, for
  * corner sizes above 10, draws its own background and centred text.
  */
 using System.Drawing;
@@ -11,6 +11,8 @@ namespace ObtaFen.Net.Controls
     public partial class ButtonEx : Button
     {
         public int CornerRadius { get; set; } = 10;
+        private Size regionSize;
+        private int regionRadius;
 
         public ButtonEx()
         {
@@ -34,7 +36,13 @@ namespace ObtaFen.Net.Controls
                 path.AddArc(0, Height - radius, radius, radius, 90, 90);
                 path.CloseFigure();
 
-                Region = new Region(path);
+                // Setting the region repaints the button, so it is set only when it changed.
+                if (Size != regionSize || radius != regionRadius)
+                {
+                    regionSize = Size;
+                    regionRadius = radius;
+                    Region = new Region(path);
+                }
 
                 if (radius > 10)
                 {

@@ -38,6 +38,7 @@ namespace ObtaFen.Net.Controls
         /// </summary>
         private GraphicsPath _glyphPath;
         private GraphicsPath _glyphBackPath;
+        private Size regionSize;
         private System.ComponentModel.IContainer components;
 
         #region Propaties...
@@ -130,15 +131,19 @@ namespace ObtaFen.Net.Controls
             else
             {
                 // Four arcs of diameter 10, added clockwise from the top-left corner, join into a
-                // rounded rectangle; the Region is rebuilt on every paint so it follows the
-                // current Width and Height.
+                // rounded rectangle; the Region is rebuilt when the size changed, since setting
+                // it repaints the control.
                 using (GraphicsPath gp = new GraphicsPath())
                 {
                     gp.AddArc(0, 0, 10, 10, 180, 90);
                     gp.AddArc(this.Width - 10, 0, 10, 10, 270, 90);
                     gp.AddArc(this.Width - 10, this.Height - 10, 10, 10, 0, 90);
                     gp.AddArc(0, this.Height - 10, 10, 10, 90, 90);
-                    this.Region = new Region(gp);
+                    if (this.Size != regionSize)
+                    {
+                        regionSize = this.Size;
+                        this.Region = new Region(gp);
+                    }
                 }
 
                 base.OnPaint(pevent);

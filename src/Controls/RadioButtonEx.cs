@@ -43,6 +43,7 @@ namespace ObtaFen.Net.Controls
         /// The brush lives as long as the control and is recoloured in place rather than recreated.
         /// </summary>
         private SolidBrush _glyphBrush = new SolidBrush(Color.DodgerBlue);
+        private Size regionSize;
         [DefaultValue(typeof(Color), "DodgerBlue")]
         [Description("Glyphの色を設定または取得します。")]
         public Color GlyphColor
@@ -130,9 +131,13 @@ namespace ObtaFen.Net.Controls
             path.AddArc(0, this.Height - 10, 10, 10, 90, 90);
             // 図形を閉じる（Mono の libgdiplus は閉じていないパスから空の Region を作り、ボタンが消える）
             path.CloseFigure();
-            // For non-Normal appearance the region is rebuilt from the current size, with each arc
-            // in a 10-pixel box (radius 5), before base painting.
-            this.Region = new System.Drawing.Region(path);
+            // For non-Normal appearance the region is rebuilt when the size changed, with each arc
+            // in a 10-pixel box (radius 5), before base painting; setting it repaints the control.
+            if (this.Size != regionSize)
+            {
+                regionSize = this.Size;
+                this.Region = new System.Drawing.Region(path);
+            }
             path.Dispose();
             //描画処理自体は親クラスのOnPaint()メソッドを呼びだす
             base.OnPaint(pevent);

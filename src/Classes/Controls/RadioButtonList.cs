@@ -17,13 +17,15 @@ namespace ObtaFen.Net.Classes.Controls
 {
     public partial class RadioButtonList : UserControl
     {
+        private Size regionSize;
         public RadioButtonList()
         {
             InitializeComponent();
         }
 
         /// <summary>
-        /// Sets a fresh clip region on every paint, so it follows any resize. Each corner is a
+        /// Sets a fresh clip region at the first paint after a resize; setting it repaints the
+        /// control, so it is not set again while the size stays. Each corner is a
         /// 10×10 arc, giving a radius of 5, e.g. the top-right arc starts at x = Width - 10.
         /// </summary>
         protected override void OnPaint(PaintEventArgs pe)
@@ -34,7 +36,11 @@ namespace ObtaFen.Net.Classes.Controls
                 p.AddArc(Width - 10, 0, 10, 10, 270, 90);
                 p.AddArc(Width - 10, Height - 10, 10, 10, 0, 90);
                 p.AddArc(0, Height - 10, 10, 10, 90, 90);
-                this.Region = new Region(p);
+                if (this.Size != regionSize)
+                {
+                    regionSize = this.Size;
+                    this.Region = new Region(p);
+                }
             }
             base.OnPaint(pe);
         }
