@@ -2439,6 +2439,16 @@ _dict = new Dictionary<string, string[]>(StringComparer.Ordinal)
 
     {"未収金の伝票には領収書を発行できません。\n入金消込の後に再発行してください。", new[] { "未收帳單無法開立收據。\n請於收款沖銷後再補發。", "未收账单无法开具收据。\n请在收款核销后再补打。", "No receipt can be issued for an unpaid slip.\nReissue it after recording the payment." }},
 
+    {"売上票の出力中にエラーが発生しました。", new[] { "列印營業單時發生錯誤。", "打印销售单时发生错误。", "An error occurred while printing the sales slip." }},
+
+    {"開店処理中にエラーが発生しました。", new[] { "開店處理時發生錯誤。", "开店处理时发生错误。", "An error occurred while opening the day." }},
+
+    {"出勤データの読み込みに失敗しました。表示される日数・時間は正しくない可能性があります。", new[] { "出勤資料讀取失敗。顯示的天數與時數可能不正確。", "考勤数据读取失败。显示的天数与时数可能不正确。", "Failed to load attendance data. The days and hours shown may be wrong." }},
+
+    {"同じ種別に同じ単価のキャスト料金が既に登録されています。", new[] { "同一類別已登錄相同單價的公關費用。", "同一类别已登记相同单价的公关费用。", "A cast fee with the same type and price already exists." }},
+
+    {"同じプラン・単価の時間料金が既に登録されているため、復元できません。", new[] { "已登錄相同方案與單價的計時方案，無法復原。", "已登记相同方案与单价的计时方案，无法恢复。", "A time plan with the same plan and price already exists, so it cannot be restored." }},
+
     {"決定", new[] { "確定", "确定", "OK" }},
 
     {"担当キャストを選択してください。", new[] { "請選擇負責公關。", "请选择负责公关。", "Please select a cast member." }},
