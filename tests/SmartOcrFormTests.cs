@@ -49,7 +49,8 @@ namespace ObtaFen.Net.Tests
         {
             using (new TempWorkDir())
             using (var form = new FormExpense("202601"))
-            using (DialogAnswerer<FormMessageBox>.Click("OK"))
+            using (new DialogAnswerer<FormMessageBox>(f => DialogAnswerer<FormMessageBox>.AllControls(f).OfType<Button>()
+                .FirstOrDefault(b => b.Text == "OK" || b.Text == "はい")?.PerformClick()))
             {
                 form.Show();
                 Application.DoEvents();
@@ -65,6 +66,11 @@ namespace ObtaFen.Net.Tests
                 Assert.Contains("月間経費合計：¥1,100　（1件 ／ インボイス登録済 1件）", Field<Label>(form, "_lblSummary").Text);
                 Assert.Single(ExpenseManager.GetExpensesByMonth("202601"));
                 Assert.Empty(ExpenseManager.GetExpensesByMonth("202602"));
+
+                // 翌月 leaves the saved January entry behind, so 削除 has nothing to delete.
+                DialogAnswerer<FormMessageBox>.AllControls(form).OfType<Button>().Single(b => b.Text == "翌月 ▶").PerformClick();
+                Field<Button>(form, "_btnDelete").PerformClick();
+                Assert.Single(ExpenseManager.GetExpensesByMonth("202601"));
             }
         }
 
