@@ -1338,29 +1338,29 @@ namespace ObtaFen.Net.Classes
             {
                 if (i > 0) sb.Append(',');
                 var st = sortedStaff[i];
-                // m2 is null for staff without an attendance entry, so the time fields default to
+                // attendance is null for staff with no attendance entry, so the time fields default to
                 // empty and activeDate to today.
-                int stat = attMap.TryGetValue(st.Item1, out var m2) ? m2.Item1 : 0;
-                string entTime = m2?.Item2 ?? "";
-                string extTime = m2?.Item3 ?? "";
-                string actDate = m2?.Item4 ?? todayStr;
+                int stat = attMap.TryGetValue(st.Item1, out var attendance) ? attendance.Item1 : 0;
+                string entTime = attendance?.Item2 ?? "";
+                string extTime = attendance?.Item3 ?? "";
+                string actDate = attendance?.Item4 ?? todayStr;
 
-                todayShifts.TryGetValue(st.Item1, out ShiftTimeEntry sh2);
+                todayShifts.TryGetValue(st.Item1, out ShiftTimeEntry shift);
                 string shiftTxt = "";
                 bool sIsOff = false;
                 bool sIsDohan = false;
-                if (sh2 != null)
+                if (shift != null)
                 {
-                    sIsOff = sh2.IsOff;
-                    sIsDohan = sh2.IsDohan;
-                    if (sh2.IsOff) shiftTxt = "本日休み";
+                    sIsOff = shift.IsOff;
+                    sIsDohan = shift.IsDohan;
+                    if (shift.IsOff) shiftTxt = "本日休み";
                     else
                     {
                         // Shift label: "start〜end" when both times exist, "start〜" with only a
                         // start, otherwise the raw SHIFT_TEXT. IsDohan shifts get a ★ prefix, and
                         // an off day gets fixed text instead.
-                        string inner = (!string.IsNullOrWhiteSpace(sh2.StartTime) && !string.IsNullOrWhiteSpace(sh2.EndTime)) ? (sh2.StartTime + "〜" + sh2.EndTime) : (!string.IsNullOrWhiteSpace(sh2.StartTime) ? sh2.StartTime + "〜" : sh2.ShiftText);
-                        shiftTxt = sh2.IsDohan ? ("★同伴 " + inner) : inner;
+                        string inner = (!string.IsNullOrWhiteSpace(shift.StartTime) && !string.IsNullOrWhiteSpace(shift.EndTime)) ? (shift.StartTime + "〜" + shift.EndTime) : (!string.IsNullOrWhiteSpace(shift.StartTime) ? shift.StartTime + "〜" : shift.ShiftText);
+                        shiftTxt = shift.IsDohan ? ("★同伴 " + inner) : inner;
                     }
                 }
 
