@@ -1178,14 +1178,14 @@ namespace ObtaFen.Net.Classes
             // Wages are estimated from payroll. If the calculation throws, the estimate stays 0
             // and the profit figure simply leaves wages out.
             long grossSales = cur.TotalSalesTaxIncl;
-            long stafPayEst = 0;
+            long staffPayEstimate = 0;
             int activePayroll = 0;
             try
             {
                 var pay = PayrollManager.CalculateMonthlyPayroll(
                     string.Format("{0:0000}{1:00}", cur.Year, cur.Month), null, "");
                 // Each component is widened to long before summing.
-                stafPayEst = pay.Sum(r => (long)r.BaseWage + (long)r.NightAllowance + r.TransportTotal + r.ManualAllowance);
+                staffPayEstimate = pay.Sum(r => (long)r.BaseWage + (long)r.NightAllowance + r.TransportTotal + r.ManualAllowance);
                 activePayroll = pay.Count(r => r.WorkDays > 0 || r.BaseWage > 0 || r.NightAllowance > 0
                     || r.TransportTotal > 0 || r.ManualAllowance > 0);
             }
@@ -1193,7 +1193,7 @@ namespace ObtaFen.Net.Classes
             // Worked example: sales 3,000,000 minus (purchases 600,000 + back 500,000 + wages
             // 700,000 + expenses 200,000) gives 1,000,000. Fixed costs such as rent are not
             // included.
-            long opProfit = grossSales - (cur.TotalMonthlyPurchaseCost + cur.TotalStaffBack + stafPayEst + cur.TotalMonthlyExpense);
+            long opProfit = grossSales - (cur.TotalMonthlyPurchaseCost + cur.TotalStaffBack + staffPayEstimate + cur.TotalMonthlyExpense);
             // Change from the previous month as a signed percentage. With a previous 2,500,000 and
             // a current 3,000,000 it shows +20.0%. With no previous data or a zero previous total
             // a fixed text is shown.
@@ -1241,25 +1241,25 @@ namespace ObtaFen.Net.Classes
 
             IRow r7 = sh.CreateRow(7);
             r7.HeightInPoints = 22;
-            string[] t1h = new[] { "収支項目", "金額(円)", "売上比率", "備考" };
+            string[] leftHeaders = new[] { "収支項目", "金額(円)", "売上比率", "備考" };
             for (int i = 0; i < 4; i++)
             {
                 ICell c = r7.CreateCell(i);
-                c.SetCellValue(t1h[i]);
+                c.SetCellValue(leftHeaders[i]);
                 c.CellStyle = sThd;
             }
-            string[] t2h = new[] { "決済 / 指標", "金額・数値", "構成比", "備考" };
+            string[] rightHeaders = new[] { "決済 / 指標", "金額・数値", "構成比", "備考" };
             for (int i = 0; i < 4; i++)
             {
                 ICell c = r7.CreateCell(4 + i);
-                c.SetCellValue(t2h[i]);
+                c.SetCellValue(rightHeaders[i]);
                 c.CellStyle = sThd;
             }
 
             // Each tuple is (label, amount, ratio to gross sales, note). Every ratio is 0 when
             // sales are 0, so there is no division by zero. The first row is always 100% when
             // there are sales.
-            var i1 = new[]
+            var leftRows = new[]
             {
                 Tuple.Create("月間総売上（税込）", grossSales,
                     grossSales > 0 ? 1.0 : 0.0,
@@ -1267,8 +1267,8 @@ namespace ObtaFen.Net.Classes
                 Tuple.Create("月次仕入原価（酒類等）", cur.TotalMonthlyPurchaseCost,
                     grossSales > 0 ? (double)cur.TotalMonthlyPurchaseCost / grossSales : 0.0,
                     string.Format("{0}件", cur.PurchaseRows.Count)),
-                Tuple.Create("時給給与・深夜・交通費等", stafPayEst,
-                    grossSales > 0 ? (double)stafPayEst / grossSales : 0.0,
+                Tuple.Create("時給給与・深夜・交通費等", staffPayEstimate,
+                    grossSales > 0 ? (double)staffPayEstimate / grossSales : 0.0,
                     string.Format("{0}名稼働", activePayroll)),
                 Tuple.Create("キャストバック総額", cur.TotalStaffBack,
                     grossSales > 0 ? (double)cur.TotalStaffBack / grossSales : 0.0,
@@ -1282,10 +1282,10 @@ namespace ObtaFen.Net.Classes
             };
             // Integer division truncates. For example, 100,000 over 3 guests gives 33,333.
             long custAvg = cur.TotalGuests > 0 ? grossSales / cur.TotalGuests : 0;
-            long peopleCost = cur.TotalStaffBack + stafPayEst;
+            long peopleCost = cur.TotalStaffBack + staffPayEstimate;
             // Right-hand table rows. Guest count and average spend have no meaningful share of
             // sales, so their ratio slot is a 0.0 placeholder that is rendered as a dash.
-            var i2 = new[]
+            var rightRows = new[]
             {
                 Tuple.Create("現金売上", cur.TotalCashSales,
                     grossSales > 0 ? (double)cur.TotalCashSales / grossSales : 0.0, "レジ入金ベース"),
@@ -1307,39 +1307,39 @@ namespace ObtaFen.Net.Classes
             // to H. Both arrays must have exactly six entries, or indexing throws.
             for (int ri = 0; ri < 6; ri++)
             {
-                var q = i1[ri];
+                var leftRow = leftRows[ri];
                 // The last left row is the profit line and gets the highlighted summary styles.
                 bool isNet = ri == 5;
                 IRow row = sh.CreateRow(8 + ri);
                 row.HeightInPoints = 20;
-                row.CreateCell(0).SetCellValue(q.Item1);
+                row.CreateCell(0).SetCellValue(leftRow.Item1);
                 row.GetCell(0).CellStyle = isNet ? sSumL : sLbl;
-                row.CreateCell(1).SetCellValue(q.Item2);
+                row.CreateCell(1).SetCellValue(leftRow.Item2);
                 row.GetCell(1).CellStyle = isNet ? sSumN : sNum;
-                row.CreateCell(2).SetCellValue(q.Item3);
+                row.CreateCell(2).SetCellValue(leftRow.Item3);
                 row.GetCell(2).CellStyle = sPct;
-                row.CreateCell(3).SetCellValue(q.Item4);
+                row.CreateCell(3).SetCellValue(leftRow.Item4);
                 row.GetCell(3).CellStyle = sLbl;
 
-                var q2 = i2[ri];
-                row.CreateCell(4).SetCellValue(q2.Item1);
+                var rightRow = rightRows[ri];
+                row.CreateCell(4).SetCellValue(rightRow.Item1);
                 row.GetCell(4).CellStyle = sLbl;
-                row.CreateCell(5).SetCellValue((double)q2.Item2);
+                row.CreateCell(5).SetCellValue((double)rightRow.Item2);
                 row.GetCell(5).CellStyle = sNum;
-                var p2c = row.CreateCell(6);
+                var rightRatioCell = row.CreateCell(6);
                 // Percentages are written only for right-table rows 0, 1, 2 and 5. Rows 3 and 4
                 // show a dash.
                 if (ri < 3 || ri == 5)
                 {
-                    p2c.SetCellValue(q2.Item3);
-                    p2c.CellStyle = sPct;
+                    rightRatioCell.SetCellValue(rightRow.Item3);
+                    rightRatioCell.CellStyle = sPct;
                 }
                 else
                 {
-                    p2c.SetCellValue("—");
-                    p2c.CellStyle = sVal;
+                    rightRatioCell.SetCellValue("—");
+                    rightRatioCell.CellStyle = sVal;
                 }
-                row.CreateCell(7).SetCellValue(q2.Item4);
+                row.CreateCell(7).SetCellValue(rightRow.Item4);
                 row.GetCell(7).CellStyle = sLbl;
             }
 
@@ -1352,18 +1352,18 @@ namespace ObtaFen.Net.Classes
 
             IRow rh = sh.CreateRow(16);
             rh.HeightInPoints = 22;
-            string[] lh = new[] { "源氏名", "所属区分", "出勤/同伴/指名", "バック合計" };
+            string[] staffHeaders = new[] { "源氏名", "所属区分", "出勤/同伴/指名", "バック合計" };
             for (int i = 0; i < 4; i++)
             {
                 ICell c = rh.CreateCell(i);
-                c.SetCellValue(lh[i]);
+                c.SetCellValue(staffHeaders[i]);
                 c.CellStyle = sThd;
             }
-            string[] rh2 = new[] { "所属元店舗", "人数/出勤日", "実働時間(h)", "発生バック計" };
+            string[] shopHeaders = new[] { "所属元店舗", "人数/出勤日", "実働時間(h)", "発生バック計" };
             for (int i = 0; i < 4; i++)
             {
                 ICell c = rh.CreateCell(4 + i);
-                c.SetCellValue(rh2[i]);
+                c.SetCellValue(shopHeaders[i]);
                 c.CellStyle = sThd;
             }
 
@@ -1421,14 +1421,14 @@ namespace ObtaFen.Net.Classes
 
                 if (ri < topShops.Count)
                 {
-                    var sh0 = topShops[ri];
-                    tr.CreateCell(4).SetCellValue(sh0.Shop);
+                    var shop = topShops[ri];
+                    tr.CreateCell(4).SetCellValue(shop.Shop);
                     tr.GetCell(4).CellStyle = sLbl;
-                    tr.CreateCell(5).SetCellValue(string.Format("{0}名 / {1}日", sh0.Cnt, sh0.Days));
+                    tr.CreateCell(5).SetCellValue(string.Format("{0}名 / {1}日", shop.Cnt, shop.Days));
                     tr.GetCell(5).CellStyle = sVal;
-                    tr.CreateCell(6).SetCellValue(string.Format("{0:0.00} h", sh0.Hrs));
+                    tr.CreateCell(6).SetCellValue(string.Format("{0:0.00} h", shop.Hrs));
                     tr.GetCell(6).CellStyle = sVal;
-                    tr.CreateCell(7).SetCellValue((double)sh0.Back);
+                    tr.CreateCell(7).SetCellValue((double)shop.Back);
                     tr.GetCell(7).CellStyle = sNum;
                 }
                 else if (ri == 0 && topShops.Count == 0)
