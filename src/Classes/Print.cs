@@ -1741,25 +1741,25 @@ namespace ObtaFen.Net.Classes
             rTotal.CreateCell(7).SetCellValue(staffType == 1 ? "応援元：" + homeShopName : "");
             rTotal.GetCell(7).CellStyle = sFooterTotal;
             r++; // スペース
-            var r2Note = sheet.CreateRow(r++);
-            r2Note.HeightInPoints = 18;
-            var r3Sign = sheet.CreateRow(r++);
-            r3Sign.HeightInPoints = 34;
+            var rSealHeadings = sheet.CreateRow(r++);
+            rSealHeadings.HeightInPoints = 18;
+            var rSealBoxes = sheet.CreateRow(r++);
+            rSealBoxes.HeightInPoints = 34;
 
             // 確認印欄
-            r2Note.CreateCell(5).SetCellValue("本人確認印");
+            rSealHeadings.CreateCell(5).SetCellValue("本人確認印");
             // Seal headings sit in the last three columns; the 34-point row below holds the empty
             // boxes with the same borders.
-            r2Note.GetCell(5).CellStyle = sLabel;
-            r2Note.CreateCell(6).SetCellValue("店長確認印");
-            r2Note.GetCell(6).CellStyle = sLabel;
-            r2Note.CreateCell(7).SetCellValue("経理確認印");
-            r2Note.GetCell(7).CellStyle = sLabel;
+            rSealHeadings.GetCell(5).CellStyle = sLabel;
+            rSealHeadings.CreateCell(6).SetCellValue("店長確認印");
+            rSealHeadings.GetCell(6).CellStyle = sLabel;
+            rSealHeadings.CreateCell(7).SetCellValue("経理確認印");
+            rSealHeadings.GetCell(7).CellStyle = sLabel;
 
             var signStyle = StyleOf(wb, fontCell, IndexedColors.White.Index, HorizontalAlignment.Center, border: BorderStyle.Thin);
-            r3Sign.CreateCell(5).CellStyle = signStyle;
-            r3Sign.CreateCell(6).CellStyle = signStyle;
-            r3Sign.CreateCell(7).CellStyle = signStyle;
+            rSealBoxes.CreateCell(5).CellStyle = signStyle;
+            rSealBoxes.CreateCell(6).CellStyle = signStyle;
+            rSealBoxes.CreateCell(7).CellStyle = signStyle;
 
             // 列幅
             int[] dayColumnWidths = { 10, 7, 17, 11, 11, 11, 13, 22 };
