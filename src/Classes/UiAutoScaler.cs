@@ -1332,10 +1332,10 @@ namespace ObtaFen.Net.Classes
                 return;
             }
 
-            Font owner2;
+            Font recordedFont;
             // The first original recorded for a style stays, so GetUnscaledFont keeps returning
             // the design font.
-            if (!_unscaledFonts.TryGetValue(style, out owner2))
+            if (!_unscaledFonts.TryGetValue(style, out recordedFont))
                 _unscaledFonts.Add(style, origFont);
             style.Font = CreateScaledFontFromOriginal(origFont, ownerForm, fontScale, dpiScale);
         }
@@ -1375,9 +1375,9 @@ namespace ObtaFen.Net.Classes
             /* 既に拡大済みの Font は再調整しない。無制限に拡大されてしまう。 */
             if (_generatedScaledFonts.TryGetValue(orig, out owner)) return;
 
-            Font owner2;
+            Font recordedFont;
             // The design font is recorded once per control for GetUnscaledFont.
-            if (!_unscaledFonts.TryGetValue(c, out owner2))
+            if (!_unscaledFonts.TryGetValue(c, out recordedFont))
                 _unscaledFonts.Add(c, orig);
 
             Font newFont = CreateScaledFontFromOriginal(orig, ownerForm, fontScale, dpiScale);
@@ -1424,15 +1424,15 @@ namespace ObtaFen.Net.Classes
                 // Controls that already carry a stamp are left alone, so moving a scaled control
                 // into this container does not enlarge it again.
                 if (_scaledControls.TryGetValue(e.Control, out child_stamp)) return;
-                FormScaleState st2;
+                FormScaleState ownerState;
                 // Without stored state for the owner form there are no factors, and the new
                 // control stays at its design size.
-                if (!_formStates.TryGetValue(ownerForm, out st2)) return;
-                float divisor = Math.Max(1f, st2.DpiScale);
-                float fs = st2.FontScale / divisor;
+                if (!_formStates.TryGetValue(ownerForm, out ownerState)) return;
+                float divisor = Math.Max(1f, ownerState.DpiScale);
+                float fs = ownerState.FontScale / divisor;
                 // Uses the same 0.004 tolerance as ApplyToForm, so nothing happens for a form that
                 // was not scaled.
-                if (Math.Abs(st2.ScaleX - 1f) < 0.004f && Math.Abs(st2.ScaleY - 1f) < 0.004f && Math.Abs(fs - 1f) < 0.004f) return;
+                if (Math.Abs(ownerState.ScaleX - 1f) < 0.004f && Math.Abs(ownerState.ScaleY - 1f) < 0.004f && Math.Abs(fs - 1f) < 0.004f) return;
 
                 var origFonts = new Dictionary<Control, Font>();
                 var origGridStyleFonts = new Dictionary<DataGridView, Font[]>();
@@ -1454,7 +1454,7 @@ namespace ObtaFen.Net.Classes
                 {
                     foreach (Control c in all)
                     {
-                        ScaleSingleControl(c, ownerForm, st2.ScaleX, st2.ScaleY, st2.FontScale, st2.DpiScale, origFonts, origGridStyleFonts, origBounds,
+                        ScaleSingleControl(c, ownerForm, ownerState.ScaleX, ownerState.ScaleY, ownerState.FontScale, ownerState.DpiScale, origFonts, origGridStyleFonts, origBounds,
                             origPadding2, origMargin2, origMin, origMax);
                     }
                 }
