@@ -670,12 +670,12 @@ namespace ObtaFen.Net.Classes
                 // left as they are.
                 foreach (string src in srcDb)
                 {
-                    string fname2 = Path.GetFileName(src);
-                    if (fname2.Equals("master.db", StringComparison.OrdinalIgnoreCase) ||
-                        fname2.Equals("data.db", StringComparison.OrdinalIgnoreCase) ||
-                        fname2.Equals("jan_catalog.db", StringComparison.OrdinalIgnoreCase))
+                    string dbFileName = Path.GetFileName(src);
+                    if (dbFileName.Equals("master.db", StringComparison.OrdinalIgnoreCase) ||
+                        dbFileName.Equals("data.db", StringComparison.OrdinalIgnoreCase) ||
+                        dbFileName.Equals("jan_catalog.db", StringComparison.OrdinalIgnoreCase))
                         continue; // 古い系統は復元しない
-                    File.Copy(src, Path.Combine(dbDir, fname2), true);
+                    File.Copy(src, Path.Combine(dbDir, dbFileName), true);
                     restored++;
                 }
 
