@@ -21,7 +21,7 @@ namespace ObtaFen.Net.Forms {
 
     public partial class FormItemMaintenance : Form {
         // ====================================================================
-        // #35: キャスト料金設定タブ（M_CAST_FEE管理）
+        // キャスト料金設定タブ（M_CAST_FEE管理）
         // ====================================================================
         private void BuildCastFeeTabUi()
         {
