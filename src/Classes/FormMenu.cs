@@ -39,7 +39,7 @@ namespace ObtaFen.Net.Classes
         /// </summary>
         private bool EventSkip = true;
         /// <summary>
-        /// Order lines bound to DataDridView1. This query has the same column list as SetItem's
+        /// Order lines bound to DataGridView1. This query has the same column list as SetItem's
         /// lookup (V_ITEM_LIST plus NO, COUNT, TOTAL, CAST_STAFF_ID, CAST_STAFF_NAME), so rows from
         /// either table can be imported into the other.
         /// </summary>
