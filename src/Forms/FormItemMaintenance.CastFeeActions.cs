@@ -54,8 +54,8 @@ namespace ObtaFen.Net.Forms
 
             List<SQLiteParameter> dupeParameters = new List<SQLiteParameter>()
             {
-                DataAccess.CreateParameter("@FEE_TYPE", (object) categoryOption.Id),
-                DataAccess.CreateParameter("@PRICE", (object) price)
+                DataAccess.CreateParameter("@FEE_TYPE", categoryOption.Id),
+                DataAccess.CreateParameter("@PRICE", price)
             };
 
             // Rows with DELETE_FLG = 1 are ignored here, so a soft-deleted entry's price can be
@@ -67,7 +67,7 @@ namespace ObtaFen.Net.Forms
             if (this.SelectedCastFeeId.HasValue)
             {
                 dupeCheckSql += " AND FEE_ID <> @FEE_ID";
-                dupeParameters.Add(DataAccess.CreateParameter("@FEE_ID", (object) this.SelectedCastFeeId.Value));
+                dupeParameters.Add(DataAccess.CreateParameter("@FEE_ID", this.SelectedCastFeeId.Value));
             }
 
             // Any count above zero blocks both the insert and the update paths.
@@ -86,11 +86,11 @@ namespace ObtaFen.Net.Forms
                 // start with DELETE_FLG = 0.
                 bool execute = DataAccess.Execute("INSERT INTO M_CAST_FEE (FEE_TYPE, TYPE_NAME, ITEM_NAME, PRICE, FAVORITE, DELETE_FLG) VALUES (@FEE_TYPE, @TYPE_NAME, @ITEM_NAME, @PRICE, @FAVORITE, 0)", new List<SQLiteParameter>()
                 {
-                    DataAccess.CreateParameter("@FEE_TYPE", (object) categoryOption.Id),
+                    DataAccess.CreateParameter("@FEE_TYPE", categoryOption.Id),
                     DataAccess.CreateParameter("@TYPE_NAME", categoryOption.Name),
                     DataAccess.CreateParameter("@ITEM_NAME", name),
-                    DataAccess.CreateParameter("@PRICE", (object) price),
-                    DataAccess.CreateParameter("@FAVORITE", (object) favorite)
+                    DataAccess.CreateParameter("@PRICE", price),
+                    DataAccess.CreateParameter("@FAVORITE", favorite)
                 }, "");
 
                 if (execute)
@@ -112,12 +112,12 @@ namespace ObtaFen.Net.Forms
                 int feeCode = this.SelectedCastFeeId.Value;
                 bool execute = DataAccess.Execute("UPDATE M_CAST_FEE SET FEE_TYPE = @FEE_TYPE, TYPE_NAME = @TYPE_NAME, ITEM_NAME = @ITEM_NAME, PRICE = @PRICE, FAVORITE = @FAVORITE WHERE FEE_ID = @FEE_ID", new List<SQLiteParameter>()
                 {
-                    DataAccess.CreateParameter("@FEE_ID", (object) feeCode),
-                    DataAccess.CreateParameter("@FEE_TYPE", (object) categoryOption.Id),
+                    DataAccess.CreateParameter("@FEE_ID", feeCode),
+                    DataAccess.CreateParameter("@FEE_TYPE", categoryOption.Id),
                     DataAccess.CreateParameter("@TYPE_NAME", categoryOption.Name),
                     DataAccess.CreateParameter("@ITEM_NAME", name),
-                    DataAccess.CreateParameter("@PRICE", (object) price),
-                    DataAccess.CreateParameter("@FAVORITE", (object) favorite)
+                    DataAccess.CreateParameter("@PRICE", price),
+                    DataAccess.CreateParameter("@FAVORITE", favorite)
                 }, "");
 
                 if (execute)
@@ -149,7 +149,7 @@ namespace ObtaFen.Net.Forms
 
             List<SQLiteParameter> parameters = new List<SQLiteParameter>()
             {
-                DataAccess.CreateParameter("@FEE_ID", (object) feeCode)
+                DataAccess.CreateParameter("@FEE_ID", feeCode)
             };
 
             if (DataAccess.Execute("UPDATE M_CAST_FEE SET DELETE_FLG = 1 WHERE FEE_ID = @FEE_ID", parameters, ""))
