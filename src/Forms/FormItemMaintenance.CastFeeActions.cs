@@ -99,7 +99,7 @@ namespace ObtaFen.Net.Forms
                     // list can select the entry just added.
                     int savedId = DataAccess.SelectOne("SELECT MAX(FEE_ID) FROM M_CAST_FEE", "").ToInt32();
                     FormMessageBox.Show(string.Format("キャスト料金「{0}（{1:#,##0}円）」を登録しました。", name, price), MessageBoxIcon.Asterisk);
-                    this.ReadCastFees(new int?(savedId));
+                    this.ReadCastFees(savedId);
                 }
             }
             else
@@ -123,7 +123,7 @@ namespace ObtaFen.Net.Forms
                 if (execute)
                 {
                     FormMessageBox.Show(string.Format("キャスト料金「{0}（{1:#,##0}円）」を更新しました。", name, price), MessageBoxIcon.Asterisk);
-                    this.ReadCastFees(new int?(feeCode));
+                    this.ReadCastFees(feeCode);
                 }
             }
         }
@@ -160,11 +160,11 @@ namespace ObtaFen.Net.Forms
                 // reselected. When deleted rows are shown, the same row stays selected.
                 if (!this.CheckBoxShowDeleted.Checked)
                 {
-                    selectId = new int?();
+                    selectId = null;
                 }
                 else
                 {
-                    selectId = new int?(feeCode);
+                    selectId = feeCode;
                 }
                 this.ReadCastFees(selectId);
             }
