@@ -23,8 +23,7 @@ namespace ObtaFen.Net.Classes
             // A null provider means the current culture, so the "ddd" day name follows the
             // machine's culture setting.
             var date = DateTime.ParseExact(arg, "yyyyMMdd", null);
-            string result = date.ToString("yyyy/MM/dd(ddd)");
-            return result;
+            return date.ToString("yyyy/MM/dd(ddd)");
         }
 
         /// <summary>

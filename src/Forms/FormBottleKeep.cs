@@ -97,8 +97,7 @@ namespace ObtaFen.Net.Forms {
 
 		protected override CreateParams CreateParams {
 			get {
-				var cp = base.CreateParams;
-				return cp;
+				return base.CreateParams;
 			}
 		}
 

@@ -120,8 +120,7 @@ namespace ObtaFen.Net.Forms
         {
             get
             {
-                CreateParams cp = base.CreateParams;
-                return cp;
+                return base.CreateParams;
             }
         }
 

@@ -114,8 +114,7 @@ namespace ObtaFen.Net.Forms
             get
             {
                 // Returns the base parameters unchanged.
-                CreateParams cp = base.CreateParams;
-                return cp;
+                return base.CreateParams;
             }
         }
 

@@ -91,8 +91,7 @@ namespace ObtaFen.Net.Forms
         {
             get
             {
-                var cp = base.CreateParams;
-                return cp;
+                return base.CreateParams;
             }
         }
 
