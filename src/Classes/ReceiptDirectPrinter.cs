@@ -845,7 +845,7 @@ namespace ObtaFen.Net.Classes
                         // ShowDialog returns, so it stays valid while displayed.
                         var pic = new PictureBox
                         {
-                            Image = (Image)bmp,
+                            Image = bmp,
                             SizeMode = PictureBoxSizeMode.AutoSize,
                             BackColor = Color.White,
                             BorderStyle = BorderStyle.FixedSingle,
