@@ -190,7 +190,7 @@ namespace ObtaFen.Net.Forms
             y += rowHeight + 16;
             AddCaption(panelLeft, "開業日：", y);
             _textBoxFoundingDate = AddInputTextBox(panelLeft, y, 300, 20);
-            var lbl2 = new Label
+            var labelFoundingDateExample = new Label
             {
                 Location = new Point(564, y + 4),
                 Size = new Size(280, 38),
@@ -199,7 +199,7 @@ namespace ObtaFen.Net.Forms
                 Text = "例：2024/04/01",
                 TextAlign = ContentAlignment.MiddleLeft
             };
-            panelLeft.Controls.Add(lbl2);
+            panelLeft.Controls.Add(labelFoundingDateExample);
 
             y += rowHeight;
             AddCaption(panelLeft, "インボイス番号：", y);
