@@ -375,7 +375,7 @@ VALUES
                     new List<SQLiteParameter> { DataAccess.CreateParameter("@ID", itemId) }, db) ?? string.Empty;
                 int safeQty = overrideStockQty.Value;
 
-                bool ok1 = DataAccess.Execute(@"
+                bool updated = DataAccess.Execute(@"
 UPDATE M_ITEM SET
 	JAN_CODE = @JAN,
 	COST_PRICE = @COST,
@@ -398,12 +398,12 @@ WHERE ITEM_ID = @ID", new List<SQLiteParameter>
                 // History is written only when the update succeeded and the number actually
                 // changed. It goes in as a separate statement through InsertStockHistory, outside
                 // any transaction with the update.
-                if (ok1 && safeQty != oldQty)
+                if (updated && safeQty != oldQty)
                 {
                     InsertStockHistory(db, "調整", itemId, itemName, safeQty - oldQty, oldQty, safeQty, "", "マスタ直接変更");
                 }
-                if (ok1) NotifyStockChanged();
-                return ok1;
+                if (updated) NotifyStockChanged();
+                return updated;
             }
 
             // Without an override, STOCK_QTY is left alone and no history row is written; only the
