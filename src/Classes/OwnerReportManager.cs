@@ -1136,18 +1136,18 @@ namespace ObtaFen.Net.Classes
 
             // Passing Automatic as the background means no fill, which gives the section-heading
             // style a plain background.
-            ICellStyle sTitle = Ms(wb, fBig, IndexedColors.DarkBlue.Index, HorizontalAlignment.Center, null, BorderStyle.None);
-            ICellStyle sSub = Ms(wb, fSub, IndexedColors.PaleBlue.Index, HorizontalAlignment.Left, null, BorderStyle.Thin);
-            ICellStyle sSec = Ms(wb, fHdr, IndexedColors.Automatic.Index, HorizontalAlignment.Left, null, BorderStyle.None);
-            ICellStyle sThd = Ms(wb, fTh, IndexedColors.DarkBlue.Index, HorizontalAlignment.Center, null, BorderStyle.Thin);
-            ICellStyle sKpiLb = Ms(wb, fBld, IndexedColors.PaleBlue.Index, HorizontalAlignment.Center, null, BorderStyle.Thin);
-            ICellStyle sKpiV = Ms(wb, fKpi, IndexedColors.LightYellow.Index, HorizontalAlignment.Center, null, BorderStyle.Thin);
-            ICellStyle sLbl = Ms(wb, fDat, IndexedColors.White.Index, HorizontalAlignment.Left, null, BorderStyle.Thin);
-            ICellStyle sVal = Ms(wb, fDat, IndexedColors.White.Index, HorizontalAlignment.Center, null, BorderStyle.Thin);
-            ICellStyle sNum = Ms(wb, fDat, IndexedColors.White.Index, HorizontalAlignment.Right, fmtNum, BorderStyle.Thin);
-            ICellStyle sPct = Ms(wb, fDat, IndexedColors.White.Index, HorizontalAlignment.Right, fmtPct, BorderStyle.Thin);
-            ICellStyle sSumL = Ms(wb, fBld, IndexedColors.LightCornflowerBlue.Index, HorizontalAlignment.Center, null, BorderStyle.Thin);
-            ICellStyle sSumN = Ms(wb, fBld, IndexedColors.LightCornflowerBlue.Index, HorizontalAlignment.Right, fmtNum, BorderStyle.Thin);
+            ICellStyle sTitle = MakeStyle(wb, fBig, IndexedColors.DarkBlue.Index, HorizontalAlignment.Center, null, BorderStyle.None);
+            ICellStyle sSub = MakeStyle(wb, fSub, IndexedColors.PaleBlue.Index, HorizontalAlignment.Left, null, BorderStyle.Thin);
+            ICellStyle sSec = MakeStyle(wb, fHdr, IndexedColors.Automatic.Index, HorizontalAlignment.Left, null, BorderStyle.None);
+            ICellStyle sThd = MakeStyle(wb, fTh, IndexedColors.DarkBlue.Index, HorizontalAlignment.Center, null, BorderStyle.Thin);
+            ICellStyle sKpiLb = MakeStyle(wb, fBld, IndexedColors.PaleBlue.Index, HorizontalAlignment.Center, null, BorderStyle.Thin);
+            ICellStyle sKpiV = MakeStyle(wb, fKpi, IndexedColors.LightYellow.Index, HorizontalAlignment.Center, null, BorderStyle.Thin);
+            ICellStyle sLbl = MakeStyle(wb, fDat, IndexedColors.White.Index, HorizontalAlignment.Left, null, BorderStyle.Thin);
+            ICellStyle sVal = MakeStyle(wb, fDat, IndexedColors.White.Index, HorizontalAlignment.Center, null, BorderStyle.Thin);
+            ICellStyle sNum = MakeStyle(wb, fDat, IndexedColors.White.Index, HorizontalAlignment.Right, fmtNum, BorderStyle.Thin);
+            ICellStyle sPct = MakeStyle(wb, fDat, IndexedColors.White.Index, HorizontalAlignment.Right, fmtPct, BorderStyle.Thin);
+            ICellStyle sSumL = MakeStyle(wb, fBld, IndexedColors.LightCornflowerBlue.Index, HorizontalAlignment.Center, null, BorderStyle.Thin);
+            ICellStyle sSumN = MakeStyle(wb, fBld, IndexedColors.LightCornflowerBlue.Index, HorizontalAlignment.Right, fmtNum, BorderStyle.Thin);
 
             // All eight cells get the title style before merging, so the fill and borders cover
             // the whole merged A to H area, not just the first cell.
@@ -1602,7 +1602,7 @@ namespace ObtaFen.Net.Classes
         /// alignment, vertical centering, the same border on all four sides, and a number format
         /// when one is given.
         /// </summary>
-        private static ICellStyle Ms(IWorkbook wb, IFont f, short bg, HorizontalAlignment align,
+        private static ICellStyle MakeStyle(IWorkbook wb, IFont f, short bg, HorizontalAlignment align,
             short? fmt = null, BorderStyle b = BorderStyle.Thin)
         {
             ICellStyle st = wb.CreateCellStyle();
