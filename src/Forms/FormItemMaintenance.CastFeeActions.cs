@@ -188,12 +188,12 @@ namespace ObtaFen.Net.Forms
 
             List<SQLiteParameter> parameters = new List<SQLiteParameter>()
             {
-                DataAccess.CreateParameter("@FEE_ID", (object) feeCode)
+                DataAccess.CreateParameter("@FEE_ID", feeCode)
             };
 
             List<SQLiteParameter> dupeParameters = new List<SQLiteParameter>()
             {
-                DataAccess.CreateParameter("@FEE_ID", (object) feeCode)
+                DataAccess.CreateParameter("@FEE_ID", feeCode)
             };
 
             if (DataAccess.SelectOne("SELECT COUNT(*) FROM M_CAST_FEE a JOIN M_CAST_FEE b ON a.FEE_TYPE = b.FEE_TYPE AND a.PRICE = b.PRICE WHERE a.FEE_ID = @FEE_ID AND b.FEE_ID <> @FEE_ID AND b.DELETE_FLG = 0", dupeParameters, "").ToInt32() > 0)
@@ -204,7 +204,7 @@ namespace ObtaFen.Net.Forms
 
             if (DataAccess.Execute("UPDATE M_CAST_FEE SET DELETE_FLG = 0 WHERE FEE_ID = @FEE_ID", parameters, ""))
             {
-                this.ReadCastFees(new int?(feeCode));
+                this.ReadCastFees(feeCode);
             }
         }
 
