@@ -133,15 +133,15 @@ namespace ObtaFen.Net.Controls
                 // Four arcs of diameter 10, added clockwise from the top-left corner, join into a
                 // rounded rectangle; the Region is rebuilt when the size changed, since setting
                 // it repaints the control.
-                using (GraphicsPath gp = new GraphicsPath())
+                if (this.Size != regionSize)
                 {
-                    gp.AddArc(0, 0, 10, 10, 180, 90);
-                    gp.AddArc(this.Width - 10, 0, 10, 10, 270, 90);
-                    gp.AddArc(this.Width - 10, this.Height - 10, 10, 10, 0, 90);
-                    gp.AddArc(0, this.Height - 10, 10, 10, 90, 90);
-                    if (this.Size != regionSize)
+                    regionSize = this.Size;
+                    using (GraphicsPath gp = new GraphicsPath())
                     {
-                        regionSize = this.Size;
+                        gp.AddArc(0, 0, 10, 10, 180, 90);
+                        gp.AddArc(this.Width - 10, 0, 10, 10, 270, 90);
+                        gp.AddArc(this.Width - 10, this.Height - 10, 10, 10, 0, 90);
+                        gp.AddArc(0, this.Height - 10, 10, 10, 90, 90);
                         this.Region = new Region(gp);
                     }
                 }

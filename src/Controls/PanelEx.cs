@@ -16,21 +16,21 @@ namespace ObtaFen.Net.Controls
         }
         protected override void OnPaint(PaintEventArgs pe)
         {
-            // 角を丸く
-            System.Drawing.Drawing2D.GraphicsPath path = new System.Drawing.Drawing2D.GraphicsPath();
             // Each arc sits in a 10-pixel box at one corner, giving a 5-pixel radius; the region
             // follows the current Width and Height, so after a resize it catches up at the next
             // paint. Setting it repaints the panel, so it is set only when the size changed.
-            path.AddArc(0, 0, 10, 10, 180, 90);
-            path.AddArc(this.Width - 10, 0, 10, 10, 270, 90);
-            path.AddArc(this.Width - 10, this.Height - 10, 10, 10, 0, 90);
-            path.AddArc(0, this.Height - 10, 10, 10, 90, 90);
             if (this.Size != regionSize)
             {
                 regionSize = this.Size;
+                // 角を丸く
+                System.Drawing.Drawing2D.GraphicsPath path = new System.Drawing.Drawing2D.GraphicsPath();
+                path.AddArc(0, 0, 10, 10, 180, 90);
+                path.AddArc(this.Width - 10, 0, 10, 10, 270, 90);
+                path.AddArc(this.Width - 10, this.Height - 10, 10, 10, 0, 90);
+                path.AddArc(0, this.Height - 10, 10, 10, 90, 90);
                 this.Region = new System.Drawing.Region(path);
+                path.Dispose();
             }
-            path.Dispose();
             //描画処理自体は親クラスのOnPaint()メソッドを呼びだす
             base.OnPaint(pe);
         }

@@ -123,22 +123,22 @@ namespace ObtaFen.Net.Controls
                 return;
             }
 
-            // 角を丸く
-            System.Drawing.Drawing2D.GraphicsPath path = new System.Drawing.Drawing2D.GraphicsPath();
-            path.AddArc(0, 0, 10, 10, 180, 90);
-            path.AddArc(this.Width - 10, 0, 10, 10, 270, 90);
-            path.AddArc(this.Width - 10, this.Height - 10, 10, 10, 0, 90);
-            path.AddArc(0, this.Height - 10, 10, 10, 90, 90);
-            // 図形を閉じる（Mono の libgdiplus は閉じていないパスから空の Region を作り、ボタンが消える）
-            path.CloseFigure();
             // For non-Normal appearance the region is rebuilt when the size changed, with each arc
             // in a 10-pixel box (radius 5), before base painting; setting it repaints the control.
             if (this.Size != regionSize)
             {
                 regionSize = this.Size;
+                // 角を丸く
+                System.Drawing.Drawing2D.GraphicsPath path = new System.Drawing.Drawing2D.GraphicsPath();
+                path.AddArc(0, 0, 10, 10, 180, 90);
+                path.AddArc(this.Width - 10, 0, 10, 10, 270, 90);
+                path.AddArc(this.Width - 10, this.Height - 10, 10, 10, 0, 90);
+                path.AddArc(0, this.Height - 10, 10, 10, 90, 90);
+                // 図形を閉じる（Mono の libgdiplus は閉じていないパスから空の Region を作り、ボタンが消える）
+                path.CloseFigure();
                 this.Region = new System.Drawing.Region(path);
+                path.Dispose();
             }
-            path.Dispose();
             //描画処理自体は親クラスのOnPaint()メソッドを呼びだす
             base.OnPaint(pevent);
         }

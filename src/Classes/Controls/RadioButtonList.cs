@@ -30,15 +30,15 @@ namespace ObtaFen.Net.Classes.Controls
         /// </summary>
         protected override void OnPaint(PaintEventArgs pe)
         {
-            using (GraphicsPath p = new GraphicsPath())
+            if (this.Size != regionSize)
             {
-                p.AddArc(0, 0, 10, 10, 180, 90);
-                p.AddArc(Width - 10, 0, 10, 10, 270, 90);
-                p.AddArc(Width - 10, Height - 10, 10, 10, 0, 90);
-                p.AddArc(0, Height - 10, 10, 10, 90, 90);
-                if (this.Size != regionSize)
+                regionSize = this.Size;
+                using (GraphicsPath p = new GraphicsPath())
                 {
-                    regionSize = this.Size;
+                    p.AddArc(0, 0, 10, 10, 180, 90);
+                    p.AddArc(Width - 10, 0, 10, 10, 270, 90);
+                    p.AddArc(Width - 10, Height - 10, 10, 10, 0, 90);
+                    p.AddArc(0, Height - 10, 10, 10, 90, 90);
                     this.Region = new Region(p);
                 }
             }
