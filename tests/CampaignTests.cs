@@ -1,6 +1,9 @@
 using System;
 using System.IO;
+using System.Linq;
+using System.Windows.Forms;
 using ObtaFen.Net.Classes;
+using ObtaFen.Net.Forms;
 using Xunit;
 
 namespace ObtaFen.Net.Tests
@@ -51,6 +54,17 @@ namespace ObtaFen.Net.Tests
                 Assert.Empty(CampaignManager.GetAllCampaigns());
                 // A deleted campaign's code is not handed out again.
                 Assert.NotEqual(code, CampaignManager.GenerateNextCouponCode());
+
+                // Switching a 1,000 yen coupon to a percentage resets it to 10%, not 100%.
+                using (var form = new FormCampaign())
+                {
+                    var radios = DialogAnswerer<Form>.AllControls(form).OfType<RadioButton>().ToList();
+                    var value = DialogAnswerer<Form>.AllControls(form).OfType<NumericUpDown>().Single();
+                    radios.Single(r => r.Text.StartsWith("定額割引")).Checked = true;
+                    Assert.Equal(1000, value.Value);
+                    radios.Single(r => r.Text.StartsWith("割引率")).Checked = true;
+                    Assert.Equal(10, value.Value);
+                }
             }
         }
     }

@@ -579,13 +579,14 @@ namespace ObtaFen.Net.Forms
             }
             // 率割引
             this._numDiscount.Enabled = true;
-            // A percentage is capped at 100 in steps of 5, and a zero value becomes 10.
-            this._numDiscount.Maximum = 100;
-            this._numDiscount.Increment = 5;
+            // A percentage is capped at 100 in steps of 5. A zero value or one above 100 becomes
+            // 10; this is checked before Maximum is lowered, since that would clamp it to 100.
             if (this._numDiscount.Value <= 0 || this._numDiscount.Value > 100)
             {
                 this._numDiscount.Value = 10;
             }
+            this._numDiscount.Maximum = 100;
+            this._numDiscount.Increment = 5;
             this._lblDiscountUnit.Text = L("％引き", "% OFF", "% OFF", "% OFF");
             if (string.IsNullOrWhiteSpace(this._txtCouponCode.Text))
             {
