@@ -144,13 +144,18 @@ namespace ObtaFen.Net.Tests
             Master("UPDATE M_SHOP_SETTING SET USE = 1 WHERE ID = 95");
             Master("UPDATE M_SYSTEM_FEE SET PRICE = 5 WHERE FEE_TYPE_ID = 95 AND FEE_SUB_ID = 1");
             Stamp();
+            // A stored guest count of 0 is read as one guest: no split, and the dialog still opens.
+            Assert.True(DataAccess.Execute("UPDATE T_INVOICE SET PEOPLE_COUNT = 0", CommonProperties.CurrentDatabase));
+            bool split = true;
             using (new DialogAnswerer<FormAccounting>(f =>
             {
+                split = f.Controls.Find("PanelExDivision", true)[0].Enabled;
                 ((ComboBox)f.Controls.Find("ComboBoxPaymentType", true)[0]).SelectedValue = 2L;
                 ((CheckBox)f.Controls.Find("CheckBoxExExclusion", true)[0]).Checked = true;
                 ((Button)f.Controls.Find("ButtonAccounting", true)[0]).PerformClick();
             }))
                 Click("ButtonAccounting");
+            Assert.False(split);
             Assert.Equal("1|1000", Tx("SELECT ACCOUNTED || '|' || TOTAL_AMOUNT FROM T_INVOICE"));
             Assert.Equal("0", Tx("SELECT COUNT(*) FROM T_DETAIL WHERE CATEGORY_ID = 95"));
         }

@@ -133,11 +133,12 @@ namespace ObtaFen.Net.Forms
                 },
                 CommonProperties.CurrentDatabase).ToInt32();
 
-            // 枚数が１の場合、分割しない固定とする
-            if (peopleCount.Equals(1))
+            // 枚数が１以下の場合、分割しない固定とする
+            if (peopleCount <= 1)
             {
                 // With a single guest a split is impossible, so the whole split panel is locked
-                // and ComboBoxSheets stays unfilled.
+                // and ComboBoxSheets stays unfilled. A count of 0, or a missing invoice row, is
+                // read as one guest, as Print and InsideDetail read it.
                 PanelExDivision.Enabled = false;
             }
             else
